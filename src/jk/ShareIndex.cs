@@ -1,0 +1,231 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Xml;
+using ICSharpCode.SharpZipLib.BZip2;
+
+namespace jk
+{
+	/// <summary>
+	/// The index of the shared folders (AppSettings.ShareDatabase): every shared file under its
+	/// share path "ShareName\sub\file", the file list that peers download (files.xml.bz2) and the
+	/// answers to searches. The folders are read on a background thread; readers wait for it.
+	/// </summary>
+	internal class ShareIndex
+	{
+		/// <summary>
+		/// Name of the file list in transfer requests.
+		/// </summary>
+		internal const string ListName = "files.xml.bz2";
+
+		internal class SharedFile
+		{
+			internal string SharePath;
+			internal string LocalPath;
+			internal long Size;
+			internal string Hash;
+		}
+
+		private readonly ManualResetEvent ready = new ManualResetEvent(false);
+		private readonly Hashtable byPath = new Hashtable(StringComparer.OrdinalIgnoreCase);
+		private readonly Hashtable byHash = new Hashtable();
+		private readonly ArrayList files = new ArrayList();
+		private readonly Hashtable folders;
+		private long totalSize;
+		private byte[] listBytes;
+
+		internal ShareIndex(Hashtable folders)
+		{
+			this.folders = folders == null ? new Hashtable() : (Hashtable) folders.Clone();
+			Thread scan = new Thread(this.Scan);
+			scan.IsBackground = true;
+			scan.Start();
+		}
+
+		private void Scan()
+		{
+			try
+			{
+				foreach (DictionaryEntry entry in this.folders)
+				{
+					this.ScanFolder((string) entry.Value, (string) entry.Key);
+				}
+				foreach (SharedFile file in this.files)
+				{
+					file.Hash = TigerTree.HashFile(file.LocalPath, file.Size);
+					if (file.Hash != null)
+					{
+						this.byHash[file.Hash] = file;
+					}
+				}
+			}
+			finally
+			{
+				this.ready.Set();
+			}
+		}
+
+		private void ScanFolder(string folder, string sharePath)
+		{
+			string[] names;
+			try
+			{
+				foreach (string dir in Directory.GetDirectories(folder))
+				{
+					this.ScanFolder(dir, sharePath + "\\" + Path.GetFileName(dir));
+				}
+				names = Directory.GetFiles(folder);
+			}
+			catch (Exception)
+			{
+				return;
+			}
+			foreach (string name in names)
+			{
+				SharedFile file = new SharedFile();
+				file.LocalPath = name;
+				file.SharePath = sharePath + "\\" + Path.GetFileName(name);
+				try
+				{
+					file.Size = new FileInfo(name).Length;
+				}
+				catch (Exception)
+				{
+					continue;
+				}
+				this.files.Add(file);
+				this.byPath[file.SharePath] = file;
+				this.totalSize += file.Size;
+			}
+		}
+
+		/// <summary>
+		/// Waits (at most the given time) until the folders are read; false if they are not yet.
+		/// </summary>
+		internal bool WaitReady(int milliseconds)
+		{
+			return this.ready.WaitOne(milliseconds);
+		}
+
+		internal long TotalSize
+		{
+			get
+			{
+				return this.WaitReady(0) ? this.totalSize : 0;
+			}
+		}
+
+		/// <summary>
+		/// The shared file with this share path, or null.
+		/// </summary>
+		internal SharedFile Find(string sharePath)
+		{
+			this.WaitReady(Timeout.Infinite);
+			return (SharedFile) this.byPath[sharePath.Replace('/', '\\')];
+		}
+
+		/// <summary>
+		/// The file list as peers receive it: bzip2-compressed XML, a Directory element per folder
+		/// and a File element (Name, Size, TTH) per file.
+		/// </summary>
+		internal byte[] FileList()
+		{
+			this.WaitReady(Timeout.Infinite);
+			lock (this)
+			{
+				if (this.listBytes == null)
+				{
+					AppSettings.SearchTree root = new AppSettings.SearchTree(null, "", true);
+					foreach (SharedFile file in this.files)
+					{
+						string[] parts = file.SharePath.Split('\\');
+						AppSettings.SearchTree folder = root;
+						for (int i = 0; i < parts.Length - 1; i++)
+						{
+							folder = folder.Folder(parts[i]);
+						}
+						new AppSettings.SearchTree(folder, parts[parts.Length - 1], false).SetFile(file.Size, file.Hash);
+					}
+					MemoryStream xml = new MemoryStream();
+					XmlWriterSettings settings = new XmlWriterSettings();
+					settings.Encoding = new UTF8Encoding(false);
+					using (XmlWriter writer = XmlWriter.Create(xml, settings))
+					{
+						writer.WriteStartElement("FileListing");
+						writer.WriteAttributeString("Version", "1");
+						root.WriteXml(writer);
+						writer.WriteEndElement();
+					}
+					MemoryStream packed = new MemoryStream();
+					BZip2.Compress(new MemoryStream(xml.ToArray()), packed, true, 9);
+					this.listBytes = packed.ToArray();
+				}
+				return this.listBytes;
+			}
+		}
+
+		/// <summary>
+		/// Parses a file list made by FileList() into a tree.
+		/// </summary>
+		internal static AppSettings.SearchTree ParseFileList(byte[] data)
+		{
+			MemoryStream xml = new MemoryStream();
+			BZip2.Decompress(new MemoryStream(data), xml, true);
+			XmlDocument doc = new XmlDocument();
+			doc.XmlResolver = null;
+			doc.Load(new MemoryStream(xml.ToArray()));
+			AppSettings.SearchTree root = new AppSettings.SearchTree(null, "", true);
+			root.ReadXml(doc.DocumentElement);
+			return root;
+		}
+
+		/// <summary>
+		/// Files matching a $Search: every word in the share path (case folded) or the given TTH,
+		/// within the size limit (sizeLimit 0 = none, atMost true = at most that size).
+		/// </summary>
+		internal ArrayList Search(string[] words, string tth, long sizeLimit, bool atMost, int max)
+		{
+			ArrayList found = new ArrayList();
+			if (!this.WaitReady(0))
+			{
+				return found;
+			}
+			if (tth != null)
+			{
+				if (this.byHash[tth] != null)
+				{
+					found.Add(this.byHash[tth]);
+				}
+				return found;
+			}
+			foreach (SharedFile file in this.files)
+			{
+				if (found.Count >= max)
+				{
+					break;
+				}
+				if (sizeLimit > 0 && (atMost ? file.Size > sizeLimit : file.Size < sizeLimit))
+				{
+					continue;
+				}
+				string path = file.SharePath.ToLowerInvariant();
+				bool all = true;
+				foreach (string word in words)
+				{
+					if (word.Length > 0 && path.IndexOf(word.ToLowerInvariant(), StringComparison.Ordinal) < 0)
+					{
+						all = false;
+						break;
+					}
+				}
+				if (all)
+				{
+					found.Add(file);
+				}
+			}
+			return found;
+		}
+	}
+}
