@@ -196,7 +196,7 @@ namespace App.HubConnect {
             // Respond to the user adjusting the splitter bar.
             sptFilesAndFolders.SplitterMoved += new SplitterEventHandler(OnSplitterMoved);
             // Let's know about column changes.
-            fileList.np += new System.EventHandler(OnColumnsChanged);
+            fileList.OnRefresh += new System.EventHandler(OnColumnsChanged);
         }
         #endregion
         #region Public Methods.
@@ -206,14 +206,14 @@ namespace App.HubConnect {
         /// </summary>
         public override void RestoreLayout() {
             // Decide what we should do with the folder tree/view.
-            SetFolderViewVisible(AppSettings.uu().hh("GUIBrowseView.Folders", true));
+            SetFolderViewVisible(AppSettings.GetPreferences().GetBool("GUIBrowseView.Folders", true));
             // Restore the user's preferred column settings.
             App.Hubs.DirectConnectApp.Shared.RestoreColumns(fileList, "BrowseView");
             // Check for the width of the control before setting the width of the tree view.
             if (Width > 11) {
                 // Skipped at 11 pixels or less; at the designed 592-pixel width the third argument
                 // is 584.
-                folderTree.Width = AppSettings.uu().xp("GUIBrowseView.Folders.Width", 0, Width - 8, 192);
+                folderTree.Width = AppSettings.GetPreferences().GetInt("GUIBrowseView.Folders.Width", 0, Width - 8, 192);
             }
 
             // Clear the folder tree view.  The Browse
@@ -235,7 +235,7 @@ namespace App.HubConnect {
                 controller.Close();
             }
             // Save the users preferred width for our folder tree.
-            AppSettings.uu().oq("GUIBrowseView.Folders.Width", folderTree.Width);
+            AppSettings.GetPreferences().SetInt("GUIBrowseView.Folders.Width", folderTree.Width);
             // Clear the folder tree view.  The Browse
             // object will take care of setting it back up
             // when it needs to.
@@ -290,7 +290,7 @@ namespace App.HubConnect {
             // 
             // tlbBrowseActions
             // 
-            this.tlbBrowseActions.jw = ToolBarAppearance.Normal;
+            this.tlbBrowseActions.Appearance = ToolBarAppearance.Normal;
             this.tlbBrowseActions.Dock = System.Windows.Forms.DockStyle.Top;
             this.tlbBrowseActions.ImageList = null;
             this.tlbBrowseActions.Location = new System.Drawing.Point(9, 2);
@@ -365,7 +365,7 @@ namespace App.HubConnect {
             // 
             // fileList
             // 
-            this.fileList.ij = null;
+            this.fileList.ItemComparer = null;
             this.fileList.BorderColor = System.Drawing.SystemColors.ControlDark;
             this.fileList.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
                 this.colName,
@@ -424,7 +424,7 @@ namespace App.HubConnect {
             this.pnlInfo.Name = "pnlInfo";
             this.pnlInfo.Size = new System.Drawing.Size(592, 20);
             this.pnlInfo.TabIndex = 11;
-            this.pnlInfo.fab += new System.EventHandler(this.OnInfoPanelUpdate);
+            this.pnlInfo.UpdateRequested += new System.EventHandler(this.OnInfoPanelUpdate);
             // 
             // BrowseView
             // 
@@ -554,7 +554,7 @@ namespace App.HubConnect {
                 cmdBack.Enabled = controller.CanGoBack();
                 cmdUp.Enabled = controller.CanGoUp();
                 cmdForward.Enabled = controller.CanGoForward();
-                pnlInfo.wj();
+                pnlInfo.RequestUpdate();
             }
         }
         /// <summary>
@@ -563,7 +563,7 @@ namespace App.HubConnect {
         private void OnInfoPanelUpdate(object sender, System.EventArgs e) {
             if(controller != null) {
                 // Set the owner of the items in the list.
-                pnlInfo.bj = controller.RemoteUser + "'s Files";
+                pnlInfo.SubtitleText = controller.RemoteUser + "'s Files";
                 // Are we dealing with files?
                 if(ShowingFiles) {
                     // Is there anything selected?
@@ -592,10 +592,10 @@ namespace App.HubConnect {
                     }
                     // One selected item gives "1 Selected File " plus the size text; three
                     // unselected items or an empty list give "3 Files " or "0 Files " plus it.
-                    pnlInfo.dj = count + label + ((count==1)?" ":"s ") + CoreHelpers.pk(size);
+                    pnlInfo.DescriptionText = count + label + ((count==1)?" ":"s ") + CoreHelpers.FormatSize(size);
                 } else {
                     // Show empty text.
-                    pnlInfo.dj = "";
+                    pnlInfo.DescriptionText = "";
                 }
             }
         }
@@ -727,7 +727,7 @@ namespace App.HubConnect {
                 columnsChanging = true;
                 // Store any changes to the column settings.
                 App.Hubs.DirectConnectApp.Shared.SaveColumns(fileList, "BrowseView");
-                App.Hubs.Browser.SetStatus(fileList.lq());
+                App.Hubs.Browser.SetStatus(fileList.Serialize());
                 columnsChanging = false;
             }
         }
@@ -738,7 +738,7 @@ namespace App.HubConnect {
             // Toggle visibility.
             SetFolderViewVisible(!folderTree.Visible);
             // Save the user preference.
-            AppSettings.uu().gk("GUIBrowseView.Folders", folderTree.Visible);
+            AppSettings.GetPreferences().SetBool("GUIBrowseView.Folders", folderTree.Visible);
         }
         /// <summary>
         /// Updates visibility on our folder viewer as well

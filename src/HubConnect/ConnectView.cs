@@ -70,7 +70,7 @@ public class ConnectView: ViewBase
 		this.cmdCombo.ComboBox=this.filter_combo;
 		// Remembered keywords are stored as one string with one keyword per line under
 		// GUIConnectFilter, and written back in OnHide.
-		AssertHelper.AddLines(filter_combo.Items, AppSettings.GetInstance().GetString("GUIConnectFilter", ""));
+		AssertHelper.FillFromString(filter_combo.Items, AppSettings.GetPreferences().GetString("GUIConnectFilter", ""));
 		filter_combo.Sort();
 		// Empty lines from the stored setting would show as blank entries; every copy is removed,
 		// not just the first.
@@ -111,7 +111,7 @@ public class ConnectView: ViewBase
 	{
 		// Keywords are saved before the lists are reset and the view cleared, so the combo items
 		// are still present.
-		AppSettings.GetInstance().SetString("GUIConnectFilter", AssertHelper.JoinLines(this.filter_combo.Items));
+		AppSettings.GetPreferences().SetString("GUIConnectFilter", AssertHelper.JoinToString(this.filter_combo.Items));
 	
 		HubListController.Shared.SaveAll(this.hubListView);
 		HubListController.Shared.ResetLists();
@@ -123,7 +123,7 @@ public class ConnectView: ViewBase
 
 	public override void OnNavigate()
 	{
-		AppShell.Shared.SelectView(this, 3);
+		AppContext.Shared.FocusWindow(this, 3);
 	}
 
 	public override void ApplyImages(ImageList imageList)
@@ -198,7 +198,7 @@ public class ConnectView: ViewBase
 			Current.filter_combo.Text="";
 			Current.FilterBox.Reset();
 		}
-		AppSettings.GetInstance().SetString("GUIConnectFilter", "");
+		AppSettings.GetPreferences().SetString("GUIConnectFilter", "");
 	}
 
 	public override string Title
@@ -632,7 +632,7 @@ public class ConnectView: ViewBase
     private void determineButtonState()
 	{
 		bool hasSelection=this.hubListView.SelectedItems.Count>0;
-		this.cmdRefresh.Enabled=HubListController.Shared.CanRefresh;
+		this.cmdRefresh.Enabled=HubListController.Shared.IsDownloadable;
 		// Adding to favorites is disabled while the favorites list itself is shown.
 		this.cmdAdd.Enabled=hasSelection && !currentList.Equals(favorite_list.GroupName);
 		// The separator before the built-in groups is shown only when at least one custom group
@@ -666,7 +666,7 @@ public class ConnectView: ViewBase
     public void UpdateConnectEnabled()
 	{
 		// Connecting needs both a non-empty address and the check reported by the main form.
-		this.cmdConnect.Enabled=this.txtAddress.Text.Length>0 && AppShell.Shared.MainForm.IsConnected();
+		this.cmdConnect.Enabled=this.txtAddress.Text.Length>0 && AppContext.Shared.MainForm.IsConnectEnabled();
 	}
 
 	private void txtAddress_KeyUp(object sender, KeyEventArgs ji)

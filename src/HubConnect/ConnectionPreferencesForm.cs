@@ -136,22 +136,22 @@ namespace App.HubConnect
             // comparison is case-sensitive, so "default" takes the numeric path.
             if (this.downloadPortCombo.Text.Equals("Default"))
             {
-                prefs.oq("DownloadPort", 0);
+                prefs.SetInt("DownloadPort", 0);
             }
             else
             {
-                prefs.oq("DownloadPort", AssertHelper.ToInt16(this.downloadPortCombo.Text, 0));
+                prefs.SetInt("DownloadPort", AssertHelper.ToInt16(this.downloadPortCombo.Text, 0));
             }
             if (this.searchPortCombo.Text.Equals("Default"))
             {
-                prefs.oq("SearchPort", 0);
+                prefs.SetInt("SearchPort", 0);
             }
             else
             {
-                prefs.oq("SearchPort", AssertHelper.ToInt16(this.searchPortCombo.Text, 0));
+                prefs.SetInt("SearchPort", AssertHelper.ToInt16(this.searchPortCombo.Text, 0));
             }
             // The address text is stored verbatim, including the literal "Default".
-            prefs.uv("DownloadIP", this.ipCombo.Text);
+            prefs.SetString("DownloadIP", this.ipCombo.Text);
             // The current entry joins the recent list only when it is absent, so the list never
             // gains duplicates. This runs before the lists are written, so a new entry is saved
             // with them.
@@ -167,17 +167,17 @@ namespace App.HubConnect
             {
                 this.ipCombo.Items.Add(this.ipCombo.Text);
             }
-            prefs.uv("GUIDownloadPortList", AssertHelper.wv(this.downloadPortCombo.Items));
-            prefs.uv("GUISearchPortList", AssertHelper.wv(this.searchPortCombo.Items));
-            prefs.uv("GUIIPList", AssertHelper.wv(this.ipCombo.Items));
+            prefs.SetString("GUIDownloadPortList", AssertHelper.JoinToString(this.downloadPortCombo.Items));
+            prefs.SetString("GUISearchPortList", AssertHelper.JoinToString(this.searchPortCombo.Items));
+            prefs.SetString("GUIIPList", AssertHelper.JoinToString(this.ipCombo.Items));
             return true;
         }
 
         private void LoadPreferences(PreferenceStore prefs)
         {
-            AssertHelper.qu(this.downloadPortCombo.Items, prefs.vu("GUIDownloadPortList", "Default\n"));
-            AssertHelper.qu(this.searchPortCombo.Items, prefs.vu("GUISearchPortList", "Default\n"));
-            AssertHelper.qu(this.ipCombo.Items, prefs.vu("GUIIPList", "Default\n"));
+            AssertHelper.FillFromString(this.downloadPortCombo.Items, prefs.GetString("GUIDownloadPortList", "Default\n"));
+            AssertHelper.FillFromString(this.searchPortCombo.Items, prefs.GetString("GUISearchPortList", "Default\n"));
+            AssertHelper.FillFromString(this.ipCombo.Items, prefs.GetString("GUIIPList", "Default\n"));
             // Keeps "Default" selectable even when the stored list lacks it. If missing, it is
             // appended at the end.
             if (!this.downloadPortCombo.Items.Contains("Default"))
@@ -192,9 +192,9 @@ namespace App.HubConnect
             {
                 this.ipCombo.Items.Add("Default");
             }
-            int num = prefs.xp("DownloadPort", 0, 0x7d00, 0);
-            int num2 = prefs.xp("SearchPort", 0, 0x7d00, 0);
-            this.ipCombo.Text = prefs.vu("DownloadIP", "Default");
+            int num = prefs.GetInt("DownloadPort", 0, 0x7d00, 0);
+            int num2 = prefs.GetInt("SearchPort", 0, 0x7d00, 0);
+            this.ipCombo.Text = prefs.GetString("DownloadIP", "Default");
             // Port 0 is the marker for automatic. Any other value is shown as decimal text, so 412
             // appears as "412".
             if (num == 0)
@@ -218,7 +218,7 @@ namespace App.HubConnect
         private void OkButton_Click(object sender, EventArgs e)
         {
             // SavePreferences always returns true, so OK always closes the form.
-            if (this.SavePreferences(AppSettings.uu()))
+            if (this.SavePreferences(AppSettings.GetPreferences()))
             {
                 base.Close();
             }
@@ -231,7 +231,7 @@ namespace App.HubConnect
 
         private void Form_Load(object sender, EventArgs e)
         {
-            this.LoadPreferences(AppSettings.uu());
+            this.LoadPreferences(AppSettings.GetPreferences());
         }
 
         public static ConnectionPreferencesForm Shared

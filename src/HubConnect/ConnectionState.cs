@@ -194,8 +194,8 @@ namespace App.HubConnect {
         /// </summary>
         public virtual void RequestDock(int dockMode) {
             // No call is made when AppContext.Shared.lr already refers to this same view.
-            if(AppContext.Shared.lr != this) {
-                AppContext.Shared.yk(this, dockMode);
+            if(AppContext.Shared.CurrentConnection != this) {
+                AppContext.Shared.FocusWindow(this, dockMode);
             }
         }
         #endregion

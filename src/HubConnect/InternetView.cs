@@ -57,7 +57,7 @@ namespace App.HubConnect {
 			usersPanel.Width = DirectConnectApp.Shared.Preferences.GetInt("GUI.Hub.UserView.Width", 0, Width, splitterPosition);
 			DirectConnectApp.Shared.RestoreColumns(usersList, "HubUsers");
 			// Context menu settings
-			usersList.ContextMenu = AppShell.Shared.MainForm.cnuUsers;
+			usersList.ContextMenu = AppContext.Shared.MainForm.operatorContextMenu;
 			// Start out disabled
 			SetEnabled(false);
 		}
@@ -204,7 +204,7 @@ namespace App.HubConnect {
             this.usersList.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.usersList.Comparer = null;
+            this.usersList.ItemComparer = null;
             this.usersList.BackColor = System.Drawing.SystemColors.Window;
             this.usersList.BorderColor = System.Drawing.SystemColors.ControlDark;
             this.usersList.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
@@ -256,9 +256,9 @@ namespace App.HubConnect {
             this.infoPanel.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
             this.infoPanel.BackColor = System.Drawing.SystemColors.ControlDark;
-            this.infoPanel.ConnectionSpeed = "";
-            this.infoPanel.HubName = "";
-            this.infoPanel.InfoText = "";
+            this.infoPanel.IdentityText = "";
+            this.infoPanel.SubtitleText = "";
+            this.infoPanel.DescriptionText = "";
             this.infoPanel.Location = new System.Drawing.Point(0, 0);
             this.infoPanel.Name = "pnlInfo";
             this.infoPanel.Size = new System.Drawing.Size(496, 20);
@@ -307,7 +307,7 @@ namespace App.HubConnect {
 		}
 
 		public override void FocusInput() {
-			AppShell.Shared.FocusWindow(this, 12);
+			AppContext.Shared.FocusWindow(this, 12);
 			txtChat.Focus();
 		}
 
@@ -356,7 +356,7 @@ namespace App.HubConnect {
 			if(! bInUpdateIndexes) {
 				bInUpdateIndexes = true;
 
-				string curSelect = usersList.GetSelKey();
+				string curSelect = usersList.Serialize();
 				DirectConnectApp.Shared.SaveColumns(usersList, "HubUsers");
 				HubSession.ShowInfoInAll(curSelect);
 
@@ -497,7 +497,7 @@ namespace App.HubConnect {
 			}
 		}
 
-		public override HubSession Session {
+		public override HubSession Context {
 			get { return session; }
 		}
 
@@ -539,7 +539,7 @@ namespace App.HubConnect {
 		}
 
 		public override void FocusInput() {
-			AppShell.Shared.FocusWindow(this, 16);
+			AppContext.Shared.FocusWindow(this, 16);
 			txtChat.Focus();
 		}
 
@@ -571,9 +571,9 @@ namespace App.HubConnect {
 		}
 
 		public void AppendLastMessage(ChatMessage msg) {
-			AppendMessage(msg.Format(2));
+			AppendMessage(msg.getField(2));
 			SetIcon(56);
-			infoPanel.InfoText = "Last Message: " + DateTime.Now.ToShortTimeString();
+			infoPanel.DescriptionText = "Last Message: " + DateTime.Now.ToShortTimeString();
 			SoundPlayer.PlayEventSound(SoundPlayer.SoundEvent.PrivateMessage);
 			// Sends the away text at most once per 3600 s for this view, and only while manually
 			// away with a status text set. Reload resets the stamp to 0, so the first message
@@ -623,7 +623,7 @@ namespace App.HubConnect {
 					}
 				}
 				else {
-					AppendMessage("<" + Session.GetLocalUser().getName() + "> " + text);
+					AppendMessage("<" + Context.GetLocalUser().getName() + "> " + text);
 					// Text is sent only while the remote user is still on the hub and is not the
 					// local user. If the user has left, the view switches to the unavailable state
 					// instead.
@@ -647,7 +647,7 @@ namespace App.HubConnect {
 					session.SelectUser(url);
 					copyString = url;
 					last_selection = System.DateTime.Now.Ticks;
-					AppShell.Shared.MainForm.cnuUsers.Show(txtMessages, txtMessages.PointToClient(System.Windows.Forms.Control.MousePosition));
+					AppContext.Shared.MainForm.operatorContextMenu.Show(txtMessages, txtMessages.PointToClient(System.Windows.Forms.Control.MousePosition));
 					last_selection = System.DateTime.Now.Ticks;
 				}
 			}
@@ -682,7 +682,7 @@ namespace App.HubConnect {
 			bool wasEnabled = txtChat.Enabled;
 			// Input is allowed only with a session, a remote user, and that user present in the
 			// session.
-			txtChat.Enabled = Session != null && RemoteUser != null && Session.ContainsUser(RemoteUser);
+			txtChat.Enabled = Context != null && RemoteUser != null && Context.ContainsUser(RemoteUser);
 			// A notice is written only when availability actually changes, so repeated calls do
 			// not repeat it.
 			if(wasEnabled != txtChat.Enabled && RemoteUser != null) {
@@ -775,7 +775,7 @@ namespace App.HubConnect {
 
 		#region Properties
 
-		public override HubSession Session {
+		public override HubSession Context {
 			get { 
 				return session;
 			}
@@ -785,7 +785,7 @@ namespace App.HubConnect {
 				AssertHelper.Assert(session == null);
 				session = value;
 				// Update the hub display
-				infoPanel.HubName = session.Name;
+				infoPanel.SubtitleText = session.Name;
 			}
 		}
 

@@ -18,7 +18,7 @@ namespace App.HubConnect
 	{
         private NotifyIcon trayIcon;
         private ContextMenuControl transferContextMenu;
-        private ContextMenuControl operatorContextMenu;
+        public ContextMenuControl operatorContextMenu;
         private System.ComponentModel.IContainer components;
 
         public IColumnLayout downloadsList;
@@ -1811,14 +1811,14 @@ namespace App.HubConnect
         public void ApplyTrayMinimizeSetting()
         {
             // Defaults to visible when the preference was never set.
-            trayIcon.Visible = DirectConnectApp.Shared.Preferences.getBoolean("dcMinimizeToSystemTray", true);
+            trayIcon.Visible = DirectConnectApp.Shared.Preferences.GetBool("dcMinimizeToSystemTray", true);
         }
 
         public void ConnectToHub()
         {
             // Creates the Connect view only if none exists, then brings it forward.
             if (ConnectView.Current == null) AppContext.Shared.CreateView("Connect");
-            AppContext.Shared.BringToFront(ConnectView.Current);
+            AppContext.Shared.FocusWindow(ConnectView.Current);
         }
         private void OnConnectClicked(object sender, EventArgs e)
         {
@@ -1837,6 +1837,14 @@ namespace App.HubConnect
         {
             if (searchBox.Enabled)
                 this.OpenSearch();
+        }
+        /// <summary>
+        /// Shows the transfers panel when it is hidden; a shown panel stays as it is.
+        /// </summary>
+        public void ShowTransfers()
+        {
+            if (transfersPanel.Height == 0)
+                ToggleTransfers();
         }
         private void ToggleTransfers()
         {
@@ -1874,11 +1882,11 @@ namespace App.HubConnect
             {
                 // A height of 0 means hidden, so the last visible height is kept for restoring.
                 if (transfersPanel.Height != 0)
-                    DirectConnectApp.Shared.Preferences.setInt("GUI.MainForm.TransfersHeight", transfersPanel.Height);
-                DirectConnectApp.Shared.Preferences.setBoolean("GUI.MainForm.TransfersHidden", transfersPanel.Height == 0);
+                    DirectConnectApp.Shared.Preferences.SetInt("GUI.MainForm.TransfersHeight", transfersPanel.Height);
+                DirectConnectApp.Shared.Preferences.SetBool("GUI.MainForm.TransfersHidden", transfersPanel.Height == 0);
                 // The key string must match the one read in OnFormLoad, spelling included, or the
                 // saved width is never found.
-                DirectConnectApp.Shared.Preferences.setInt("GUI.MainForm.QueueUsersWitdh", queueUsersList.Width);
+                DirectConnectApp.Shared.Preferences.SetInt("GUI.MainForm.QueueUsersWitdh", queueUsersList.Width);
             }
         }
         private void OnTransfersClicked(object sender, EventArgs e)
@@ -1940,14 +1948,14 @@ namespace App.HubConnect
             try
             {
                 int minViewsHeight = 128;
-                transfersPanel.Height = DirectConnectApp.Shared.Preferences.getInt("GUI.MainForm.TransfersHeight", 0, 1024, minViewsHeight);
+                transfersPanel.Height = DirectConnectApp.Shared.Preferences.GetInt("GUI.MainForm.TransfersHeight", 0, 1024, minViewsHeight);
                 // Caps the panel so the views area keeps at least minViewsHeight pixels. Example:
                 // a client height of 422 with viewsTabs.Top at 80 allows at most 214.
                 if (transfersPanel.Height > ClientSize.Height - viewsTabs.Top - minViewsHeight)
                 {
                     transfersPanel.Height = ClientSize.Height - viewsTabs.Top - minViewsHeight;
                 }
-                queueUsersList.Width = DirectConnectApp.Shared.Preferences.getInt("GUI.MainForm.QueueUsersWitdh", 0, Width, 196);
+                queueUsersList.Width = DirectConnectApp.Shared.Preferences.GetInt("GUI.MainForm.QueueUsersWitdh", 0, Width, 196);
             }
             catch
             {
@@ -1955,7 +1963,7 @@ namespace App.HubConnect
                 // panel.
                 transfersPanel.Height = 64;
             }
-            bool hidden = DirectConnectApp.Shared.Preferences.getBoolean("GUI.MainForm.TransfersHidden", false);
+            bool hidden = DirectConnectApp.Shared.Preferences.GetBool("GUI.MainForm.TransfersHidden", false);
             if (hidden)
             {
                 // Hides using the height just restored, which ToggleTransfers records in
@@ -2252,7 +2260,7 @@ namespace App.HubConnect
         {
             // With the preference on (default true), minimizing hides the window. Double-clicking
             // the tray icon brings it back.
-            if (DirectConnectApp.Shared.Preferences.getBoolean("dcMinimizeToSystemTray", true) && WindowState == FormWindowState.Minimized)
+            if (DirectConnectApp.Shared.Preferences.GetBool("dcMinimizeToSystemTray", true) && WindowState == FormWindowState.Minimized)
             {
                 Hide();
             }
@@ -2623,7 +2631,7 @@ namespace App.HubConnect
 			}
 			public void Tick()
 			{
-				long t = CoreHelpers.CurrentTime();
+				long t = CoreHelpers.GetTimeSeconds();
 				// isIdle is evaluated only once next is due. lastMousePosition is therefore the
 				// pointer position from the previous due check (or from construction), not from
 				// the previous tick.

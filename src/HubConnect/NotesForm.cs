@@ -19,7 +19,7 @@ namespace App.HubConnect {
         public NotesForm() {
             InitializeComponent();
             DirectConnectApp.Shared.RestoreWindowBounds(this);
-            AppShell.Shared.RegisterForm(this);
+            AppContext.Shared.RegisterForm(this);
         }
 
         protected override void Dispose( bool disposing ) {
@@ -80,14 +80,14 @@ namespace App.HubConnect {
         }
 
         private void OnFormLoad(object sender, EventArgs e) {
-            notesTextBox.Text = CoreHelpers.FileSizeHelper.readFile(AssertHelper.DataPath + "Notes.txt");
+            notesTextBox.Text = CoreHelpers.FileSizeHelper.ReadAllText(AssertHelper.DataPath + "Notes.txt");
             notesTextBox.SelectionStart = 0;
             notesTextBox.SelectionLength = 0;
             notesTextBox.Focus();
         }
 
         private void SaveNotes() {
-            CoreHelpers.FileSizeHelper.writeFile(AssertHelper.DataPath + "Notes.txt",notesTextBox.Text);
+            CoreHelpers.FileSizeHelper.WriteFile(AssertHelper.DataPath + "Notes.txt",notesTextBox.Text);
         }
 
         private static NotesForm instance = null;
@@ -97,7 +97,7 @@ namespace App.HubConnect {
         public static void Display() {
             if(instance == null) {
                 instance = new NotesForm();
-                AppShell.Shared.MainForm.AddOwnedForm(instance);
+                AppContext.Shared.MainForm.AddOwnedForm(instance);
             }
 
             instance.Show();

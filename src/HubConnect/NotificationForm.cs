@@ -23,7 +23,7 @@ namespace App.HubConnect
 			this.path = path;
 			InitializeComponent();
 
-			string filename = eb.AssertHelper.wub(path, @"\");
+			string filename = jk.CoreHelpers.AfterLast(path, @"\");
 
 			// Set the bitmap from imagelist based on the passed-in type string
 			picFile.Image = imageList.Images[GetIconIndex(path)];
@@ -62,7 +62,7 @@ namespace App.HubConnect
 			}
 
 			// Get the content type of the file
-			string extensionDescription = App.Hubs.ISearchHandler.FileTypeResolver.bvb(fileName);
+			string extensionDescription = App.Hubs.ISearchHandler.FileTypeResolver.GetTypeName(fileName);
 
 			// Hashcode the extension and get the bitmap corresponding to the content type
 			int imageIndex = 2;
@@ -81,7 +81,7 @@ namespace App.HubConnect
 			long fileSize = jk.CoreHelpers.FileSizeHelper.dvb(path);
 			// 1048576 bytes is 1 MB; smaller files, or the GUIDownloadPopUps preference being off
 			// or unset, show nothing.
-			if (fileSize < 1048576 || !App.Hubs.DirectConnectApp.Shared.Preferences.hh("GUIDownloadPopUps", false) ) return;
+			if (fileSize < 1048576 || !App.Hubs.DirectConnectApp.Shared.Preferences.GetBool("GUIDownloadPopUps", false) ) return;
 			// The list and the shared timer are created together on the first popup, so later code
 			// can assume both exist.
 			if (openNotifications == null)
@@ -97,7 +97,7 @@ namespace App.HubConnect
 			// queued.
 			if (openNotifications.Count < 4 )
 			{
-				NotificationForm notification = new NotificationForm( AppShell.Shared.MainForm.fvb, path );
+				NotificationForm notification = new NotificationForm( AppContext.Shared.MainForm.largeImages, path );
 				openNotifications.Add(notification);
 				notification.PositionOnScreen();
 

@@ -37,7 +37,7 @@ namespace App.HubConnect {
                 ((IBorderable)historyComboBox).BorderColor = SystemColors.ControlDark;
                 historyComboBox.KeyUp += new KeyEventHandler(OnInputKeyUp);
 
-                AssertHelper.SplitInto(historyComboBox.Items, history);
+                AssertHelper.FillFromString(historyComboBox.Items, history);
                 
                 // Remove empty values
                 while(historyComboBox.Items.Contains("")) {
@@ -75,7 +75,7 @@ namespace App.HubConnect {
             if(useHistory) {
                 // The empty default keeps history non-null, so the combo box read after closing
                 // always exists.
-                history = AppSettings.GetShared().Get(key, "");
+                history = AppSettings.GetPreferences().GetString(key, "");
             }
 
             PasswordDialog dialog = new PasswordDialog(history);
@@ -109,9 +109,9 @@ namespace App.HubConnect {
                     }
                     dialog.historyComboBox.Items.Insert(0, ret);
 
-                    string str = AssertHelper.JoinItems(dialog.historyComboBox.Items);
+                    string str = AssertHelper.JoinToString(dialog.historyComboBox.Items);
                         
-                    AppSettings.GetShared().Set(key, str);
+                    AppSettings.GetPreferences().SetString(key, str);
                 }else{
                     ret = dialog.inputTextBox.Text;
                 }

@@ -158,11 +158,11 @@ public class PreferencesForm : Form {
 		prefsTab.SelectedTab=prefsTab.TabPages[0];
 
 		//folder list sorts sizes by bytes
-		lvwSharedFolders.ij=new FolderItem.FolderItemComparer(lvwSharedFolders);
+		lvwSharedFolders.ItemComparer=new FolderItem.FolderItemComparer(lvwSharedFolders);
 	
 		//other lists
-		lvwHubListSources.ij=new eb.IColumnLayout.ListItemComparer(lvwHubListSources);
-		lvwPasswords.ij=new eb.IColumnLayout.ListItemComparer(lvwPasswords);
+		lvwHubListSources.ItemComparer=new eb.IColumnLayout.ListItemComparer(lvwHubListSources);
+		lvwPasswords.ItemComparer=new eb.IColumnLayout.ListItemComparer(lvwPasswords);
 
 		//restore the saved column layouts
 		App.Hubs.DirectConnectApp.Shared.RestoreColumns(lvwHubListSources, "HubListSources");
@@ -410,7 +410,7 @@ public class PreferencesForm : Form {
 			this.lvwPasswords.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-			this.lvwPasswords.ij = null;
+			this.lvwPasswords.ItemComparer = null;
 			this.lvwPasswords.BorderColor = System.Drawing.SystemColors.ControlDark;
 			this.lvwPasswords.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
                                                                                            this.cHub,
@@ -481,7 +481,7 @@ public class PreferencesForm : Form {
 			this.lvwOpMenus.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-			this.lvwOpMenus.ij = null;
+			this.lvwOpMenus.ItemComparer = null;
 			this.lvwOpMenus.BorderColor = System.Drawing.SystemColors.ControlDark;
 			this.lvwOpMenus.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
                                                                                          this.colMenuName,
@@ -794,7 +794,7 @@ public class PreferencesForm : Form {
 			// 
 			// lvwSharedFolders
 			// 
-			this.lvwSharedFolders.ij = null;
+			this.lvwSharedFolders.ItemComparer = null;
 			this.lvwSharedFolders.BorderColor = System.Drawing.SystemColors.ControlDark;
 			this.lvwSharedFolders.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
                                                                                                this.colName,
@@ -983,7 +983,7 @@ public class PreferencesForm : Form {
 			this.lvwHubListSources.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-			this.lvwHubListSources.ij = null;
+			this.lvwHubListSources.ItemComparer = null;
 			this.lvwHubListSources.BorderColor = System.Drawing.SystemColors.ControlDark;
 			this.lvwHubListSources.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
                                                                                                 this.colListName,
@@ -1386,8 +1386,8 @@ public class PreferencesForm : Form {
 	}
 
 	private void cmdAdvanced_Click(object sender, System.EventArgs e) {
-		jpb.Shared.Show();
-		jpb.Shared.Focus();
+		ConnectionPreferencesForm.Shared.Show();
+		ConnectionPreferencesForm.Shared.Focus();
 	}
 
 	public void ApplyImageList(ImageList lj) {
@@ -1407,7 +1407,7 @@ public class PreferencesForm : Form {
 #region paths
 	private void SetDownloadPath(string newPath) {
 		// The path is left unchanged when no folder name can be taken from it.
-		string folderName=utility.ao(newPath, "\\", "\\");
+		string folderName=utility.TagValue(newPath, "\\", "\\");
 		if (folderName!=null) {
 			this.downloadPath=newPath;
 			this.lblDownloadPath.Text="...\\"+folderName;
@@ -1415,7 +1415,7 @@ public class PreferencesForm : Form {
 	}
 
 	private void SetCompletePath(string newPath) {
-		string folderName=utility.ao(newPath, "\\", "\\");
+		string folderName=utility.TagValue(newPath, "\\", "\\");
 		if (folderName!=null) {
 			this.completePath=newPath;
 			this.lblCompletePath.Text="...\\"+folderName;
@@ -1429,7 +1429,7 @@ public class PreferencesForm : Form {
 		while (itemEnumerator.MoveNext()) {
 			totalBytes+=((FolderItem)itemEnumerator.Current).TotalSize();
 		}
-		this.lblSharedFolders.Text="Sharing " + utility.pk(totalBytes);
+		this.lblSharedFolders.Text="Sharing " + utility.FormatSize(totalBytes);
 	}
 
 	private void cmdClearSearch_Click(object sender, System.EventArgs e) {
@@ -1502,22 +1502,22 @@ public class PreferencesForm : Form {
 	private void LoadPreferences(jk.PreferenceStore prefs, IDictionary defaultShares) {
 		bool pops=true;
 		//personal
-		this.txtName.Text=prefs.vu("dcName", "");
+		this.txtName.Text=prefs.GetString("dcName", "");
 		// Without a saved name the user cannot cancel or close the dialog, so the first run has to
 		// finish through OK.
 		this.cmdCancel.Enabled=this.ControlBox=this.txtName.Text.Length>0;
-		this.txtDescription.Text=prefs.vu("dcFileDescription", "");
-		this.txtEmail.Text=prefs.vu("dcEmail", "");
-		this.cboConnection.Text=prefs.vu("dcConnectionType", "");
-		this.chkLogPrivate.Checked=prefs.hh("logPrivateMessages", true);
+		this.txtDescription.Text=prefs.GetString("dcFileDescription", "");
+		this.txtEmail.Text=prefs.GetString("dcEmail", "");
+		this.cboConnection.Text=prefs.GetString("dcConnectionType", "");
+		this.chkLogPrivate.Checked=prefs.GetBool("logPrivateMessages", true);
 		//downloading
-		this.chkAutoResume.Checked=prefs.hh("dcAutoResume", true);
+		this.chkAutoResume.Checked=prefs.GetBool("dcAutoResume", true);
 		// The stored flag picks the second entry, "Exact matches only", when it is true, and the
 		// first entry otherwise. On saving, SelectedIndex 1 writes true.
-		this.cboResumeMatch.SelectedItem=(eb.FilterComboBox.FilterItem)(prefs.hh("dcAutoResumeExactOnly", true)?cboResumeMatch.hg.Children[1]:cboResumeMatch.hg.Children[0]);
+		this.cboResumeMatch.SelectedItem=(eb.FilterComboBox.FilterItem)(prefs.GetBool("dcAutoResumeExactOnly", true)?cboResumeMatch.hg.Children[1]:cboResumeMatch.hg.Children[0]);
 		//folders
-		this.SetDownloadPath(prefs.vu("dcDownloadDirectory", jk.AppSettings.rqb()));
-		this.SetCompletePath(prefs.vu("dcCompletedTransfersDir", jk.AppSettings.sqb()));
+		this.SetDownloadPath(prefs.GetString("dcDownloadDirectory", jk.AppSettings.DefaultDownloadDirectory()));
+		this.SetCompletePath(prefs.GetString("dcCompletedTransfersDir", jk.AppSettings.DefaultCompletedDir()));
 
 		IEnumerator dirEnumerator=defaultShares.GetEnumerator();
 		while(dirEnumerator.MoveNext()) {
@@ -1533,7 +1533,7 @@ public class PreferencesForm : Form {
 		// A stored value of 32 or more stands for no upload limit. The spinner only reaches 30, so
 		// the value is capped there and the checkbox is cleared. On saving, an unchecked box
 		// writes 32.
-		int mu=prefs.xp("dcMaxUploads", 1, 32, 4);
+		int mu=prefs.GetInt("dcMaxUploads", 1, 32, 4);
 		if (mu<31) {
 			this.sldrMaxUploads.Value=mu;
 		} else {
@@ -1542,39 +1542,39 @@ public class PreferencesForm : Form {
 		this.chkMaxUploads.Checked=(mu<31);
 
 		//transfers tab
-		this.chkRedirect.Checked=prefs.hh("GUIFollowsRedirects", true);
-		this.chkRestoreConnections.Checked=prefs.hh("GUIRestoresConnections", true);
+		this.chkRedirect.Checked=prefs.GetBool("GUIFollowsRedirects", true);
+		this.chkRestoreConnections.Checked=prefs.GetBool("GUIRestoresConnections", true);
 		//history
-		this.chkAutoConnect.Checked=prefs.hh("GUIAutoConnects", false);
-		this.txtAutoConnect.Text=prefs.vu("GUIAutoConnectHub", "").Trim();
+		this.chkAutoConnect.Checked=prefs.GetBool("GUIAutoConnects", false);
+		this.txtAutoConnect.Text=prefs.GetString("GUIAutoConnectHub", "").Trim();
 
 		//connection tab
-		this.rdActive.Checked=prefs.hh("ActiveMode", true);
+		this.rdActive.Checked=prefs.GetBool("ActiveMode", true);
 		this.rdPassive.Checked=!rdActive.Checked;
 
 		//user interface tab
-		this.chkWinConnect.Checked=prefs.hh("ConnectInWindow", false);
-		this.chkWinFile.Checked=prefs.hh("FilesInWindows", false);
-		this.chkWinHub.Checked=prefs.hh("HubsInWindows", false);
-		this.chkWinMessage.Checked=prefs.hh("MessagesInWindows", false);
-		this.chkWinSearch.Checked=prefs.hh("SearchInWindows", false);
+		this.chkWinConnect.Checked=prefs.GetBool("ConnectInWindow", false);
+		this.chkWinFile.Checked=prefs.GetBool("FilesInWindows", false);
+		this.chkWinHub.Checked=prefs.GetBool("HubsInWindows", false);
+		this.chkWinMessage.Checked=prefs.GetBool("MessagesInWindows", false);
+		this.chkWinSearch.Checked=prefs.GetBool("SearchInWindows", false);
 		
-		this.chkStyles.Checked=prefs.hh("UseCustomStyles", false);
+		this.chkStyles.Checked=prefs.GetBool("UseCustomStyles", false);
 		
-		this.txtStyle.ForeColor=Color.FromArgb(prefs.xp("Style.ForeColor", Int32.MinValue, Int32.MaxValue, Color.Black.ToArgb()));
-		this.txtStyle.BackColor=Color.FromArgb(prefs.xp("Style.BackColor", Int32.MinValue, Int32.MaxValue, Color.White.ToArgb()));
-		this.txtStyle.Font=eb.AssertHelper.vbb(prefs.vu("Style.Font", ""));
+		this.txtStyle.ForeColor=Color.FromArgb(prefs.GetInt("Style.ForeColor", Int32.MinValue, Int32.MaxValue, Color.Black.ToArgb()));
+		this.txtStyle.BackColor=Color.FromArgb(prefs.GetInt("Style.BackColor", Int32.MinValue, Int32.MaxValue, Color.White.ToArgb()));
+		this.txtStyle.Font=eb.AssertHelper.vbb(prefs.GetString("Style.Font", ""));
 
-		this.chkTimeStamp.Checked=prefs.hh("ShowTimeStamps", false);
-		this.chkSaveSearchHistory.Checked=prefs.hh("SaveSearchHistory", true);
-		this.chkUseSounds.Checked=prefs.hh("GUIUsesSounds", true);
-		this.chkSysTray.Checked=prefs.hh("dcMinimizeToSystemTray", true);
-		this.chkCustomProgress.Checked=prefs.hh("GUIUseCustomProgressFormat", false);
-		this.progressFormat=prefs.vu("GUIProgressFormat", "%P - %T");
-		this.chkNotifyTransfers.Checked=prefs.hh("GUIDownloadPopUps", false);
+		this.chkTimeStamp.Checked=prefs.GetBool("ShowTimeStamps", false);
+		this.chkSaveSearchHistory.Checked=prefs.GetBool("SaveSearchHistory", true);
+		this.chkUseSounds.Checked=prefs.GetBool("GUIUsesSounds", true);
+		this.chkSysTray.Checked=prefs.GetBool("dcMinimizeToSystemTray", true);
+		this.chkCustomProgress.Checked=prefs.GetBool("GUIUseCustomProgressFormat", false);
+		this.progressFormat=prefs.GetString("GUIProgressFormat", "%P - %T");
+		this.chkNotifyTransfers.Checked=prefs.GetBool("GUIDownloadPopUps", false);
 
 		//hub list sources
-		this.lvwHubListSources.Items.AddRange(ParseHubList(prefs.vu("UserHubListSources", "")));
+		this.lvwHubListSources.Items.AddRange(ParseHubList(prefs.GetString("UserHubListSources", "")));
 
 		LoadPasswords();
 		//the fun part, setup enables
@@ -1584,7 +1584,7 @@ public class PreferencesForm : Form {
 		// loaded values.
 		UpdateEnabledStates(chkRestoreConnections, null);
 		chkCustomProgress_CheckedChanged(chkCustomProgress, null);
-		LoadOpMenus(eb.AssertHelper.yqb+"DCSettings\\OpCommands.xml");
+		LoadOpMenus(eb.AssertHelper.ConfigDirectory+"DCSettings\\OpCommands.xml");
 	}
 	/// <summary>
 	/// Every check runs even after an earlier one fails. The error message, the tab shown and the
@@ -1707,64 +1707,64 @@ public class PreferencesForm : Form {
 		if (checkResult==null) {//no error
 			//save to prefs
 			//personal
-			prefs.uv("dcName", this.txtName.Text);
-			prefs.uv("dcFileDescription", this.txtDescription.Text);
-			prefs.uv("dcEmail", this.txtEmail.Text);
-			prefs.uv("dcConnectionType", this.cboConnection.Text);
+			prefs.SetString("dcName", this.txtName.Text);
+			prefs.SetString("dcFileDescription", this.txtDescription.Text);
+			prefs.SetString("dcEmail", this.txtEmail.Text);
+			prefs.SetString("dcConnectionType", this.cboConnection.Text);
 			//folders
-			prefs.uv("dcDownloadDirectory", downloadPath);
-			prefs.uv("dcCompletedTransfersDir", completePath);
-			prefs.gk("logPrivateMessages", this.chkLogPrivate.Checked);
+			prefs.SetString("dcDownloadDirectory", downloadPath);
+			prefs.SetString("dcCompletedTransfersDir", completePath);
+			prefs.SetBool("logPrivateMessages", this.chkLogPrivate.Checked);
 			//downloads
-			prefs.gk("dcAutoResume", this.chkAutoResume.Checked);
-			prefs.gk("dcAutoResumeExactOnly", this.cboResumeMatch.SelectedIndex==1);
+			prefs.SetBool("dcAutoResume", this.chkAutoResume.Checked);
+			prefs.SetBool("dcAutoResumeExactOnly", this.cboResumeMatch.SelectedIndex==1);
 			IEnumerator sharedDirEnumerator=lvwSharedFolders.Items.GetEnumerator();
 			while (sharedDirEnumerator.MoveNext()) {
 				sharedFolders.Add(((FolderItem)sharedDirEnumerator.Current).Text, ((FolderItem)sharedDirEnumerator.Current).FolderPath());
 			}
 			//transfers
 			if (this.chkMaxUploads.Checked) {
-				prefs.oq("dcMaxUploads", (int)this.sldrMaxUploads.Value);
+				prefs.SetInt("dcMaxUploads", (int)this.sldrMaxUploads.Value);
 			} else {
-				prefs.oq("dcMaxUploads", 32);
+				prefs.SetInt("dcMaxUploads", 32);
 			}
-			prefs.gk("GUIFollowsRedirects", this.chkRedirect.Checked);
+			prefs.SetBool("GUIFollowsRedirects", this.chkRedirect.Checked);
 			//history
-			prefs.gk("GUIRestoresConnections", this.chkRestoreConnections.Checked);
+			prefs.SetBool("GUIRestoresConnections", this.chkRestoreConnections.Checked);
 			// The auto-connect option is saved as off whenever restoring connections has disabled
 			// its checkbox.
-			prefs.gk("GUIAutoConnects", this.chkAutoConnect.Checked&&this.chkAutoConnect.Enabled);
-			prefs.uv("GUIAutoConnectHub", this.txtAutoConnect.Text);
+			prefs.SetBool("GUIAutoConnects", this.chkAutoConnect.Checked&&this.chkAutoConnect.Enabled);
+			prefs.SetString("GUIAutoConnectHub", this.txtAutoConnect.Text);
 
 			//connection tab
-			prefs.gk("ActiveMode", this.rdActive.Checked);
+			prefs.SetBool("ActiveMode", this.rdActive.Checked);
 
 			//user interface
-			prefs.gk("ConnectInWindow", this.chkWinConnect.Checked);
-			prefs.gk("FilesInWindows", this.chkWinFile.Checked);
-			prefs.gk("HubsInWindows", this.chkWinHub.Checked);
-			prefs.gk("MessagesInWindows", this.chkWinMessage.Checked);
-			prefs.gk("SearchInWindows", this.chkWinSearch.Checked);
+			prefs.SetBool("ConnectInWindow", this.chkWinConnect.Checked);
+			prefs.SetBool("FilesInWindows", this.chkWinFile.Checked);
+			prefs.SetBool("HubsInWindows", this.chkWinHub.Checked);
+			prefs.SetBool("MessagesInWindows", this.chkWinMessage.Checked);
+			prefs.SetBool("SearchInWindows", this.chkWinSearch.Checked);
 			
-			prefs.gk("UseCustomStyles", this.chkStyles.Checked);
+			prefs.SetBool("UseCustomStyles", this.chkStyles.Checked);
 			
-			prefs.oq("Style.ForeColor", this.txtStyle.ForeColor.ToArgb());
-			prefs.oq("Style.BackColor", this.txtStyle.BackColor.ToArgb());
-			prefs.uv("Style.Font", eb.AssertHelper.orb(this.txtStyle.Font));
+			prefs.SetInt("Style.ForeColor", this.txtStyle.ForeColor.ToArgb());
+			prefs.SetInt("Style.BackColor", this.txtStyle.BackColor.ToArgb());
+			prefs.SetString("Style.Font", eb.AssertHelper.orb(this.txtStyle.Font));
 
-			prefs.gk("ShowTimeStamps", this.chkTimeStamp.Checked);
-			prefs.gk("SaveSearchHistory", this.chkSaveSearchHistory.Checked);
-			prefs.gk("GUIUsesSounds", this.chkUseSounds.Checked);
-			prefs.gk("dcMinimizeToSystemTray", this.chkSysTray.Checked);
-			prefs.gk("GUIUseCustomProgressFormat", chkCustomProgress.Checked);
-			prefs.uv("GUIProgressFormat", progressFormat);
-			prefs.gk("GUIDownloadPopUps", this.chkNotifyTransfers.Checked);
+			prefs.SetBool("ShowTimeStamps", this.chkTimeStamp.Checked);
+			prefs.SetBool("SaveSearchHistory", this.chkSaveSearchHistory.Checked);
+			prefs.SetBool("GUIUsesSounds", this.chkUseSounds.Checked);
+			prefs.SetBool("dcMinimizeToSystemTray", this.chkSysTray.Checked);
+			prefs.SetBool("GUIUseCustomProgressFormat", chkCustomProgress.Checked);
+			prefs.SetString("GUIProgressFormat", progressFormat);
+			prefs.SetBool("GUIDownloadPopUps", this.chkNotifyTransfers.Checked);
 			//password list
 			SavePasswords();
 			
 			//hub list sources
-			prefs.uv("UserHubListSources", SerializeHubListSources());
-			SaveOpMenus(eb.AssertHelper.yqb+"DCSettings\\OpCommands.xml");			
+			prefs.SetString("UserHubListSources", SerializeHubListSources());
+			SaveOpMenus(eb.AssertHelper.ConfigDirectory+"DCSettings\\OpCommands.xml");			
 
 		return sharedFolders;
 	}
@@ -1772,7 +1772,7 @@ public class PreferencesForm : Form {
 }
 
 	private void PreferencesForm_Load(object sender, System.EventArgs e) {
-		LoadPreferences(jk.AppSettings.uu(), App.Hubs.DirectConnectApp.Shared.Transfers);
+		LoadPreferences(jk.AppSettings.GetPreferences(), App.Hubs.DirectConnectApp.Shared.Transfers);
 	}
 
 
@@ -1828,7 +1828,7 @@ public class PreferencesForm : Form {
 	private String sharenameForFolder(String path) {
 		int i=0;
 		string curName=null;
-		string thisName=utility.ao(path, "\\", "\\");
+		string thisName=utility.TagValue(path, "\\", "\\");
 		// When no folder name can be taken from the path, "Shared Files" is used instead.
 		if (thisName==null) {
 			thisName="Shared Files";
@@ -1868,7 +1868,7 @@ public class PreferencesForm : Form {
 		
 		// SavePreferences returns null when validation fails, and the dialog then stays open. On
 		// success, a null folder table is passed to ApplySettings when the shares were not edited.
-		Hashtable sharedDirs=SavePreferences(jk.AppSettings.uu());
+		Hashtable sharedDirs=SavePreferences(jk.AppSettings.GetPreferences());
 		if (sharedDirs!=null) {	  //^everything is ok:
 			if (!sharesChanged) {
 				sharedDirs=null;
@@ -2123,7 +2123,7 @@ public class PreferencesForm : Form {
 			// already-clamped depth of the item above it. A removal or a move can therefore
 			// flatten every item below it in a single pass.
 			ClampDepth((App.Hubs.OpMenuItem)this.lvwOpMenus.Items[i]);
-			((App.Hubs.OpMenuItem)this.lvwOpMenus.Items[i]).ftb();
+			((App.Hubs.OpMenuItem)this.lvwOpMenus.Items[i]).updateName();
 		}
 		UpdateOpMenuButtons();
 	}
@@ -2246,7 +2246,7 @@ public class PreferencesForm : Form {
 				
 				System.Xml.XmlNode opCommands=xmlDoc.DocumentElement;
 				foreach (System.Xml.XmlNode curNode in opCommands.ChildNodes) {
-					App.Hubs.OpMenuItem read=App.Hubs.OpMenuItem.read(curNode);
+					App.Hubs.OpMenuItem read=App.Hubs.OpMenuItem.ReadTree(curNode);
 					if (read!=null) {
 						ans.Add(read);
 					}
@@ -2262,7 +2262,7 @@ public class PreferencesForm : Form {
 		this.lvwOpMenus.Items.Clear();
 		ArrayList containers=ReadOpMenusXml(path);
 		foreach(App.Hubs.OpMenuItem container in containers) {
-			container.stb(lvwOpMenus);
+			container.AddTo(lvwOpMenus);
 		}
 		RefreshOpMenus();
 	}
@@ -2412,14 +2412,14 @@ public class PreferencesForm : Form {
 		public class FolderItemComparer : eb.IColumnLayout.ListItemComparer {
 			public FolderItemComparer(eb.IColumnLayout list) : base(list) {
 			}
-			protected override int Compare(object a, object b) {
+			protected override int CompareItems(object a, object b) {
 				int ans;
 				// Column 2 is the size column. It is sorted on the raw byte count because the
 				// formatted text would not sort by size.
-				if (imb==2) {
-					ans=base.jmb(((FolderItem)a).bytes, ((FolderItem)b).bytes);
+				if (SortColumn==2) {
+					ans=base.CompareNumbers(((FolderItem)a).bytes, ((FolderItem)b).bytes);
 				} else {
-					ans=base.kmb(a, b);
+					ans=base.CompareText(a, b);
 				}
 				return ans;
 			}
@@ -2432,7 +2432,7 @@ public class PreferencesForm : Form {
 			this.key=key;
 			Text=name;
 			SubItems.Add(path);
-			SubItems.Add(utility.pk(this.bytes));
+			SubItems.Add(utility.FormatSize(this.bytes));
 		}
 
 		public long TotalSize() {
@@ -2449,7 +2449,7 @@ public class PreferencesForm : Form {
 			}
 			set {
 				this.bytes=value;
-				SubItems[2].Text=utility.pk(this.bytes);
+				SubItems[2].Text=utility.FormatSize(this.bytes);
 			}
 		}
 

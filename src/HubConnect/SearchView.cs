@@ -11,7 +11,7 @@ namespace App.HubConnect {
 	/// <summary>
 	/// Search screen: query box, an advanced filter panel on the left and a results list on the
 	/// right. User actions are forwarded to the ISearchHandler set by SetSearchHandler; until one
-	/// is set, or after Detach, every handler does nothing.
+	/// is set, or after SaveLayout, every handler does nothing.
 	/// </summary>
 	public class SearchView : ConnectionState {
 		/// <summary>Required designer variable.</summary>
@@ -39,13 +39,13 @@ namespace App.HubConnect {
 					// Enter starts a search only when nh() reports false for the button, the same
 					// check used by SearchButton_Click.
 					if ( !SearchButton.nh() )
-						m_parent.oh();
+						m_parent.RunSearch();
 				}
 			}
 		}
 
 		private Image m_searchingImage = null, m_searchImage = null;
-		public override void ClearResults()
+		public override void RestoreLayout()
 		{
 			DirectConnectApp.Shared.RestoreColumns( ResultsList, "SearchResults" );
 
@@ -77,7 +77,7 @@ namespace App.HubConnect {
 			{
 				mnuResults.MenuItems[0].Enabled = ResultsList.SelectedItems.Count > 0;
 				mnuResults.MenuItems[1].Enabled = ResultsList.SelectedItems.Count > 0;
-				mnuResults.MenuItems[2].Enabled = m_parent != null && m_parent.yh();
+				mnuResults.MenuItems[2].Enabled = m_parent != null && m_parent.AnySelectedUserConnected();
 			}
 		}
 
@@ -98,17 +98,17 @@ namespace App.HubConnect {
 		private void Download_Click(object sender, System.EventArgs e)
 		{
 			if(m_parent != null)
-				m_parent.ei();
+				m_parent.DownloadSelected();
 		}
 		private void Browse_Click(object sender, System.EventArgs e)
 		{
 			if(m_parent != null)
-				m_parent.fi();
+				m_parent.BrowseSelected();
 		}
 		private void Message_Click(object sender, System.EventArgs e)
 		{
 			if(m_parent != null)
-				m_parent.gi();
+				m_parent.MessageSelected();
 		}
 		private System.Windows.Forms.Label lblMore;
 		private System.Windows.Forms.Panel pnlResults;
@@ -188,7 +188,7 @@ namespace App.HubConnect {
 			if(m_parent != null && 
 				!this.SearchButton.nh() &&
 				!this.SearchButton.nh() )
-				m_parent.oh(); // then do a search
+				m_parent.RunSearch(); // then do a search
 		}
 		private void SearchBox_KeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
@@ -197,7 +197,7 @@ namespace App.HubConnect {
 				if(e.KeyCode == Keys.Enter || e.KeyCode == Keys.Return)
 				{
 					if ( !SearchButton.nh() )
-						m_parent.oh();
+						m_parent.RunSearch();
 				}
 			}
 		}
@@ -208,11 +208,11 @@ namespace App.HubConnect {
 
 		private eb.BorderedPanel pnlAdvanced;
 
-		public override void Detach()
+		public override void SaveLayout()
 		{
 			if(m_parent != null)
-				m_parent.sk();
-			// Column layout is saved under the same key that ClearResults restores from, so both
+				m_parent.Detach();
+			// Column layout is saved under the same key that RestoreLayout restores from, so both
 			// must use "SearchResults".
 			DirectConnectApp.Shared.SaveColumns( ResultsList, "SearchResults" );
 
@@ -290,14 +290,14 @@ namespace App.HubConnect {
 
 			// The stored preference has to be read before SearchView_Advanced, which sizes
 			// pnlResults from the button state. It defaults to showing the panel.
-			AdvancedButton.zg = DirectConnectApp.Shared.Preferences.hh("GUI.Search.ShowAdvanced", true);
+			AdvancedButton.zg = DirectConnectApp.Shared.Preferences.GetBool("GUI.Search.ShowAdvanced", true);
 			SearchView_Advanced();
 			ResultsList.DoubleClick+=new EventHandler(ResultsList_DoubleClick);
 		}
 		private void ResultsList_DoubleClick(object sender, System.EventArgs e)
 		{
 			if(m_parent != null)
-				m_parent.ei();
+				m_parent.DownloadSelected();
 		}
 
 		public eb.InfoPanel InfoPanel;
@@ -307,7 +307,7 @@ namespace App.HubConnect {
 			{
 				if(e.KeyCode == Keys.Enter || e.KeyCode == Keys.Return)
 				{
-					m_parent.ei();
+					m_parent.DownloadSelected();
 				}
 			}
 		}
@@ -518,11 +518,11 @@ namespace App.HubConnect {
 			this.InfoPanel.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
 				| System.Windows.Forms.AnchorStyles.Right)));
 			this.InfoPanel.BackColor = SystemColors.ControlDark;
-			this.InfoPanel.aj = "";
-			this.InfoPanel.bj = "";
+			this.InfoPanel.IdentityText = "";
+			this.InfoPanel.SubtitleText = "";
 			this.InfoPanel.Location = new System.Drawing.Point(0, 0);
 			this.InfoPanel.Name = "pnlInfo";
-			this.InfoPanel.dj = "";
+			this.InfoPanel.DescriptionText = "";
 			this.InfoPanel.Size = new System.Drawing.Size(608, 20);
 			this.InfoPanel.TabIndex = 10;
 			// 
@@ -569,7 +569,7 @@ namespace App.HubConnect {
 			this.ResultsList.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
 				| System.Windows.Forms.AnchorStyles.Left) 
 				| System.Windows.Forms.AnchorStyles.Right)));
-			this.ResultsList.ij = null;
+			this.ResultsList.ItemComparer = null;
 			this.ResultsList.BorderColor = SystemColors.ControlDark;
 			this.ResultsList.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
 				this.clFile,
@@ -714,7 +714,7 @@ namespace App.HubConnect {
 					SearchBox.Text = m_previousEntry;
 				}				
 			}
-			InfoPanel.wj();
+			InfoPanel.RequestUpdate();
 		}
 		private void ShowSearching()
 		{
@@ -743,7 +743,7 @@ namespace App.HubConnect {
 			get { return HubSession.ConnectedSessionCount() > 0; }
 		}
 
-		public override string SelectedRemoteUser
+		public override string RemoteUser
 		{
 			get
 			{
@@ -775,7 +775,7 @@ namespace App.HubConnect {
 		private void SearchView_AdvancedClick(object sender, System.EventArgs e)
 		{
 			SearchView_Advanced();
-			DirectConnectApp.Shared.Preferences.gk("GUI.Search.ShowAdvanced", AdvancedButton.zg);
+			DirectConnectApp.Shared.Preferences.SetBool("GUI.Search.ShowAdvanced", AdvancedButton.zg);
 		}
 
 		private void SearchView_Advanced()
@@ -804,7 +804,7 @@ namespace App.HubConnect {
 		}
 		public void SetSizeLimit(long size)
 		{
-			txtSize.Text = jk.CoreHelpers.pk(size);
+			txtSize.Text = jk.CoreHelpers.FormatSize(size);
 		}
 
 		private void SearchView_ValidSize(object sender, CancelEventArgs e)
@@ -819,9 +819,9 @@ namespace App.HubConnect {
 
 		}
 
-		public override void FocusSearch() 
+		public void FocusSearch() 
 		{ 
-			AppContext.Shared.yk(this, 15 );
+			AppContext.Shared.FocusWindow(this, 15 );
 			SearchBox.Focus();
 		}
 		public override void ApplyColors(Color fore, Color back)

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using App.Hubs.DirectConnectApp.Shared;
+using App.Hubs;
 using eb;
 
 namespace App.HubConnect
@@ -60,7 +60,7 @@ namespace App.HubConnect
 			{
 				// The sounds setting is read on every call, so turning sounds off takes effect at
 				// once; it defaults to on when not set.
-				if (_events2Paths.Contains(soundEvent) && AppSettings.hh("GUIUsesSounds", true))
+				if (_events2Paths.Contains(soundEvent) && DirectConnectApp.Shared.Preferences.GetBool("GUIUsesSounds", true))
 				{
 					// The sound plays asynchronously from the file path; if the file is missing or
 					// playback fails, the event stays silent.

@@ -1,6 +1,7 @@
 namespace App.Hubs
 {
     using App.HubConnect;
+    using AppContext = App.HubConnect.AppContext;
     using bd.bg;
     using eb;
     using jk;
@@ -56,7 +57,7 @@ namespace App.Hubs
             this.queueList.Parent.Parent.GotFocus += new EventHandler(this.OnParentActivated);
             // History rows sort by raw size and timestamp through this comparer instead of by
             // their display text.
-            historyList.ij = new HistoryItem.HistoryItemComparer(historyList);
+            historyList.ItemComparer = new HistoryItem.HistoryItemComparer(historyList);
         }
 
         public static void LoadIcons()
@@ -100,7 +101,7 @@ namespace App.Hubs
         {
             // Updates are suspended here and resumed with itc at the end, so the list is rebuilt
             // in one pass.
-            this.queueList.gtc();
+            this.queueList.SuspendRedraw();
             this.queueList.Items.Clear();
             string user = this.GetSelectedUser();
             if (user != null)
@@ -118,7 +119,7 @@ namespace App.Hubs
                 }
                 this.queueList.Items.AddRange(items);
             }
-            this.queueList.itc();
+            this.queueList.ResumeRedraw();
         }
 
         /// <summary>
@@ -186,8 +187,8 @@ namespace App.Hubs
                 this.historyList.Items.Insert(0, new HistoryItem(file));
                 if (file.sxc())
                 {
-                    AppContext.Shared.MainForm.rgc(file);
-                    NotificationForm.ShowDownloadPopup(file.tgc());
+                    AppContext.Shared.MainForm.NotifyLargeFile(file);
+                    NotificationForm.ShowDownloadPopup(file.GetLocalPath());
                 }
             }
         }
@@ -208,7 +209,7 @@ namespace App.Hubs
             // collected front-first so each move doesn't disturb the ones still waiting.
             if (this.GetFocusedList() == this.queueList)
             {
-                this.queueList.gtc();
+                this.queueList.SuspendRedraw();
                 NodeList moved = new NodeList();
                 QueueItem current = null;
                 int index = 0;
@@ -261,7 +262,7 @@ namespace App.Hubs
                     this.queueList.Items.Insert(position, current);
                     current.Selected = true;
                 }
-                this.queueList.itc();
+                this.queueList.ResumeRedraw();
                 // The whole visible order, not just the moved items, is sent to ReorderQueue. The
                 // user is taken from the first row, since all rows belong to the selected user.
                 if (this.queueList.SelectedItems.Count > 0)
@@ -530,7 +531,7 @@ namespace App.Hubs
             get
             {
                 IColumnLayout list = this.GetFocusedList();
-                bool flag = !AppContext.Shared.MainForm.dfb().Enabled;
+                bool flag = !AppContext.Shared.MainForm.GetSearchBox().Enabled;
                 FileTransferItem result = null;
                 if (!flag)
                 {
@@ -567,7 +568,7 @@ namespace App.Hubs
                 {
                     path = ((FileTransferItem) enumerator.Current).RemotePath;
                     // wub may return null, in which case no search is started.
-                    if ((path = CoreHelpers.wub(path, @"\")) != null)
+                    if ((path = CoreHelpers.AfterLast(path, @"\")) != null)
                     {
                         SearchPanel.Shared.SearchText(path);
                     }
@@ -679,7 +680,7 @@ namespace App.Hubs
         public bool CanRunSelected()
         {
             IColumnLayout list = this.GetFocusedList();
-            return ((((list == this.historyList) || (list == this.queueList)) || (list == this.downloadList)) || (list == this.uploadList)) && ((list.SelectedIndices.Count > 0) && AppContext.Shared.MainForm.dfb().Enabled);
+            return ((((list == this.historyList) || (list == this.queueList)) || (list == this.downloadList)) || (list == this.uploadList)) && ((list.SelectedIndices.Count > 0) && AppContext.Shared.MainForm.GetSearchBox().Enabled);
         }
 
         public void OpenSelectedItem()
@@ -932,10 +933,10 @@ namespace App.Hubs
                 }
                 if (caption == null)
                 {
-                    list.gtc();
+                    list.SuspendRedraw();
                     list.gbd();
                     this.RemoveSelectedItems();
-                    list.itc();
+                    list.ResumeRedraw();
                 }
             }
         }
@@ -1127,7 +1128,7 @@ namespace App.Hubs
                 {
                     // coc trims the path, and a trailing backslash is added so the shell opens it
                     // as a folder.
-                    Process.Start(CoreHelpers.coc(path, @"\") + @"\");
+                    Process.Start(CoreHelpers.UpToLast(path, @"\") + @"\");
                 }
                 else
                 {
@@ -1145,7 +1146,7 @@ namespace App.Hubs
 
             public FolderItem(string path, ImageList images)
             {
-                string str = CoreHelpers.ao(path, @"\", @"\");
+                string str = CoreHelpers.TagValue(path, @"\", @"\");
                 if (str != null)
                 {
                     base.Text = str;
@@ -1157,7 +1158,7 @@ namespace App.Hubs
                 this.path = path;
                 base.Click += new EventHandler(this.OnClick);
                 base.ImageList = images;
-                base.ImageIndex = ISearchHandler.FileTypeResolver.foc(base.Text);
+                base.ImageIndex = ISearchHandler.FileTypeResolver.GetImageIndex(base.Text);
             }
 
             private void OnClick(object sender, EventArgs e)
@@ -1180,7 +1181,7 @@ namespace App.Hubs
             public PathMenuItem(string folderPath, ImageList images)
             {
                 string str2;
-                string str = CoreHelpers.ao(folderPath, @"\", @"\");
+                string str = CoreHelpers.TagValue(folderPath, @"\", @"\");
                 if (str != null)
                 {
                     str2 = str;
@@ -1206,7 +1207,7 @@ namespace App.Hubs
                 }
                 else
                 {
-                    base.ImageIndex = ISearchHandler.FileTypeResolver.foc(base.Text);
+                    base.ImageIndex = ISearchHandler.FileTypeResolver.GetImageIndex(base.Text);
                 }
             }
 
@@ -1262,14 +1263,14 @@ namespace App.Hubs
             public QueueItem(TransferFile from) : base(from)
             {
                 base.Text = this.FileName;
-                base.SubItems.Add(CoreHelpers.pk(this.FileSize));
+                base.SubItems.Add(CoreHelpers.FormatSize(this.FileSize));
                 this.partial = this.FilePosition != 0L;
                 if (this.FileSize != 0L)
                 {
                     // The percentage uses integer division, for example 2500 of 10000 gives 25%.
                     // The guard checks FileSize but divides by ugc, which is the same value that
                     // LoadFrom stored in size.
-                    base.SubItems.Add("" + ((from.nxc() * 100L) / from.ugc()) + "%");
+                    base.SubItems.Add("" + ((from.nxc() * 100L) / from.GetSize()) + "%");
                 }
                 else
                 {
@@ -1277,7 +1278,7 @@ namespace App.Hubs
                 }
                 base.SubItems.Add(this.RemotePath);
                 base.SubItems.Add(this.LocalPath);
-                base.ImageIndex = ISearchHandler.FileTypeResolver.foc(base.Text);
+                base.ImageIndex = ISearchHandler.FileTypeResolver.GetImageIndex(base.Text);
             }
 
             /// <summary>
@@ -1311,12 +1312,12 @@ namespace App.Hubs
                 this.timestamp = now.Ticks;
                 this.download = from.sxc();
                 base.Text = this.fileName;
-                base.SubItems.Add(CoreHelpers.pk(this.size));
+                base.SubItems.Add(CoreHelpers.FormatSize(this.size));
                 base.SubItems.Add(this.RemoteUser);
                 base.SubItems.Add(this.LocalPath);
                 base.SubItems.Add(this.Download ? "Download" : "Upload");
                 base.SubItems.Add(now.ToShortDateString() + " - " + now.ToShortTimeString());
-                base.ImageIndex = ISearchHandler.FileTypeResolver.foc(base.Text);
+                base.ImageIndex = ISearchHandler.FileTypeResolver.GetImageIndex(base.Text);
             }
 
             public void SetLocalPath(string to)
@@ -1353,17 +1354,17 @@ namespace App.Hubs
                     TransferPanel.HistoryItem second = (TransferPanel.HistoryItem) y;
                     // Column 1 (size) and column 5 (time) are compared numerically; every other
                     // column uses the base text comparison.
-                    switch (this.imb)
+                    switch (this.SortColumn)
                     {
                         case 1:
-                            num = base.jmb(first.size, second.size);
+                            num = base.CompareNumbers(first.size, second.size);
                             return num;
 
                         case 5:
-                            num = base.jmb(first.timestamp, second.timestamp);
+                            num = base.CompareNumbers(first.timestamp, second.timestamp);
                             return num;
                     }
-                    num = base.kmb(x, y);
+                    num = base.CompareText(x, y);
                     return num;
                 }
             }
@@ -1395,9 +1396,9 @@ namespace App.Hubs
                 hashtable["%"] = "%";
                 // Format codes: %R remaining, %H transferred, %S total size, %T time left, %P
                 // percent, and %% is a literal percent sign.
-                hashtable["R"] = CoreHelpers.pk(Math.Abs(from.ugc() - from.nxc()));
-                hashtable["H"] = CoreHelpers.pk(from.nxc());
-                hashtable["S"] = CoreHelpers.pk(from.ugc());
+                hashtable["R"] = CoreHelpers.FormatSize(Math.Abs(from.GetSize() - from.nxc()));
+                hashtable["H"] = CoreHelpers.FormatSize(from.nxc());
+                hashtable["S"] = CoreHelpers.FormatSize(from.GetSize());
                 hashtable["T"] = this.FormatTimeLeft(from);
                 hashtable["P"] = this.FormatPercent(from);
                 return hashtable;
@@ -1444,9 +1445,9 @@ namespace App.Hubs
             private string FormatPercent(TransferFile from)
             {
                 string str = "0%";
-                if (from.ugc() != 0L)
+                if (from.GetSize() != 0L)
                 {
-                    str = "" + ((from.nxc() * 100L) / from.ugc()) + "%";
+                    str = "" + ((from.nxc() * 100L) / from.GetSize()) + "%";
                 }
                 return str;
             }
@@ -1459,7 +1460,7 @@ namespace App.Hubs
                     // Time left is the remaining bytes divided by the value from nyc, in whole
                     // seconds. For example, 1000000 remaining at 50000 gives 20. It is cast to
                     // int, and the division is skipped when the divisor is 0.
-                    int seconds = (int) ((from.ugc() - from.nxc()) / from.nyc());
+                    int seconds = (int) ((from.GetSize() - from.nxc()) / from.nyc());
                     str = CoreHelpers.pyc(seconds);
                 }
                 return str;
@@ -1479,23 +1480,23 @@ namespace App.Hubs
                 {
                     base.LoadFrom(from);
                     string[] strArray = new string[7];
-                    string fileName = CoreHelpers.wub(from.tgc(), @"\");
-                    string str2 = DirectConnectApp.Shared.Preferences.vu("GUIProgressFormat", "%P - %T");
+                    string fileName = CoreHelpers.AfterLast(from.GetLocalPath(), @"\");
+                    string str2 = DirectConnectApp.Shared.Preferences.GetString("GUIProgressFormat", "%P - %T");
                     // The custom format from preferences is used only when its enable flag is set;
                     // otherwise the default "%P - %T" is used.
-                    if (!DirectConnectApp.Shared.Preferences.hh("GUIUseCustomProgressFormat", false))
+                    if (!DirectConnectApp.Shared.Preferences.GetBool("GUIUseCustomProgressFormat", false))
                     {
                         str2 = "%P - %T";
                     }
                     this.remoteFilePath = from.mxc();
-                    this.localFilePath = from.tgc();
+                    this.localFilePath = from.GetLocalPath();
                     if (from.syc())
                     {
                         fileName = from.tyc();
                     }
                     if (fileName == null)
                     {
-                        fileName = from.tgc();
+                        fileName = from.GetLocalPath();
                     }
                     // Text, image and columns are assigned only when they change, since this runs
                     // on every refresh and each assignment repaints the row.
@@ -1521,14 +1522,14 @@ namespace App.Hubs
                     }
                     else
                     {
-                        strArray[1] = CoreHelpers.pk(from.ugc());
+                        strArray[1] = CoreHelpers.FormatSize(from.GetSize());
                         strArray[2] = CoreHelpers.jyb((int) from.nyc());
                         strArray[3] = this.FormatProgress(from, str2);
                     }
                     strArray[4] = from.ixc();
-                    strArray[5] = from.tgc();
+                    strArray[5] = from.GetLocalPath();
                     strArray[6] = from.mxc();
-                    int num = ISearchHandler.FileTypeResolver.foc(fileName);
+                    int num = ISearchHandler.FileTypeResolver.GetImageIndex(fileName);
                     if (base.ImageIndex != num)
                     {
                         base.ImageIndex = num;
@@ -1571,14 +1572,14 @@ namespace App.Hubs
             {
                 base.LoadFrom(from);
                 this.root = from.lxc();
-                this.localFilePath = from.tgc();
+                this.localFilePath = from.GetLocalPath();
                 this.remoteFilePath = from.mxc();
-                this.size = from.ugc();
+                this.size = from.GetSize();
                 this.filePosition = from.nxc();
-                this.fileName = CoreHelpers.wub(from.tgc(), @"\");
+                this.fileName = CoreHelpers.AfterLast(from.GetLocalPath(), @"\");
                 if (this.fileName == null)
                 {
-                    this.fileName = from.tgc();
+                    this.fileName = from.GetLocalPath();
                 }
                 // Every file row needs a non-null root hash; an empty hash is allowed and is
                 // treated as no hash by SelectedHashedItem.

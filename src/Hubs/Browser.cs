@@ -35,14 +35,14 @@ namespace App.Hubs
 			handle = viewHandle;
 			view = App.HubConnect.AppContext.Shared.CreateView(handle);
 			remoteUser = user;
-			view.SetBrowser(this);
-			FillFolderTree(folderRoot, ((TreeView)view.FolderTree).Nodes);
+			view.SetController(this);
+			FillFolderTree(folderRoot, ((TreeView)view.folderTree).Nodes);
 			// Navigate goes before the sorter is set, so the first fill is added unsorted.
 			Navigate(root);
-			view.FileList.Sorter = new FileListItem.ItemComparer(view.FileList);
+			view.fileList.ItemComparer = new FileListItem.ItemComparer(view.fileList);
 			openBrowsers.Add(this);
 
-			RestoreSearchHistory(view.SearchBox);
+			RestoreSearchHistory(view.searchBox);
 			SoundPlayer.PlayEventSound(SoundPlayer.SoundEvent.FileListFinished);
 		}
 		
@@ -57,7 +57,7 @@ namespace App.Hubs
 			// would keep touching a view that has already gone.
 			openBrowsers.Remove(this);
 			DirectConnectApp.Shared.DownloadQueue.ReleaseFileList(remoteUser);
-			view.SetBrowser(null);
+			view.SetController(null);
 			view = null;
 		}
 		
@@ -104,8 +104,8 @@ namespace App.Hubs
 			// assert fires.
 			PushHistory(f, fromHistory);
 			AssertHelper.Assert(f != null);
-			view.FileList.SuspendRedraw();
-			((System.Windows.Forms.ListView)view.FileList).Items.Clear();
+			view.fileList.SuspendRedraw();
+			((System.Windows.Forms.ListView)view.fileList).Items.Clear();
 			int a = 0;
 			// Children are counted first so the items can go into the ListView in one AddRange
 			// while redraw is suspended.
@@ -113,8 +113,8 @@ namespace App.Hubs
 			jk.AppSettings.SearchTree.ChildEnumerator c = new jk.AppSettings.SearchTree.ChildEnumerator(f);
 			while ( c.MoveNext() )
 				b[a++] = new FileListItem(c.Current());
-			((ListView)view.FileList).Items.AddRange(b);
-			view.FileList.ResumeRedraw();
+			((ListView)view.fileList).Items.AddRange(b);
+			view.fileList.ResumeRedraw();
 		}
 		
 		public void back()
@@ -179,13 +179,13 @@ namespace App.Hubs
 		
 		public void OpenSelectedFolder()
 		{
-			if ( ((TreeView)view.FolderTree).SelectedNode != null )
-				Download(((FolderItem)((TreeView)view.FolderTree).SelectedNode).GetFolder(), "");
+			if ( ((TreeView)view.folderTree).SelectedNode != null )
+				Download(((FolderItem)((TreeView)view.folderTree).SelectedNode).GetFolder(), "");
 		}
 		
 		public void DownloadSelected()
 		{
-			foreach( FileListItem a in ((ListView)view.FileList).SelectedItems )
+			foreach( FileListItem a in ((ListView)view.fileList).SelectedItems )
 				Download(a.GetFolder(), "");
 		}
 		
@@ -204,7 +204,7 @@ namespace App.Hubs
 					Download(a.Current(), subPath + f.getName() + @"\");
 			}
 			else
-				DirectConnectApp.Shared.DownloadQueue.AddDownload(f.GetPath(), remoteUser, f.GetSize(), AppSettings.Instance().GetString("dcDownloadDirectory", AppSettings.DefaultDownloadDirectory()) + subPath + f.getName(), null, null);
+				DirectConnectApp.Shared.DownloadQueue.QueueDownload(f.GetPath(), remoteUser, f.GetSize(), AppSettings.GetPreferences().GetString("dcDownloadDirectory", AppSettings.DefaultDownloadDirectory()) + subPath + f.getName(), null, null);
 		}
 
 		private static bool IsPlainFileName( string name )
@@ -234,10 +234,10 @@ namespace App.Hubs
 				jk.AppSettings.SearchTree b = search.NextMatch();
 				if ( b != null )
 				{
-					view.FolderTree.SelectPath(b.GetPath(), '\\');
+					view.folderTree.SelectPath(b.GetPath(), '\\');
 					Navigate(b.getParent(), false);
-					view.FileList.SelectItem(b.getName());
-					view.FileList.Focus();
+					view.fileList.SelectItem(b.getName());
+					view.fileList.Focus();
 					a = true;
 				}
 				else
@@ -346,7 +346,7 @@ namespace App.Hubs
 				{
 				}
 			
-				protected override int Compare( object a, object b )
+				protected override int CompareItems( object a, object b )
 				{
 					int c = 0;
 					FileListItem d = (FileListItem)a;
@@ -383,7 +383,7 @@ namespace App.Hubs
 			public FileListItem( jk.AppSettings.SearchTree from )
 			{
 				entry = from;
-				typeKey = ISearchHandler.FileTypeResolver.GetTypeKey(entry.getName());
+				typeKey = ISearchHandler.FileTypeResolver.GetExtension(entry.getName());
 				dir = from.IsDirectory();
 				size = from.GetSize();
 				Text = entry.getName();
@@ -391,12 +391,12 @@ namespace App.Hubs
 				if ( dir )
 				{
 					ImageIndex = 20;
-					SubItems.Add(ISearchHandler.FileTypeResolver.FolderDescription);
+					SubItems.Add(ISearchHandler.FileTypeResolver.FolderTypeName);
 				}
 				else
 				{
-					ImageIndex = ISearchHandler.FileTypeResolver.GetIconIndex(Text);
-					SubItems.Add(ISearchHandler.FileTypeResolver.GetDescription(Text));
+					ImageIndex = ISearchHandler.FileTypeResolver.GetImageIndex(Text);
+					SubItems.Add(ISearchHandler.FileTypeResolver.GetTypeName(Text));
 				}
 				SubItems.Add(CoreHelpers.FormatSize(size));
 			}
@@ -437,11 +437,11 @@ namespace App.Hubs
 					while ( b.HasNext() )
 					{
 						a = (Browser)b.Next();
-						a.view.SearchBox.AddToHistory(text, 40);
+						a.view.searchBox.AddRecentItem(text, 40);
 					}
 					// Every open box got the same entry, so the last one visited supplies the
 					// saved text.
-					DirectConnectApp.Shared.Preferences.SetString("GUIBrowseViewSearchHistory", AssertHelper.JoinToString(a.view.SearchBox.Items));
+					DirectConnectApp.Shared.Preferences.SetString("GUIBrowseViewSearchHistory", AssertHelper.JoinToString(a.view.searchBox.Items));
 				}
 			}
 		}
@@ -454,7 +454,7 @@ namespace App.Hubs
 			while ( b.HasNext() )
 			{
 				a = ((Browser)b.Next()).view;
-				a.FileList.SetStatusText(text);
+				a.fileList.ApplySerialized(text);
 			}
 		}
 
@@ -465,7 +465,7 @@ namespace App.Hubs
 			while ( b.HasNext() )
 			{
 				a = ((Browser)b.Next()).view;
-				a.FolderTree.Width = width;
+				a.folderTree.Width = width;
 			}
 		}
 

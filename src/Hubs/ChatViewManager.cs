@@ -4,6 +4,7 @@ using System.Collections;
 using jk;
 using eb;
 using App.HubConnect;
+using AppContext = App.HubConnect.AppContext;
 
 namespace App.Hubs {
 /// <summary>
@@ -33,7 +34,7 @@ public class ChatViewManager
     public void DeliverMessage( HubSession client, ChatMessage message )
     {
 	MessageView view = get_wrapper
-	    ( client, message.Field(1) );
+	    ( client, message.getField(1) );
 	
 	view.AppendLastMessage( message );
     }
@@ -57,7 +58,7 @@ public class ChatViewManager
     public void ShowView( HubSession client, string user )
     {
 	MessageView view = get_wrapper( client, user );
-	AppContext.Shared.ShowTab( view );
+	AppContext.Shared.FocusWindow( view );
     }
     
     /// <summary>
@@ -131,7 +132,7 @@ public class ChatViewManager
 	    MessageView view = (MessageView) AppContext.Shared
 				.GetView( tab );
 
-	    view.Session = client;
+	    view.Context = client;
 	    view.RemoteUser = user;
 	    views[user] = view;
 	}
@@ -141,10 +142,10 @@ public class ChatViewManager
     
     private void remove_wrapper( MessageView view )
     {
-	if ( view.Session != null && view.RemoteUser != null &&
-	    m_hash.ContainsKey( view.Session ) )
+	if ( view.Context != null && view.RemoteUser != null &&
+	    m_hash.ContainsKey( view.Context ) )
 	{
-	    Hashtable views = (Hashtable) m_hash[view.Session];
+	    Hashtable views = (Hashtable) m_hash[view.Context];
 	    
 	    if ( views.ContainsKey( view.RemoteUser ) )
 	    {
@@ -155,7 +156,7 @@ public class ChatViewManager
 	    // map.
 	    if ( views.Count == 0 )
 	    {
-		m_hash.Remove( view.Session );
+		m_hash.Remove( view.Context );
 	    }
 	}
 	

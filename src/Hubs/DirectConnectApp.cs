@@ -11,6 +11,7 @@ using System.Xml;
 using jk;
 using eb;
 using App.HubConnect;
+using AppContext = App.HubConnect.AppContext;
 
 namespace App.Hubs {
 
@@ -319,13 +320,13 @@ public class DirectConnectApp : AppSettings.ClientBase {
 		HubListController hub_lists = HubListController.Shared;
 		new ChatViewManager();
 		new TransferPanel(
-				    layout.TransferList,
-				    layout.UploadList,
-				    layout.DownloadList,
-				    layout.CompletedList,
-				    layout.TransferStatus
+				    layout.queueUsersList,
+				    layout.uploadsList,
+				    layout.downloadsList,
+				    layout.historyList,
+				    layout.queueList
 		);
-		new AppContext( layout, layout.HubTabs, layout.ViewTabs );
+		new AppContext( layout, layout.viewsTabs );
 		
 		TransferPanel.LoadIcons();
 		
@@ -383,7 +384,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
     public string DownloadDirectory
 	{ get { return AppSettings.GetPreferences().GetString
 	      ( "dcDownloadDirectory",
-	       AppSettings.DefaultDownloadDir() ); } }
+	       AppSettings.DefaultDownloadDirectory() ); } }
     
     public Hashtable Emoticons
 	{
@@ -431,7 +432,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	   ConnectionState state = AppContext.Shared.CurrentConnection;
 	   HubSession client = null;
 	   if (state != null)
-	    client = state.Session;
+	    client = state.Context;
 	   return client;
 	}
     }
@@ -441,7 +442,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	    ConnectionState state = AppContext.Shared.CurrentConnection;
 	    string hub = null;
 	    if (state != null)
-		hub = state.HubName;
+		hub = state.RemoteUser;
 	    return hub;
 	}
     }
@@ -493,12 +494,12 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	CoreHelpers.FileSizeHelper.WriteFile( @"c:\dc1queue.config", text );
 	// UpTo and After return null once no CRLF is left, which ends the loop.
 	while ( text != null ) {	
-	    line = AssertHelper.UpTo( text, "\r\n" );
-	    text = AssertHelper.After( text, "\r\n" );
+	    line = CoreHelpers.TextBefore( text, "\r\n" );
+	    text = CoreHelpers.TextAfter( text, "\r\n" );
 
 	    if ( line!=null ) {    
 		if ( !line.StartsWith( "\t" ) ) {
-		    user = AssertHelper.UpTo( line, "|" );
+		    user = CoreHelpers.TextBefore( line, "|" );
 		} else if ( user != null ) {
 		    string[] parts = line.Split( '\t' );
 		    
@@ -607,7 +608,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	HubSession.UpdateUserInAll( m_server );
 	AppContext.Shared.MainForm.ShowTransfers();
 	AppContext.Shared.ApplyPreferences( m_prefs );
-	AppContext.Shared.MainForm.ShowConnect();
+	AppContext.Shared.MainForm.ConnectToHub();
 	HubListController.Shared.ReloadSources();
 	
 	// Reapplying settings always removes the operator menu entries. They come back only when
@@ -627,7 +628,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 					m_op_commands_enabled = value;
 					if (m_op_commands_enabled) {
 						ArrayList menu_items = PreferencesForm.ReadOpMenusXml(AssertHelper.ConfigDirectory + @"DCSettings\OpCommands.xml");
-						bd.ke.ContextMenuControl op_menu = AppContext.Shared.MainForm.OpMenu;
+						bd.ke.ContextMenuControl op_menu = AppContext.Shared.MainForm.operatorContextMenu;
 						foreach (OpMenuItem mi in menu_items)
 							op_menu.MenuItems.Add(new OpMenuItem.MenuItem(mi));
 					} else {
@@ -656,7 +657,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	// Matches are collected first and removed afterwards, because removing from MenuItems while
 	// enumerating it would break the enumeration.
 	ArrayList op_menu_items = new ArrayList();
-	bd.ke.ContextMenuControl op_menu = AppContext.Shared.MainForm.OpMenu;
+	bd.ke.ContextMenuControl op_menu = AppContext.Shared.MainForm.operatorContextMenu;
 
 	foreach (bd.bg.ClickableMenuItem mi in op_menu.MenuItems)
 	{
@@ -758,11 +759,11 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	}
 
 	if ( url.vars("ShowConnect") != null ) {
-	    AppContext.Shared.MainForm.BringConnectToFront();
+	    AppContext.Shared.MainForm.ConnectToHub();
 	}
 	
 	if ( url.vars("ShowPublic") != null ) {
-	    AppContext.Shared.MainForm.BringConnectToFront();
+	    AppContext.Shared.MainForm.ConnectToHub();
 	    ConnectView.Current.SelectPublic();
 	}
 	
@@ -923,7 +924,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 		   !m_already_auto_connected ) {
 	    ArrayList connections = new ArrayList();
 
-	    AssertHelper.SplitInto( connections, m_prefs.GetString( "ActiveConnections", "" ) );
+	    AssertHelper.FillFromString( connections, m_prefs.GetString( "ActiveConnections", "" ) );
 
 	    IEnumerator iter = connections.GetEnumerator();
 	    int opened = 0;
@@ -963,10 +964,10 @@ public class DirectConnectApp : AppSettings.ClientBase {
 
 	if ( AppSettings.GetPreferences().GetBool( "SaveSearchHistory", true ) )
 	    {
-		AssertHelper.SplitInto
-		    ( st.SearchBox().Items,
+		AssertHelper.FillFromString
+		    ( st.GetSearchBox().Items,
 		      m_prefs.GetString( "GUISearchHistory", "" ) );
-		st.SearchBox().UpdateHistory();
+		st.GetSearchBox().RebuildIndex();
 	    }
 	else
 	    {
@@ -974,11 +975,11 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	    }
 	
 	m_internode_server.SetStatusListener( TransferPanel.Shared );
-	st.ShowConnect();
+	st.ConnectToHub();
 	
 	// A user with no nick is asked for one before connecting.
 	if ( m_server.getName().Length == 0 ) {
-	    st.PromptForUserInfo();
+	    st.ShowSettingsForm();
 	}
 
 	m_ipc_window = new IpcWindow();
@@ -994,9 +995,9 @@ public class DirectConnectApp : AppSettings.ClientBase {
     /// GetHubLinks needs the live sessions.
     /// </summary>
     public void SaveState() {
-	m_prefs.SetString( "GUISearchHistory", AssertHelper.Join(
-					       AppContext.Shared.MainForm.SearchBox().Items ) );
-	m_prefs.SetString( "ActiveConnections", AssertHelper.Join( HubSession.GetHubLinks() ) );
+	m_prefs.SetString( "GUISearchHistory", AssertHelper.JoinToString(
+					       AppContext.Shared.MainForm.GetSearchBox().Items ) );
+	m_prefs.SetString( "ActiveConnections", AssertHelper.JoinToString( HubSession.GetHubLinks() ) );
 
 	HubClient.ShutdownAll();
 	
@@ -1161,7 +1162,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 		return;
 	    }
 
-	    string text = CoreHelpers.FileSizeHelper.readFile( m_port_file );
+	    string text = CoreHelpers.FileSizeHelper.ReadAllText( m_port_file );
 	    m_port = AssertHelper.ToInt32( text, -1 );
 	}
 

@@ -83,7 +83,7 @@ namespace App.Hubs
 			this.lists = new Hashtable();
 
 			PreferencesForm.HubListSourceItem[] sources;
-			sources = PreferencesForm.ParseHubList(DirectConnectApp.Shared.Preferences.vu("UserHubListSources", ""));
+			sources = PreferencesForm.ParseHubList(DirectConnectApp.Shared.Preferences.GetString("UserHubListSources", ""));
 			lists.Clear();
 			string loc = AppSettings.ild();
 
@@ -132,7 +132,7 @@ namespace App.Hubs
 		private void SelectList(string name, IColumnLayout view, InfoPanel status, bool refresh)
 		{
 			if(this.currentList != null)
-				this.currentList.ColumnInfo = view.lq();
+				this.currentList.ColumnInfo = view.Serialize();
 
 			// An unknown name gives a null list, and the calls below would then throw.
 			this.currentList = (HubList)lists[name];
@@ -148,7 +148,7 @@ namespace App.Hubs
 		{
 			if(this.currentList != null)
 			{
-				this.currentList.ColumnInfo = view.lq();
+				this.currentList.ColumnInfo = view.Serialize();
 				string[] lower = new string[terms.Length];
 				// Terms are lowered here because HubItem.matches compares with lower-cased fields.
 				for(int i = 0; i < lower.Length; i++)
@@ -159,11 +159,11 @@ namespace App.Hubs
 				this.PopulateView(view, status, filterList);
 
 				if(view.Items.Count == 0)
-					status.aj = "No Hubs Matched Your Query";
+					status.IdentityText = "No Hubs Matched Your Query";
 				else if(view.Items.Count == 1)
-					status.aj = "1 Hub Matched Your Query";
+					status.IdentityText = "1 Hub Matched Your Query";
 				else
-					status.aj = view.Items.Count+" Hubs Matched Your Query";
+					status.IdentityText = view.Items.Count+" Hubs Matched Your Query";
 			}
 		}
 
@@ -283,7 +283,7 @@ namespace App.Hubs
 		public void SaveAll(IColumnLayout view)
 		{
 			if(this.currentList != null)
-				this.currentList.ColumnInfo = view.lq();
+				this.currentList.ColumnInfo = view.Serialize();
 
 			foreach(string key in lists.Keys)
 			{
@@ -305,37 +305,37 @@ namespace App.Hubs
 
 		protected void PrepareView(IColumnLayout view, InfoPanel status, HubList list)
 		{
-			status.aj = "Loading...";
+			status.IdentityText = "Loading...";
 			status.Refresh();
-			view.gtc();
+			view.SuspendRedraw();
 
 			view.SelectedItems.Clear();
 			view.Clear();
 			// Columns and layout come from currentList, not from the list argument, so a filtered
 			// list shows its parent's columns.
 			view.Columns.AddRange(currentList.Columns);
-			view.qwc(currentList.ColumnInfo);
-			view.itc();
+			view.ApplySerialized(currentList.ColumnInfo);
+			view.ResumeRedraw();
 		}
 
 		protected void PopulateView(IColumnLayout view, InfoPanel status, HubList list)
 		{
-			view.gtc();
+			view.SuspendRedraw();
 
 			view.SelectedItems.Clear();
 			view.Clear();
 			view.Columns.AddRange(currentList.Columns);
-			view.qwc(currentList.ColumnInfo);
+			view.ApplySerialized(currentList.ColumnInfo);
 
 			// Sorting is switched off while rows are added and then put back, so rows are not
 			// re-sorted after each insert.
-			view.ij = null;
+			view.ItemComparer = null;
 			HubItem[] items = (HubItem[])list.Hubs.ToArray(typeof(HubItem));
 			view.Items.AddRange(items);
-			view.ij = list.CreateSorter(view);
-			view.itc();
+			view.ItemComparer = list.CreateSorter(view);
+			view.ResumeRedraw();
 
-			status.aj = Caption;
+			status.IdentityText = Caption;
 		}
 	}
 }

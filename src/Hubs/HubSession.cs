@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using System.Drawing;
 using App.HubConnect;
+using AppContext = App.HubConnect.AppContext;
 using eb;
 using eb.gbb;
 using jk;
@@ -63,9 +64,9 @@ namespace App.Hubs {
 			view.SetSession(this);
 			view.SetEnabled(false);
 			
-			view.usersList.ij = new UserItem.UserItemSorter(view.usersList);
+			view.usersList.ItemComparer = new UserItem.UserItemSorter(view.usersList);
 			
-			view.infoPanel.fab += this.UpdateHeader;
+			view.infoPanel.UpdateRequested += this.UpdateHeader;
 			
 			// Registration must happen before connect so static helpers such as TickAll and
 			// CountUsersByFlags see this session.
@@ -121,10 +122,10 @@ namespace App.Hubs {
 			if (Connected) {
 				// The header stays empty while disconnected, so a stale user count or share total
 				// is never shown.
-				header = users.Count + " Users Sharing " + CoreHelpers.pk(totalShared);
+				header = users.Count + " Users Sharing " + CoreHelpers.FormatSize(totalShared);
 			}
-			view.infoPanel.dj = header;
-			AppContext.Shared.MainForm.xgc();
+			view.infoPanel.DescriptionText = header;
+			AppContext.Shared.MainForm.RefreshWelcomeInfo();
 		}
 		
 		public UserInfo GetLocalUser() {
@@ -158,12 +159,12 @@ namespace App.Hubs {
 			// gives no port.
 			connectedAddress = new HubAddress(LocalAddress, 411);
 			AppContext.Shared.mgb(handle, "Connected");
-			view.infoPanel.bj = "Connected";
+			view.infoPanel.SubtitleText = "Connected";
 			UpdateHeader();
 		
 			view.SetEnabled(true);
 		
-			AppContext.Shared.MainForm.akc();
+			AppContext.Shared.MainForm.RefreshConnectionState();
 			
 			SearchPanel.Shared.ResetTabs();
 			
@@ -181,15 +182,15 @@ namespace App.Hubs {
 			string details = "Disconnected from " + Name + " at " +
 				DateTime.Now.ToString();
 		
-			view.usersList.gtc();
+			view.usersList.SuspendRedraw();
 			// Syncing against an empty table removes every user through RemoveUser, which also
 			// brings totalShared back to zero.
 			SyncUsers(new Hashtable());
 
 			// do some cleanup
-			view.usersList.itc();
+			view.usersList.ResumeRedraw();
 			AppContext.Shared.mgb(handle, "Disconnected");
-			view.infoPanel.bj = "Disconnected";
+			view.infoPanel.SubtitleText = "Disconnected";
 			UpdateHeader();
 		
 			ShowSystemMessage(details);
@@ -197,7 +198,7 @@ namespace App.Hubs {
 		
 			view.SetEnabled(false);
 		
-			AppContext.Shared.MainForm.akc();
+			AppContext.Shared.MainForm.RefreshConnectionState();
 		
 			SearchPanel.Shared.ResetTabs();
 		
@@ -217,7 +218,7 @@ namespace App.Hubs {
 			// not followed, the session stays disconnected.
 			client.otc();
 			
-			if (DirectConnectApp.Shared.Preferences.hh("GUIFollowsRedirects", true)) {
+			if (DirectConnectApp.Shared.Preferences.GetBool("GUIFollowsRedirects", true)) {
 				connect(nd);
 			}
 		}
@@ -231,7 +232,7 @@ namespace App.Hubs {
 			// The address stands in as the name until the hub reports its own through
 			// OnNameChanged.
 			Name = addr.toString(); // put a placeholder in until we connect
-			view.infoPanel.bj = "Connecting to " + Name;
+			view.infoPanel.SubtitleText = "Connecting to " + Name;
 			UpdateHeader();
 			
 			client.connect(addr);
@@ -242,13 +243,13 @@ namespace App.Hubs {
 		public override void ShowSystemMessage(string s) {
 			AssertHelper.Assert(view != null);
 			view.AppendMessage("Direct-Connect", s);
-			view.sm(67);
+			view.RequestDock(67);
 		}
 		
 		public override void OnNameChanged(string name) {
 			AssertHelper.Assert(view != null);	
 			Name = name;
-			view.infoPanel.bj = name;
+			view.infoPanel.SubtitleText = name;
 		}
 		
 		public override void OnUserJoined(UserInfo user) {
@@ -260,7 +261,7 @@ namespace App.Hubs {
 				UserItem item = new UserItem(user, ref totalShared);
 				users.Add(item.Text, item);
 				view.usersList.Items.Add(item);
-				view.infoPanel.wj();
+				view.infoPanel.RequestUpdate();
 				
 				// The hub listing our own name after we sent a password is taken as the sign that
 				// the password was accepted.
@@ -284,7 +285,7 @@ namespace App.Hubs {
 			if (users.Contains(name)) {
 				((UserItem)users[name]).Remove(ref totalShared);
 				users.Remove(name);
-				view.infoPanel.wj();
+				view.infoPanel.RequestUpdate();
 				ChatViewManager.Shared.NotifyUser(this, name);
 			}
 		}
@@ -347,7 +348,7 @@ namespace App.Hubs {
 				view.usersList.EndUpdate();
 			}
 
-			view.infoPanel.wj();
+			view.infoPanel.RequestUpdate();
 		}
 		
 		// called by the Direct-Connect protocol layer
@@ -361,7 +362,7 @@ namespace App.Hubs {
 					UserItem item = (UserItem)users[user.getName()];
 					item.UpdateFrom(user, ref totalShared);
 				}
-				view.infoPanel.wj();
+				view.infoPanel.RequestUpdate();
 			}
 		}
 		
@@ -377,9 +378,9 @@ namespace App.Hubs {
 			
 			// Our own lines echoed back by the hub are dropped, because OnMessageEntered and
 			// SendChat already show them locally.
-			if (!message.qm(0).StartsWith("<" + client.rn().getName() + "> ")) {
-				view.AppendMessage(message.qm(0));
-				view.sm(67);
+			if (!message.getField(0).StartsWith("<" + client.rn().getName() + "> ")) {
+				view.AppendMessage(message.getField(0));
+				view.RequestDock(67);
 			}
 		}
 		
@@ -410,7 +411,7 @@ namespace App.Hubs {
 		// to declare we have operator rights
 		public override void OnOperatorGranted() {
 			isOperator = true;
-			AppContext.Shared.MainForm.glc();
+			AppContext.Shared.MainForm.ShowOperatorMenu();
 		}
 		
 		// If we have operator rights, release them
@@ -547,7 +548,7 @@ namespace App.Hubs {
 			ChatViewManager.Shared.CloseViews(this);
 			sessions.Remove(this);
 			view.MessageSent -= this.OnMessageEntered;
-			view.infoPanel.fab -= this.UpdateHeader;
+			view.infoPanel.UpdateRequested -= this.UpdateHeader;
 			view.SetSession(null);
 			view = null;
 		}
@@ -645,7 +646,7 @@ namespace App.Hubs {
 			string result = null;
 			// The verb is the text before the first space, or the whole action when there is no
 			// space. It is matched case-insensitively.
-			string verb = CoreHelpers.kvc(action, " ");
+			string verb = CoreHelpers.TextBefore(action, " ");
 			
 			if (verb == null) {
 				verb = action;
@@ -655,7 +656,7 @@ namespace App.Hubs {
 			// default, the help text.
 			switch (SharedCache.Entries[verb.ToLower()]) {
 				case 0: {
-					string addr = CoreHelpers.lvc(action, " ");
+					string addr = CoreHelpers.TextAfter(action, " ");
 					if (addr != null) {
 						// The current connection is closed before joining, so one session holds
 						// one hub at a time.
@@ -679,10 +680,10 @@ namespace App.Hubs {
 					result = "Refreshing file list";
 					break;
 				case 4: { // search
-					string query = CoreHelpers.lvc(action, " ");
+					string query = CoreHelpers.TextAfter(action, " ");
 					// Searching is allowed only while the main form's search control is enabled,
 					// which paces repeated searches.
-					if (AppContext.Shared.MainForm.dfb().Enabled) {
+					if (AppContext.Shared.MainForm.GetSearchBox().Enabled) {
 						if (query != null && query.Length > 0) {
 							SearchPanel.Shared.Search(query);
 						} else {
@@ -694,7 +695,7 @@ namespace App.Hubs {
 					break;
 				}
 				case 5: { // away mode
-					string awayMessage = CoreHelpers.lvc(action, " ");
+					string awayMessage = CoreHelpers.TextAfter(action, " ");
 					DirectConnectApp.Shared.StatusText = awayMessage;
 					DirectConnectApp.Shared.ManualAway = true;
 					result = "Entering away mode.";
@@ -708,13 +709,13 @@ namespace App.Hubs {
 				}
 				case 7: { // print memory usage info
 					result = "Memory Status -\r\n";
-					result += "Managed Heap Size Before Collections: " + CoreHelpers.pk(GC.GetTotalMemory(false)) + "\r\n";
+					result += "Managed Heap Size Before Collections: " + CoreHelpers.FormatSize(GC.GetTotalMemory(false)) + "\r\n";
 					// Forces a full collection between the two readings, so this command pauses
 					// the application.
 					GC.Collect();
-					result += "Managed Heap Size After Collections: " + CoreHelpers.pk(GC.GetTotalMemory(false)) + "\r\n";
-					result += "Unmanaged C Heap Size: " + CoreHelpers.pk(CoreHelpers.mvc()) + "\r\n";
-					result += "Unmanaged CPP Heap Size: " + CoreHelpers.pk(CoreHelpers.nvc());
+					result += "Managed Heap Size After Collections: " + CoreHelpers.FormatSize(GC.GetTotalMemory(false)) + "\r\n";
+					result += "Unmanaged C Heap Size: " + CoreHelpers.FormatSize(CoreHelpers.mvc()) + "\r\n";
+					result += "Unmanaged CPP Heap Size: " + CoreHelpers.FormatSize(CoreHelpers.nvc());
 					break;
 				}
 				case 8:
@@ -726,7 +727,7 @@ namespace App.Hubs {
 					break;
 				case 10: // favorite
 				case 11: { // fav
-					string description = CoreHelpers.lvc(action, " ");
+					string description = CoreHelpers.TextAfter(action, " ");
 		
 					AddToFavorites(description);
 					result = "This hub has been added to your favorites.";
@@ -808,7 +809,7 @@ namespace App.Hubs {
 		
 		public void focus() {
 			AssertHelper.Assert(view != null);
-			AppContext.Shared.tbb(view);
+			AppContext.Shared.FocusWindow(view);
 		}
 		
 		// Kick a user from this hub
@@ -882,7 +883,7 @@ namespace App.Hubs {
 		// returns null if foreground window is not a hub window
 		private static HubView GetActiveView() {
 			HubView vis = null;
-			ConnectionState win = AppContext.Shared.lr;
+			ConnectionState win = AppContext.Shared.CurrentConnection;
 			if (win != null && win is HubView) {
 				vis = (HubView)win;
 			}
@@ -891,7 +892,7 @@ namespace App.Hubs {
 		
 		// returns true if the foreground window is a hub window and it is not connected
 		private static bool CheckActiveDisconnected(bool silent) {
-			ConnectionState win = AppContext.Shared.lr;
+			ConnectionState win = AppContext.Shared.CurrentConnection;
 			bool result = false;
 			if (win != null && win is HubView) {
 				HubSession it = ((HubView)win).GetSession();
@@ -952,7 +953,7 @@ namespace App.Hubs {
 				int index = CoreHelpers.Random(0, connected.Count);
 				name = ((HubSession)connected[index]).GetLocalUser().getName();
 			} else {
-				name = DirectConnectApp.Shared.Preferences.vu("dcName", "guest");
+				name = DirectConnectApp.Shared.Preferences.GetString("dcName", "guest");
 			}
 			return name;
 		}
@@ -1019,7 +1020,7 @@ namespace App.Hubs {
 		
 		// used to implement remote kicking
 		public static string GetActiveUserName() {
-			ConnectionState win = AppContext.Shared.lr;
+			ConnectionState win = AppContext.Shared.CurrentConnection;
 			string nick = null;
 			if (win != null && win is HubView) {
 				nick = ((HubView)win).GetSession().SelectedUserName;
@@ -1090,7 +1091,7 @@ namespace App.Hubs {
 				var it = (HubSession)o;
 				// Every registered session is touched through its view, so this must not run while
 				// a released session is still listed.
-				it.view.usersList.qwc(info);
+				it.view.usersList.ApplySerialized(info);
 			}
 		}
 		
@@ -1186,7 +1187,7 @@ namespace App.Hubs {
 					var key = (string)entry.Key;
 					var index = (int)entry.Value;
 		
-					Image image = AppContext.Shared.MainForm.heb.Images[index];
+					Image image = AppContext.Shared.MainForm.smallImages.Images[index];
 					var scaled = new Bitmap(image, new Size(16,16));
 					Bitmap gray = ImageScaler.kfb(scaled);
 					iconIndexes[key] = index;
@@ -1216,7 +1217,7 @@ namespace App.Hubs {
 	
 				connection = user.asc();
 				Text = user.getName();
-				SubItems.Add(CoreHelpers.pk(user.bsc()));
+				SubItems.Add(CoreHelpers.FormatSize(user.bsc()));
 				SubItems.Add(description(user.csc()));
 				SubItems.Add(tag(user.csc()));
 				SubItems.Add(user.dsc());
@@ -1239,7 +1240,7 @@ namespace App.Hubs {
 			public void UpdateFrom(UserInfo user, ref long total) {
 				isOperator = user.esc();
 				connection = user.asc();
-				SubItems[1].Text = CoreHelpers.pk(user.bsc());
+				SubItems[1].Text = CoreHelpers.FormatSize(user.bsc());
 				SubItems[2].Text = description(user.csc());
 				SubItems[3].Text = tag(user.csc());
 				SubItems[4].Text = user.dsc();
@@ -1261,7 +1262,7 @@ namespace App.Hubs {
 				}
 		
 				//sort function calls
-				protected override int Compare(
+				protected override int CompareItems(
 					object a,
 					object b)
 				{
@@ -1274,13 +1275,13 @@ namespace App.Hubs {
 					if (x.isOperator != y.isOperator) {
 						ret = x.isOperator ? -1 : 1;
 					} else {
-						int sortInt = imb;
+						int sortInt = SortColumn;
 						// Column 1 holds formatted sizes, so share sorting compares the raw byte
 						// counts instead of the text.
 						if (sortInt == 1) {//sorting by share
-							ret = jmb(x.shareSize, y.shareSize);
+							ret = CompareNumbers(x.shareSize, y.shareSize);
 						}else {// sort by other column
-							ret = kmb(a,b);
+							ret = CompareText(a,b);
 						}
 					}
 		
@@ -1344,7 +1345,7 @@ namespace App.Hubs {
 			}
 
 			private string tag(string desc) {
-				string ret = CoreHelpers.ao(desc, "<", ">");
+				string ret = CoreHelpers.TagValue(desc, "<", ">");
 				if (ret != null) {
 					return "<" + ret + ">";
 				}

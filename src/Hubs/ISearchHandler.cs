@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 using App.HubConnect;
+using AppContext = App.HubConnect.AppContext;
 using eb;
 using jk;
 
@@ -51,7 +52,7 @@ namespace App.Hubs
 				{
 					// If there is no active connection, or it has no remote user or session, the
 					// click sends nothing. The remote user replaces "<selected>".
-					ConnectionState host = AppContext.Shared.ActiveConnection;
+					ConnectionState host = AppContext.Shared.CurrentConnection;
 					if (host != null)
 					{
 						string name = host.RemoteUser;
@@ -143,7 +144,7 @@ namespace App.Hubs
 			name = value;
 			updateName(); } }
 
-		private void updateName()
+		internal void updateName()
 		{
 			// For example, a container "Kick" at depth 2 shows as eight spaces followed by
 			// "<Kick>".
@@ -394,18 +395,18 @@ namespace App.Hubs
 
 			view = AppContext.Shared.createSearchTab(h);
 			view.SetSearchHandler(this);
-			view.InfoPanel.done += new EventHandler(onDrop);
+			view.InfoPanel.UpdateRequested += new EventHandler(onDrop);
 
-			IEnumerator e = AppContext.Shared.MainForm.getSearchHistory().Items.GetEnumerator();
+			IEnumerator e = AppContext.Shared.MainForm.GetSearchBox().Items.GetEnumerator();
 			while (e.MoveNext())
 				view.SearchBox.InsertItem(view.SearchBox.Items.Count, (string) e.Current);
 
 			LoadSettings();
 
 			view.ResultsList.SelectedIndexChanged += new EventHandler(OnResultSelectionChanged);
-			view.ResultsList.Sorter = new FileTypeResolver.ResultListSorter(view.ResultsList);
+			view.ResultsList.ItemComparer = new FileTypeResolver.ResultListSorter(view.ResultsList);
 
-			view.InfoPanel.update();
+			view.InfoPanel.RequestUpdate();
 		}
 
 		//
@@ -414,7 +415,7 @@ namespace App.Hubs
 
 		public void OnResultSelectionChanged(Object o, EventArgs e)
 		{
-			view.InfoPanel.update();
+			view.InfoPanel.RequestUpdate();
 		}
 
 
@@ -439,7 +440,7 @@ namespace App.Hubs
 		public void ShowQuery(ISearchHandler search, SearchQuery query)
 		{
 			SearchPanel.Shared.AddHistoryItem(view.SearchBox, query.toString());
-			view.InfoPanel.update();
+			view.InfoPanel.RequestUpdate();
 		}
 
 		public void UpdateUserTime(string user, long time)
@@ -464,7 +465,7 @@ namespace App.Hubs
 		public void Detach()
 		{
 			SearchPanel.Shared.RemoveTab(this);
-			view.InfoPanel.done -= new EventHandler(onDrop);
+			view.InfoPanel.UpdateRequested -= new EventHandler(onDrop);
 			view.ResultsList.SelectedIndexChanged -= new EventHandler(OnResultSelectionChanged);
 			// All other members dereference view, so none may be called after this.
 			view = null;
@@ -476,13 +477,13 @@ namespace App.Hubs
 
 		public void SaveSettings()
 		{
-			PreferenceStore prefs = AppSettings.systemPreferences();
-			prefs.putBool("GUISearchCHKPing.checked", view.PingCheckBox.Checked);
-			prefs.putBool("GUISearchCHKSize.checked", view.SizeCheckBox.Checked);
-			prefs.putBool("GUISearchCHKSlots.checked", view.SlotsCheckBox.Checked);
-			prefs.putBool("GUISearchCHKType.checked", view.TypeCheckBox.Checked);
-			prefs.putString("GUISearchCMBSizeType.text", view.SizeTypeCombo.Text);
-			prefs.putString("GUISearchCMBType.text", view.TypeCombo.Text);
+			PreferenceStore prefs = AppSettings.GetPreferences();
+			prefs.SetBool("GUISearchCHKPing.checked", view.PingCheckBox.Checked);
+			prefs.SetBool("GUISearchCHKSize.checked", view.SizeCheckBox.Checked);
+			prefs.SetBool("GUISearchCHKSlots.checked", view.SlotsCheckBox.Checked);
+			prefs.SetBool("GUISearchCHKType.checked", view.TypeCheckBox.Checked);
+			prefs.SetString("GUISearchCMBSizeType.text", view.SizeTypeCombo.Text);
+			prefs.SetString("GUISearchCMBType.text", view.TypeCombo.Text);
 			prefs.putLong("GUISearchByteSize", view.GetSizeLimit());
 		}
 
@@ -493,13 +494,13 @@ namespace App.Hubs
 
 		public void LoadSettings()
 		{
-			PreferenceStore prefs = AppSettings.systemPreferences();
-			view.PingCheckBox.Checked = prefs.getBool("GUISearchCHKPing.checked", true);
-			view.SizeCheckBox.Checked = prefs.getBool("GUISearchCHKSize.checked", false);
-			view.SlotsCheckBox.Checked = prefs.getBool("GUISearchCHKSlots.checked", true);
-			view.TypeCheckBox.Checked = prefs.getBool("GUISearchCHKType.checked", false);
-			view.SizeTypeCombo.Text = prefs.getString("GUISearchCMBSizeType.text", "At least");
-			view.TypeCombo.Text = prefs.getString("GUISearchCMBType.text", "Any");
+			PreferenceStore prefs = AppSettings.GetPreferences();
+			view.PingCheckBox.Checked = prefs.GetBool("GUISearchCHKPing.checked", true);
+			view.SizeCheckBox.Checked = prefs.GetBool("GUISearchCHKSize.checked", false);
+			view.SlotsCheckBox.Checked = prefs.GetBool("GUISearchCHKSlots.checked", true);
+			view.TypeCheckBox.Checked = prefs.GetBool("GUISearchCHKType.checked", false);
+			view.SizeTypeCombo.Text = prefs.GetString("GUISearchCMBSizeType.text", "At least");
+			view.TypeCombo.Text = prefs.GetString("GUISearchCMBType.text", "Any");
 			// 1048576 is 2^20 bytes and 1099511627776 is 2^40 bytes.
 			view.SetSizeLimit(prefs.getLong("GUISearchByteSize", 0L, 1099511627776L, 1048576L));
 		}
@@ -530,13 +531,13 @@ namespace App.Hubs
 			// connect message.
 			if (view.IsSearchDisabled() && SearchView.Connected)
 			{
-				view.InfoPanel.Status = "Please Wait Before Searching Again";
-				view.InfoPanel.Details = "";
+				view.InfoPanel.IdentityText = "Please Wait Before Searching Again";
+				view.InfoPanel.DescriptionText = "";
 			}
 			else if (!SearchView.Connected)
 			{
-				view.InfoPanel.Status = "Please Connect to a Hub Before Searching";
-				view.InfoPanel.Details = "";
+				view.InfoPanel.IdentityText = "Please Connect to a Hub Before Searching";
+				view.InfoPanel.DescriptionText = "";
 			}
 			else if (view.CanRetrySearch() || view.ResultsList.Items.Count > 0)
 			{
@@ -551,19 +552,19 @@ namespace App.Hubs
 					}
 					while (i.MoveNext());
 					count = view.ResultsList.SelectedItems.Count;
-					view.InfoPanel.Details = count + (count == 1 ? " Item " : " Items ") + CoreHelpers.ApproxBytes(size);
+					view.InfoPanel.DescriptionText = count + (count == 1 ? " Item " : " Items ") + CoreHelpers.FormatSize(size);
 				}
 				else
 				{
-					view.InfoPanel.Details = "";
+					view.InfoPanel.DescriptionText = "";
 				}
 				count = view.ResultsList.Items.Count;
-				view.InfoPanel.Status = (view.ResultsList.Items.Count + (count == 1 ? " Result" : " Results"));
+				view.InfoPanel.IdentityText = (view.ResultsList.Items.Count + (count == 1 ? " Result" : " Results"));
 			}
 			else
 			{
-				view.InfoPanel.Status = "Enter Your Query";
-				view.InfoPanel.Details = "";
+				view.InfoPanel.IdentityText = "Enter Your Query";
+				view.InfoPanel.DescriptionText = "";
 			}
 		}
 		
@@ -601,7 +602,7 @@ namespace App.Hubs
 					((NodeList)resultsByUser[user]).Add(r);
 					view.ResultsList.Items.Add(r);
 					
-					view.InfoPanel.update();
+					view.InfoPanel.RequestUpdate();
 					
 					view.RequestDock(69);
 				}
@@ -657,9 +658,9 @@ namespace App.Hubs
 				AppContext.Shared.setSearchTabName(handle, imposeLimit());
 				SearchPanel.Shared.execute(this, current, view.HubFilter);
 	
-				view.InfoPanel.update();
+				view.InfoPanel.RequestUpdate();
 				
-				DirectConnectApp.Shared.Preferences.putBool("pingSearchResults", view.PingCheckBox.Checked);
+				DirectConnectApp.Shared.Preferences.SetBool("pingSearchResults", view.PingCheckBox.Checked);
 			}
 			SaveSettings();
 		}
@@ -715,10 +716,10 @@ namespace App.Hubs
 			{
 				// The file name is appended directly with no separator, so the stored directory
 				// must end with one.
-				string destination = AppSettings.systemPreferences().getString("dcDownloadDirectory",
-					AppSettings.defaultDownloadPath()) + r.FileName;
+				string destination = AppSettings.GetPreferences().GetString("dcDownloadDirectory",
+					AppSettings.DefaultDownloadDirectory()) + r.FileName;
 
-				DirectConnectApp.Shared.DownloadQueue.enqueue(r.SourcePath, r.RemoteUser, r.Size, destination,
+				DirectConnectApp.Shared.DownloadQueue.QueueDownload(r.SourcePath, r.RemoteUser, r.Size, destination,
 						                     r.Detail, r.RemotePath); 
 			}
 		}
@@ -877,7 +878,7 @@ namespace App.Hubs
 				
 				Text = s;
 				SubItems.Add(result.getField(0));
-				SubItems.Add(CoreHelpers.ApproxBytes(AssertHelper.ToInt64(result.getField(2), 0L)));
+				SubItems.Add(CoreHelpers.FormatSize(AssertHelper.ToInt64(result.getField(2), 0L)));
 				SubItems.Add(t);
 				SubItems.Add(GetTypeName(result));
 				SubItems.Add(result.getField(3));
@@ -950,7 +951,7 @@ namespace App.Hubs
 			{
 				public ResultListSorter(IColumnLayout view) : base(view) {}
 
-				protected override int compare(Object a, Object b)
+				protected override int CompareItems(Object a, Object b)
 				{
 					int w = 0;
 					FileTypeResolver a_ = (FileTypeResolver) a;
@@ -964,7 +965,7 @@ namespace App.Hubs
 					}
 					else
 					{
-						switch (column)
+						switch (SortColumn)
 						{
 							case 4: 
 							{
@@ -975,15 +976,15 @@ namespace App.Hubs
 								}
 								else
 								{
-									w = base.compareDefault(a, b);
+									w = base.CompareText(a, b);
 								}
 								break;
 							}
-							case 2: w = base.compareValues(a_.size, b_.size); break;
+							case 2: w = base.CompareNumbers(a_.size, b_.size); break;
 							// Slots are compared as numbers rather than as the column text.
 							case 5: w = a_.slots - b_.slots; break;
-							case 6: w = base.compareValues(a_.pingTime, b_.pingTime); break;
-							default: w = base.compareDefault(a, b); break;
+							case 6: w = base.CompareNumbers(a_.pingTime, b_.pingTime); break;
+							default: w = base.CompareText(a, b); break;
 						}
 					}
 					return w;

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Collections;
+using eb;
 
 namespace App.Hubs
 {
@@ -37,7 +38,7 @@ namespace App.Hubs
 		{
 			// While the search box is disabled during the ten-second lock, no tab is created at
 			// all.
-			if(App.HubConnect.AppContext.Shared.MainForm.GetSearchComboBox().Enabled == false)
+			if(App.HubConnect.AppContext.Shared.MainForm.GetSearchBox().Enabled == false)
 				return;
 			
 			if(query == null)
@@ -53,18 +54,18 @@ namespace App.Hubs
 				caption = caption.Substring(0, 10);
 
 			// Create a new search tab with caption
-			SearchTab tab = new SearchTab(App.HubConnect.AppContext.Shared.CreateTabPage(caption));
+			ISearchHandler tab = new ISearchHandler(App.HubConnect.AppContext.Shared.CreateTabPage(caption));
 			tabs.Add(tab);
 			
 			if(query.Length > 0)
 			{
-				tab.PrepareQuery();
+				tab.ResetFilters();
 				// TTH-search?
 				if(query.StartsWith("TTH:"))
-					tab.SetTthMode();
+					tab.SetExactMatch();
 				
 				tab.QueryText = query;
-				tab.Start();
+				tab.RunSearch();
 			}
 		}
 
@@ -153,25 +154,25 @@ namespace App.Hubs
 		
 		public void DistributeResult(ChatMessage result)
 		{
-			foreach(SearchTab s in tabs)
-				s.post(result);
+			foreach(ISearchHandler s in tabs)
+				s.AddResult(result);
 		}
 
 		public void ResetTabs()
 		{
-			foreach(SearchTab s in tabs)
-				s.Reset();
+			foreach(ISearchHandler s in tabs)
+				s.Show();
 		}
 
 		public void ClearSearch()
 		{
 			IEnumerator		e = tabs.GetEnumerator();
 			
-			App.HubConnect.AppContext.Shared.MainForm.GetSearchComboBox().Text = "";
-			App.HubConnect.AppContext.Shared.MainForm.GetSearchComboBox().ResetSelection();
+			App.HubConnect.AppContext.Shared.MainForm.GetSearchBox().Text = "";
+			App.HubConnect.AppContext.Shared.MainForm.GetSearchBox().ResetSelection();
 			
 			while(e.MoveNext())
-				((SearchTab)e.Current).ClearSearch();
+				((ISearchHandler)e.Current).ClearQuery();
 		}
 
 		public void AddHistoryItem(App.HubConnect.HistoryComboBox comboBox, string item)
@@ -191,26 +192,26 @@ namespace App.Hubs
 			comboBox.Text = orig;
 		}
 		
-		public void execute(SearchTab sourceTab, SearchQuery query, string target)
+		public void execute(ISearchHandler sourceTab, SearchQuery query, string target)
 		{
 			AssertHelper.Assert(query != null);
 
-			AddHistoryItem(App.HubConnect.AppContext.Shared.MainForm.GetSearchComboBox(), query.GetQueryText());
+			AddHistoryItem(App.HubConnect.AppContext.Shared.MainForm.GetSearchBox(), query.GetQueryText());
 
 			IEnumerator		e = tabs.GetEnumerator();
 			
 			// The lock set here is lifted only by the poll timer, which is started after the
 			// request is sent.
-			App.HubConnect.AppContext.Shared.MainForm.EnableSearch(false);
+			App.HubConnect.AppContext.Shared.MainForm.SetConnectedState(false);
 			
 			while(e.MoveNext())
 			{
-				SearchTab tab = ((SearchTab)e.Current);
-				tab.OnSearchStarted(sourceTab, query);
+				ISearchHandler tab = ((ISearchHandler)e.Current);
+				tab.ShowQuery(sourceTab, query);
 
 				// if from gui checkbox is unchecked, we need to lock the
 				// ComboBox now
-				tab.SetSearchEnabled(false, sourceTab == tab);
+				tab.SetSearchState(false, sourceTab == tab);
 			}
 			
 			HubSession.SearchAll(query, target);
@@ -229,10 +230,10 @@ namespace App.Hubs
 			IEnumerator		e = tabs.GetEnumerator();
 			
 			while(e.MoveNext())
-				((SearchTab)e.Current).NotifyUserActivity(user, time);
+				((ISearchHandler)e.Current).UpdateUserTime(user, time);
 		}
 
-		public void RemoveTab(SearchTab s)
+		public void RemoveTab(ISearchHandler s)
 		{
 			tabs.Remove(s);
 		}
@@ -244,11 +245,11 @@ namespace App.Hubs
 			
 			// Unlock search comboboxes
 			if(tabs != null)
-				foreach(SearchTab s in tabs)
-					s.SetSearchEnabled(true, false);
+				foreach(ISearchHandler s in tabs)
+					s.SetSearchState(true, false);
 			
 			// Update FormMain
-			App.HubConnect.AppContext.Shared.MainForm.EnableSearch(App.HubConnect.SearchView.Connected);
+			App.HubConnect.AppContext.Shared.MainForm.SetConnectedState(App.HubConnect.SearchView.Connected);
 		}
 
 	}

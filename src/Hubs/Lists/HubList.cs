@@ -92,13 +92,13 @@ namespace App.Hubs.Lists
 				// Column layout is stored per list name, so two lists with the same name share one
 				// preference entry.
 				string key = "HubListController.HubList." + this.Name + ".ColumnInfo";
-				return DirectConnectApp.Shared.Preferences.vu(key, "");
+				return DirectConnectApp.Shared.Preferences.GetString(key, "");
 			}
 
 			set
 			{
 				string key = "HubListController.HubList." + this.Name + ".ColumnInfo";
-				DirectConnectApp.Shared.Preferences.uv(key, value);
+				DirectConnectApp.Shared.Preferences.SetString(key, value);
 			}
 		}
 
@@ -179,7 +179,7 @@ namespace App.Hubs.Lists
 			// BYTES values are parsed as numbers and passed to the byte formatter; PERCENT values
 			// get a trailing "%".
 			if(Type == DataType.BYTES)
-				strVal = CoreHelpers.pk(CoreHelpers.wid(val));
+				strVal = CoreHelpers.FormatSize(CoreHelpers.wid(val));
 			else if(type == DataType.PERCENT)
 				strVal = CoreHelpers.wid(val)+"%";
 
@@ -204,18 +204,18 @@ namespace App.Hubs.Lists
 
 		public HubColumnSorter(IColumnLayout view, int column, bool ascending): base(view)
 		{
-			this.imb = column;
+			this.SortColumn = column;
 			this.xkd = ascending;
 			// Applies the chosen column and direction straight away so the first display is
 			// already sorted.
-			this.ykd(imb);
+			this.ykd(SortColumn);
 		}
 
-		protected override int Compare(object a, object b)
+		protected override int CompareItems(object a, object b)
 		{
 			HubItem xa = (HubItem)a;
 			HubItem xb = (HubItem)b;
-			HubColumn c = (HubColumn)column;
+			HubColumn c = (HubColumn)xa.ListView.Columns[SortColumn];
 
 			int result = 0;
 
@@ -227,7 +227,7 @@ namespace App.Hubs.Lists
 				{
 					// The long difference only decides the sign, so the result is always -1, 0 or
 					// +1.
-					long diff = xa.GetLongValue(imb) - xb.GetLongValue(imb);
+					long diff = xa.GetLongValue(SortColumn) - xb.GetLongValue(SortColumn);
 					if(diff < 0)
 						result = -1;
 					if(diff > 0)
@@ -237,7 +237,7 @@ namespace App.Hubs.Lists
 				case HubColumn.DataType.FLOAT:
 				{
 					// If either float is NaN, neither test is true and the pair compares as equal.
-					float diff = xa.GetFloatValue(imb) - xb.GetFloatValue(imb);
+					float diff = xa.GetFloatValue(SortColumn) - xb.GetFloatValue(SortColumn);
 					if(diff < 0.0f)
 						result = -1;
 					if(diff > 0.0f)
@@ -245,7 +245,7 @@ namespace App.Hubs.Lists
 					break;
 				}
 				default:
-					result = base.kmb(a, b);
+					result = base.CompareText(a, b);
 					break;
 			}
 
@@ -494,7 +494,7 @@ namespace App.Hubs.Lists
 		{
 			this.hubItems = new ArrayList();
 
-			string blob = CoreHelpers.FileSizeHelper.readFile(path);
+			string blob = CoreHelpers.FileSizeHelper.ReadAllText(path);
 			// Splitting on '\n' alone leaves any '\r' on the last field, which is the user count.
 			string[] lines = blob.Split('\n');
 
@@ -516,7 +516,7 @@ namespace App.Hubs.Lists
 				foreach(StoredHub item in hubItems)
 					blob += item.Serialize()+"\n";
 
-				CoreHelpers.FileSizeHelper.uvb(path, blob);
+				CoreHelpers.FileSizeHelper.WriteFile(path, blob);
 			}
 		}
 
@@ -599,7 +599,7 @@ namespace App.Hubs.Lists
 			{
 				// Abs lets a file dated in the future also count as stale once it is more than a
 				// day away from now.
-				long diff = (long)System.Math.Abs(CoreHelpers.gn()-CoreHelpers.FileSizeHelper.vjd(path));
+				long diff = (long)System.Math.Abs(CoreHelpers.GetTimeSeconds()-CoreHelpers.FileSizeHelper.vjd(path));
 				if(diff > CacheLifetimeSeconds || !CoreHelpers.FileSizeHelper.fileExists(path))
 				{
 					StartDownload(callback);
@@ -673,7 +673,7 @@ namespace App.Hubs.Lists
 			{
 				// The file is emptied first, so a failed download leaves an empty file and no
 				// stale data.
-				CoreHelpers.FileSizeHelper.uvb(path, "");
+				CoreHelpers.FileSizeHelper.WriteFile(path, "");
 				System.Net.WebClient cl;
 				cl = new System.Net.WebClient();
 
@@ -688,7 +688,7 @@ namespace App.Hubs.Lists
 			catch(System.Exception e)
 			{
 				AssertHelper.LogError(e, path);
-				CoreHelpers.FileSizeHelper.uvb(path, "");
+				CoreHelpers.FileSizeHelper.WriteFile(path, "");
 			}
 
 			// The result is a non-null object on success and on failure alike, so the handler
@@ -935,7 +935,7 @@ namespace App.Hubs.Lists
 		{
 			if(!this.isLoaded)
 			{
-				long diff = (long)System.Math.Abs(CoreHelpers.gn()-CoreHelpers.FileSizeHelper.vjd(path));
+				long diff = (long)System.Math.Abs(CoreHelpers.GetTimeSeconds()-CoreHelpers.FileSizeHelper.vjd(path));
 				if(diff > CacheLifetimeSeconds || !CoreHelpers.FileSizeHelper.fileExists(path))
 				{
 					StartDownload(callback);
@@ -974,7 +974,7 @@ namespace App.Hubs.Lists
 				this.error = null;
 				try
 				{
-					string fullBlob = AssertHelper.zjd(CoreHelpers.FileSizeHelper.readFile(path));
+					string fullBlob = AssertHelper.zjd(CoreHelpers.FileSizeHelper.ReadAllText(path));
 					xrd = new XmlTextReader(new StringReader(fullBlob));
 					// With no resolver, external entities and DTDs in a downloaded file are never
 					// fetched.

@@ -199,7 +199,7 @@ get {
 			this.ContextMenu.Popup+=new EventHandler(ContextMenu_Popup);
 			// This uses the same preference key that AlwaysOnTop_Click writes, so the on-top
 			// choice persists between sessions.
-			TopMost = DirectConnectApp.Shared.Preferences.hh("GUIStatsOnTop", false);
+			TopMost = DirectConnectApp.Shared.Preferences.GetBool("GUIStatsOnTop", false);
 			this.zub.TopMost=this.TopMost;
 
 			graph.MouseMove += new MouseEventHandler(Graph_MouseMove);
@@ -215,7 +215,7 @@ get {
 				}
 			} else if (SelectedButton.Equals(MemoryButton)) {
 				if (idx >= 0 && idx < graph.Values.Length) {
-					Status=jk.CoreHelpers.pk((long)(graph.Values[idx]*134217728))+" of Memory Used";
+					Status=jk.CoreHelpers.FormatSize((long)(graph.Values[idx]*134217728))+" of Memory Used";
 				}
 			} else if (SelectedButton.Equals(DownloadButton)) {
 				if (idx >= 0 && idx < download.Length) {
@@ -258,7 +258,7 @@ get {
 		private void AlwaysOnTop_Click(object sender,EventArgs e) {
 			this.TopMost=!this.TopMost;
 			this.zub.TopMost=this.TopMost;
-			DirectConnectApp.Shared.Preferences.gk("GUIStatsOnTop", this.TopMost);
+			DirectConnectApp.Shared.Preferences.SetBool("GUIStatsOnTop", this.TopMost);
 		}
 		private void RefreshTimer_Tick(object sender, EventArgs e) {
 			// Each graph holds a history of values: CPU Utilization, 

@@ -1,0 +1,23 @@
+// Temporary skeleton (build scaffolding): replaced by the real code.
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using System.Text.RegularExpressions;
+using System.Xml;
+using jk;
+using eb;
+using App.Hubs;
+using App.HubConnect;
+using App.Hubs.Lists;
+using AppContext = App.HubConnect.AppContext;
+namespace eb {
+    public class InfoPanel : Control {
+        public string DescriptionText { get; set; }
+        public string IdentityText { get; set; }
+        public string SubtitleText { get; set; }
+        public event EventHandler UpdateRequested;
+        public void RequestUpdate() { throw new NotImplementedException(); }
+    }
+}

@@ -1,0 +1,20 @@
+// Temporary skeleton (build scaffolding): replaced by the real code.
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using System.Text.RegularExpressions;
+using System.Xml;
+using jk;
+using eb;
+using App.Hubs;
+using App.HubConnect;
+using App.Hubs.Lists;
+using AppContext = App.HubConnect.AppContext;
+namespace jk {
+    public abstract class SocketListener {
+        public abstract void Error(UdpSocket on, int code, string description);
+        public abstract void OnDataReceived(UdpSocket on, string ip, int port, string data);
+    }
+}
