@@ -204,7 +204,10 @@ namespace HubStandIn
 			else if (!user.LoggedIn)
 				return; // $Supports, $Key and $Version are accepted; anything else waits for the log-in
 			else if (name == "$GetNickList")
-				SendNickList(user);
+			{
+				user.Send(NickList(false));
+				user.Send(NickList(true));
+			}
 			else if (name == "$MyINFO")
 				MyInfo(user, command);
 			else if (name == "$To:")
@@ -284,18 +287,14 @@ namespace HubStandIn
 					user.Send(other.MyInfo);
 		}
 
-		void SendNickList(HubUser user)
+		/// <summary>"$NickList a$$b$$" of everyone logged in, or "$OpList op$$" of the operators alone.</summary>
+		string NickList(bool operatorsOnly)
 		{
-			StringBuilder nicks = new StringBuilder("$NickList ");
-			StringBuilder ops = new StringBuilder("$OpList ");
+			StringBuilder list = new StringBuilder(operatorsOnly ? "$OpList " : "$NickList ");
 			foreach (HubUser u in Online(null))
-			{
-				nicks.Append(u.Nick).Append("$$");
-				if (operators.Contains(u.Nick))
-					ops.Append(u.Nick).Append("$$");
-			}
-			user.Send(nicks.ToString());
-			user.Send(ops.ToString());
+				if (!operatorsOnly || operators.Contains(u.Nick))
+					list.Append(u.Nick).Append("$$");
+			return list.ToString();
 		}
 
 		/// <summary>"$MyINFO $ALL nick ...": kept and broadcast; an operator's first one also sends the $OpList.</summary>
@@ -307,13 +306,7 @@ namespace HubStandIn
 			user.MyInfo = command;
 			Broadcast(command, null);
 			if (first && operators.Contains(user.Nick))
-			{
-				StringBuilder ops = new StringBuilder("$OpList ");
-				foreach (HubUser u in Online(null))
-					if (operators.Contains(u.Nick))
-						ops.Append(u.Nick).Append("$$");
-				Broadcast(ops.ToString(), null);
-			}
+				Broadcast(NickList(true), null);
 		}
 
 		/// <summary>"$SR ...\x05target": the result goes to target without the trailing "\x05target".</summary>
