@@ -14,7 +14,10 @@ namespace ReporterStandIn
 			string version = args.Length > 0 ? args[0] : "";
 			string report = args.Length > 1 ? args[1] : "";
 			string line = version + "\t" + report;
-			string log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "reports.log");
+			// Started as "...\DCReporter.exe" under Mono, the backslash is part of the file name,
+			// so the folder is taken from the path with its backslashes made separators.
+			string exe = typeof(Program).Assembly.Location.Replace('\\', Path.DirectorySeparatorChar);
+			string log = Path.Combine(Path.GetDirectoryName(exe), "reports.log");
 			File.AppendAllText(log, line + Environment.NewLine);
 			Console.WriteLine(line);
 			return 0;
