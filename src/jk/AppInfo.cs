@@ -1,20 +1,28 @@
-// Temporary skeleton (build scaffolding): replaced by the real code.
-using System;
-using System.Collections;
-using System.ComponentModel;
-using System.Drawing;
-using System.Windows.Forms;
-using System.Text.RegularExpressions;
-using System.Xml;
-using jk;
-using eb;
-using App.Hubs;
-using App.HubConnect;
-using App.Hubs.Lists;
-using AppContext = App.HubConnect.AppContext;
-namespace jk {
-    public static class AppInfo {
-        public static string Version() { throw new NotImplementedException(); }
-        public static int RegisterIpcMessage(int windowHandle) { throw new NotImplementedException(); }
-    }
+namespace jk
+{
+	/// <summary>
+	/// The program's version and its window message for waking the UI thread.
+	/// </summary>
+	public static class AppInfo
+	{
+		private const string VersionText = "1.0";
+
+		/// <summary>
+		/// The version written into crash reports and passed to the reporter.
+		/// </summary>
+		public static string Version()
+		{
+			return VersionText;
+		}
+
+		/// <summary>
+		/// Registers a window message by which the core wakes the given window. No core thread
+		/// posts window messages here (the transfer timer drives the same work), so no message is
+		/// registered and 0 ("no message") is returned.
+		/// </summary>
+		public static int RegisterIpcMessage(int windowHandle)
+		{
+			return 0;
+		}
+	}
 }
