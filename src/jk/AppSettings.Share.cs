@@ -22,17 +22,16 @@ namespace jk
 		}
 
 		/// <summary>
-		/// The number of bytes in the given shared folders (name -> folder), as decimal text for
-		/// UserInfo.SetSpeed, which announces it in $MyINFO.
+		/// The upload slots announced in our client tag (UserInfo.SetSpeed): those of the
+		/// preferences, or "0" while no folder is shared.
 		/// </summary>
 		public static string InferSpeed(Hashtable dirs)
 		{
-			long total = 0;
-			foreach (DictionaryEntry entry in dirs)
+			if (dirs.Count == 0)
 			{
-				total += FolderSize((string) entry.Value);
+				return "0";
 			}
-			return total.ToString();
+			return "" + GetPreferences().GetInt("dcMaxUploads", 1, 32, 4);
 		}
 
 		private static long FolderSize(string folder)
@@ -40,7 +39,7 @@ namespace jk
 			long total = 0;
 			try
 			{
-				foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+				foreach (string file in Directory.GetFiles(CoreHelpers.NativePath(folder), "*", SearchOption.AllDirectories))
 				{
 					total += new FileInfo(file).Length;
 				}

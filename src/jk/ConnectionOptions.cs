@@ -203,7 +203,8 @@ namespace jk
 		{
 			try
 			{
-				return File.Exists(file.localPath) ? new FileInfo(file.localPath).Length : 0;
+				string path = CoreHelpers.NativePath(file.localPath);
+				return File.Exists(path) ? new FileInfo(path).Length : 0;
 			}
 			catch (Exception)
 			{
@@ -797,11 +798,12 @@ namespace jk
 		/// </summary>
 		internal void DownloadFinished(TransferFile entry)
 		{
+			string source = CoreHelpers.NativePath(entry.localPath);
 			string target = entry.localPath;
-			string below = RelativeTo(this.downloadDir, entry.localPath);
+			string below = RelativeTo(CoreHelpers.NativePath(this.downloadDir), source);
 			if (below != null && this.completeDir.Length > 0)
 			{
-				target = Path.Combine(this.completeDir, below);
+				target = Path.Combine(CoreHelpers.NativePath(this.completeDir), below);
 				try
 				{
 					Directory.CreateDirectory(Path.GetDirectoryName(target));
@@ -809,7 +811,7 @@ namespace jk
 					{
 						File.Delete(target);
 					}
-					File.Move(entry.localPath, target);
+					File.Move(source, target);
 				}
 				catch (Exception)
 				{
@@ -855,8 +857,8 @@ namespace jk
 			{
 				return null;
 			}
-			string root = Path.GetFullPath(folder).Replace('\\', '/').TrimEnd('/') + "/";
-			string full = Path.GetFullPath(path).Replace('\\', '/');
+			string root = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+			string full = Path.GetFullPath(path);
 			return full.StartsWith(root, StringComparison.OrdinalIgnoreCase) ? full.Substring(root.Length) : null;
 		}
 		#endregion
@@ -941,7 +943,8 @@ namespace jk
 		#region ticks
 		/// <summary>
 		/// Runs on the UI thread: hands the connections' news to the status listener, updates the
-		/// rates and asks users with queued files for a connection.
+		/// rates and the share size we announce, and asks users with queued files for a
+		/// connection.
 		/// </summary>
 		public void Tick()
 		{
@@ -970,6 +973,10 @@ namespace jk
 						peer.UpdateRate(seconds);
 					}
 					this.lastRates = now;
+					if (this.share != null && this.share.WaitReady(0))
+					{
+						this.localUser.SetShareSize(this.share.TotalSize);
+					}
 				}
 				ArrayList users = new ArrayList(this.queueUsers);
 				users.AddRange(this.listWanted.Keys);

@@ -287,10 +287,11 @@ namespace jk
 		/// </summary>
 		private string Download(TransferFile entry)
 		{
+			string path = CoreHelpers.NativePath(entry.localPath);
 			long start = 0;
-			if (File.Exists(entry.localPath))
+			if (File.Exists(path))
 			{
-				start = new FileInfo(entry.localPath).Length;
+				start = new FileInfo(path).Length;
 			}
 			if (entry.size > 0 && start >= entry.size)
 			{
@@ -310,8 +311,8 @@ namespace jk
 				current.size = start + range[1];
 				this.lastPosition = start;
 				this.Current = current;
-				Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(entry.localPath)));
-				using (FileStream file = new FileStream(entry.localPath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read))
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+				using (FileStream file = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read))
 				{
 					file.SetLength(start);
 					file.Seek(start, SeekOrigin.Begin);

@@ -50,7 +50,7 @@ namespace jk
 			{
 				foreach (DictionaryEntry entry in this.folders)
 				{
-					this.ScanFolder((string) entry.Value, (string) entry.Key);
+					this.ScanFolder(CoreHelpers.NativePath((string) entry.Value), (string) entry.Key);
 				}
 				foreach (SharedFile file in this.files)
 				{
