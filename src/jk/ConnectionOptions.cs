@@ -70,7 +70,8 @@ namespace jk
 		#region settings
 		/// <summary>
 		/// Reads the transfer preferences: upload slots, active or passive mode, the listening port
-		/// and address of the connection settings, the download and completed folders.
+		/// and address of the connection settings, the download and completed folders. In active
+		/// mode we listen for peers from now on.
 		/// </summary>
 		public void ApplySettings()
 		{
@@ -89,6 +90,16 @@ namespace jk
 					this.tcpListener = null;
 				}
 				this.listenPort = port;
+			}
+			if (!this.passive)
+			{
+				try
+				{
+					this.Listen();
+				}
+				catch (SocketException)
+				{
+				}
 			}
 		}
 

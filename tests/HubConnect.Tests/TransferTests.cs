@@ -1,0 +1,363 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using App.Hubs;
+using eb.gbb;
+using jk;
+using Xunit;
+
+namespace HubConnect.Tests
+{
+	/// <summary>
+	/// The transfer engine: two (or three) engines, each with its own share, folders, preferences
+	/// and HubClient, meet on the hub stand-in at 127.0.0.1. The collection keeps tests that set
+	/// AppSettings' static state from running at the same time.
+	/// </summary>
+	[Collection("AppSettings")]
+	public class TransferTests : IDisposable
+	{
+		private readonly string temp;
+		private readonly HubStandIn.HubServer hub;
+		private readonly ArrayList peers = new ArrayList();
+		private readonly TestClient client = new TestClient();
+
+		public TransferTests()
+		{
+			temp = Path.Combine(Path.GetTempPath(), "xfer-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(temp);
+			hub = new HubStandIn.HubServer(0, null);
+			hub.Start();
+			AppSettings.SetClient(client);
+		}
+
+		public void Dispose()
+		{
+			foreach (Peer peer in peers)
+			{
+				peer.Hub.otc();
+				peer.Engine.shutdown();
+			}
+			hub.Stop();
+			try
+			{
+				Directory.Delete(temp, true);
+			}
+			catch (IOException)
+			{
+			}
+		}
+
+		private class TestClient : AppSettings.ClientBase
+		{
+			public AppSettings.SearchTree Tree;
+			public string TreeUser;
+			public override void ReportAssertion(string message) { }
+			public override void HandleUserEvent(string user, string hubTitle, string address) { }
+			public override string GetStatusText() { return ""; }
+			public override void ShowBrowser(AppSettings.SearchTree tree, string user) { Tree = tree; TreeUser = user; }
+		}
+
+		private class Events : IHubEvents
+		{
+			public ArrayList Results = new ArrayList();
+			public Hashtable Users = new Hashtable();
+			public override void OnConnected() { }
+			public override void OnDisconnected() { }
+			public override void OnRedirected(string address) { }
+			public override void ShowSystemMessage(string text) { }
+			public override void OnNameChanged(string name) { }
+			public override void OnUserJoined(UserInfo user) { Users[user.getName()] = user; }
+			public override void OnUserLeft(UserInfo user) { }
+			public override void SyncUsers(Hashtable current) { foreach (DictionaryEntry e in current) Users[e.Key] = e.Value; }
+			public override void OnUserUpdated(UserInfo user) { }
+			public override void OnSearchResponse(ChatMessage response) { Results.Add(response); }
+			public override void OnChatMessage(ChatMessage message) { }
+			public override void OnPrivateMessage(ChatMessage message) { }
+			public override void OnPasswordRequired(string hubTitle, string defaultPassword) { }
+			public override void OnOperatorGranted() { }
+			public override void OnOperatorRevoked() { }
+			public override int CountUsersByFlags(int options) { return 0; }
+		}
+
+		private class Listener : IStatusListener
+		{
+			public ArrayList Queued = new ArrayList();
+			public ArrayList Finished = new ArrayList();
+			public override void RefreshUserStatus(string user) { }
+			public override void OnTransferAdded(TransferFile file, bool atFront)
+			{
+				if (file.cad())
+					Queued.Insert(atFront ? 0 : Queued.Count, file.mxc());
+				else
+					Finished.Add(file);
+			}
+			public override void OnTransferRemoved(TransferFile file) { Queued.Remove(file.mxc()); }
+		}
+
+		private class Peer
+		{
+			public string Folder;
+			public ConnectionOptions Engine;
+			public HubClient Hub;
+			public Events Events = new Events();
+			public Listener Listener = new Listener();
+			public string Downloads { get { return Path.Combine(Folder, "downloads") + Path.DirectorySeparatorChar; } }
+			public string Complete { get { return Path.Combine(Folder, "complete") + Path.DirectorySeparatorChar; } }
+		}
+
+		/// <summary>
+		/// An engine for nick with its own preferences (prefs: extra key=value lines) and a shared
+		/// folder "Share" holding the given files (name -> bytes).
+		/// </summary>
+		private Peer MakeEngine(string nick, bool passive, string prefs, Hashtable files)
+		{
+			Peer peer = new Peer();
+			peer.Folder = Path.Combine(temp, nick);
+			string shared = Path.Combine(peer.Folder, "share");
+			Directory.CreateDirectory(shared);
+			foreach (DictionaryEntry file in files)
+			{
+				string path = Path.Combine(shared, (string) file.Key);
+				Directory.CreateDirectory(Path.GetDirectoryName(path));
+				File.WriteAllBytes(path, (byte[]) file.Value);
+			}
+			string defaults = Path.Combine(peer.Folder, "DefaultPrefs.config");
+			File.WriteAllText(defaults, "dcDownloadDirectory=" + peer.Downloads + "\ndcCompletedTransfersDir=" + peer.Complete
+				+ "\nActiveMode=" + (passive ? "false" : "true") + "\n" + prefs);
+			AppSettings.Initialize(Path.Combine(peer.Folder, "config") + Path.DirectorySeparatorChar, peer.Downloads);
+			AppSettings.SetPreferences(new PreferenceStore(AppSettings.PreferencesDirectory(), defaults, false));
+			UserInfo user = new UserInfo(nick);
+			user.SetPassive(passive);
+			Hashtable dirs = new Hashtable();
+			dirs["Share"] = shared;
+			peer.Engine = new ConnectionOptions(dirs, null, user);
+			peer.Engine.SetDirectories(dirs);
+			peer.Engine.SetStatusListener(peer.Listener);
+			peer.Hub = new HubClient(peer.Events, user, peer.Engine);
+			peer.Hub.connect(new HubAddress("127.0.0.1:" + hub.Port, 411));
+			peers.Add(peer);
+			return peer;
+		}
+
+		/// <summary>
+		/// Pumps every hub client and engine (as the UI timers do) until done() holds; fails after
+		/// the deadline.
+		/// </summary>
+		private void PumpUntil(Func<bool> done, int seconds)
+		{
+			DateTime deadline = DateTime.Now.AddSeconds(seconds);
+			while (!done())
+			{
+				Assert.True(DateTime.Now < deadline, "timed out");
+				foreach (Peer peer in peers)
+				{
+					peer.Hub.wsc();
+					peer.Engine.Tick();
+				}
+				System.Threading.Thread.Sleep(20);
+			}
+		}
+
+		private static byte[] Content(int length, int seed)
+		{
+			byte[] data = new byte[length];
+			new Random(seed).NextBytes(data);
+			return data;
+		}
+
+		private static Hashtable Files(params object[] pairs)
+		{
+			Hashtable files = new Hashtable();
+			for (int i = 0; i < pairs.Length; i += 2)
+				files[pairs[i]] = pairs[i + 1];
+			return files;
+		}
+
+		/// <summary>
+		/// Two engines logged in to the hub, seeing each other.
+		/// </summary>
+		private Peer[] Pair(bool downloaderPassive, Hashtable files, string uploaderPrefs)
+		{
+			Peer alice = MakeEngine("alice", downloaderPassive, "", new Hashtable());
+			Peer bob = MakeEngine("bob", false, uploaderPrefs, files);
+			PumpUntil(() => alice.Events.Users.ContainsKey("bob") && bob.Events.Users.ContainsKey("alice"), 20);
+			return new Peer[] { alice, bob };
+		}
+
+		[Fact]
+		public void BrowsingGivesTheUsersTree()
+		{
+			Peer[] p = Pair(false, Files("a.txt", Content(10, 1), Path.Combine("sub", "b.bin"), Content(300, 2)), "");
+			p[0].Hub.dvc("bob");
+			PumpUntil(() => client.Tree != null, 20);
+
+			Assert.Equal("bob", client.TreeUser);
+			AppSettings.SearchTree.ChildEnumerator top = new AppSettings.SearchTree.ChildEnumerator(client.Tree);
+			Assert.True(top.MoveNext());
+			AppSettings.SearchTree share = top.Current();
+			Assert.False(top.MoveNext());
+			Assert.Equal("Share", share.getName());
+			Assert.Equal(310, share.GetSize());
+			Hashtable found = new Hashtable();
+			AppSettings.SearchTree.ChildEnumerator children = new AppSettings.SearchTree.ChildEnumerator(share);
+			while (children.MoveNext())
+				found[children.Current().getName()] = children.Current();
+			AppSettings.SearchTree sub = (AppSettings.SearchTree) found["sub"];
+			Assert.True(sub.IsDirectory());
+			Assert.Equal(10, ((AppSettings.SearchTree) found["a.txt"]).GetSize());
+			AppSettings.SearchTree.ChildEnumerator inSub = new AppSettings.SearchTree.ChildEnumerator(sub);
+			Assert.True(inSub.MoveNext());
+			Assert.Equal(@"Share\sub\b.bin", inSub.Current().GetPath());
+			Assert.Equal(300, inSub.Current().GetSize());
+			Assert.Same(share, inSub.Current().getParent().getParent());
+
+			AppSettings.SearchTree folders = AppSettings.SearchTree.CopyFolders(client.Tree);
+			AppSettings.SearchTree.ChildEnumerator copy = new AppSettings.SearchTree.ChildEnumerator(folders);
+			copy.MoveNext();
+			AppSettings.SearchTree.ChildEnumerator copied = new AppSettings.SearchTree.ChildEnumerator(copy.Current());
+			Assert.True(copied.MoveNext() && copied.dir());
+			Assert.Same(sub, copied.Current().GetOriginal());
+			Assert.False(copied.MoveNext());
+		}
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void QueuedFileDownloadsWholeIntoComplete(bool passive)
+		{
+			byte[] data = Content(3000000, 3);
+			Peer[] p = Pair(passive, Files("big.bin", data), "");
+			p[0].Engine.QueueDownload(@"Share\big.bin", "bob", data.Length, p[0].Downloads + "big.bin", null, null);
+			PumpUntil(() => p[0].Listener.Finished.Count > 0, 30);
+
+			TransferFile done = (TransferFile) p[0].Listener.Finished[0];
+			Assert.True(done.sxc());
+			Assert.Equal(Path.Combine(p[0].Complete, "big.bin"), done.GetLocalPath());
+			Assert.Equal(data, File.ReadAllBytes(done.GetLocalPath()));
+			Assert.False(File.Exists(p[0].Downloads + "big.bin"));
+			Assert.Empty(p[0].Listener.Queued);
+			Assert.Equal(data.Length, p[0].Engine.TotalDownloaded());
+			PumpUntil(() => p[1].Listener.Finished.Count > 0, 10);
+			Assert.True(((TransferFile) p[1].Listener.Finished[0]).kzc());
+		}
+
+		[Fact]
+		public void PartialFileResumes()
+		{
+			byte[] data = Content(200000, 4);
+			Peer[] p = Pair(false, Files("part.bin", data), "");
+			// The first half is already here (as zeros, so a fresh download would show).
+			Directory.CreateDirectory(p[0].Downloads);
+			File.WriteAllBytes(p[0].Downloads + "part.bin", new byte[100000]);
+			p[0].Engine.QueueDownload(@"Share\part.bin", "bob", data.Length, p[0].Downloads + "part.bin", null, null);
+			PumpUntil(() => p[0].Listener.Finished.Count > 0, 30);
+
+			byte[] got = File.ReadAllBytes(Path.Combine(p[0].Complete, "part.bin"));
+			Assert.Equal(data.Length, got.Length);
+			for (int i = 0; i < data.Length; i++)
+				Assert.Equal(i < 100000 ? 0 : data[i], got[i]);
+			Assert.Equal(100000, p[0].Engine.TotalDownloaded());
+		}
+
+		[Fact]
+		public void SearchFindsSharedFileWithSizeAndHash()
+		{
+			Peer[] p = Pair(true, Files("holiday-photo.jpg", Content(4321, 5), "other.txt", Content(7, 6)), "");
+			PumpUntil(() => p[1].Hub.rn().bsc() == 4328, 20);
+			p[0].Hub.fvc(new SearchQuery("holiday photo"));
+			PumpUntil(() => p[0].Events.Results.Count > 0, 20);
+
+			ChatMessage result = (ChatMessage) p[0].Events.Results[0];
+			Assert.Equal("bob", result.getField(0));
+			Assert.Equal(@"Share\holiday-photo.jpg", result.getField(1));
+			Assert.Equal("4321", result.getField(2));
+			string hash = CoreHelpers.TextBefore(result.getField(4), " (");
+			Assert.StartsWith("TTH:", hash);
+
+			p[0].Events.Results.Clear();
+			p[0].Hub.fvc(new SearchQuery(hash));
+			PumpUntil(() => p[0].Events.Results.Count > 0, 20);
+			Assert.Equal(@"Share\holiday-photo.jpg", ((ChatMessage) p[0].Events.Results[0]).getField(1));
+		}
+
+		[Fact]
+		public void FullUploadSlotMakesTheNextRequestWait()
+		{
+			byte[] big = Content(40000000, 7);
+			int port = FreePort();
+			Peer[] p = Pair(false, Files("big.bin", big, "small.bin", Content(5000, 8)), "dcMaxUploads=1\nDownloadPort=" + port + "\n");
+
+			// A bare peer takes bob's only slot and reads nothing, so the upload stalls.
+			using (TcpClient raw = new TcpClient("127.0.0.1", port))
+			{
+				NetworkStream stream = raw.GetStream();
+				string myLock = NmdcLock.MakeLock();
+				Write(stream, "$MyNick carol|$Lock " + myLock + "|");
+				string reply = ReadUntil(stream, "$Key ");
+				string theirLock = CoreHelpers.TextBefore(CoreHelpers.TextAfter(reply, "$Lock "), " Pk=");
+				Write(stream, "$Direction Download 40000|$Key " + NmdcLock.ToKey(theirLock) + "|$ADCGET file Share/big.bin 0 -1|");
+				PumpUntil(() => p[1].Engine.azc(1) == 1, 10);
+
+				p[0].Engine.QueueDownload(@"Share\small.bin", "bob", 5000, p[0].Downloads + "small.bin", null, null);
+				DateTime wait = DateTime.Now.AddSeconds(4);
+				PumpUntil(() => DateTime.Now > wait, 10);
+				Assert.Empty(p[0].Listener.Finished);
+				Assert.Equal(1, p[0].Listener.Queued.Count);
+			}
+			PumpUntil(() => p[0].Listener.Finished.Count > 0, 30);
+			Assert.Equal(0, p[1].Engine.azc(1));
+		}
+
+		private static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint) probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		private static void Write(NetworkStream stream, string text)
+		{
+			byte[] data = Encoding.GetEncoding(28591).GetBytes(text);
+			stream.Write(data, 0, data.Length);
+		}
+
+		private static string ReadUntil(NetworkStream stream, string marker)
+		{
+			StringBuilder text = new StringBuilder();
+			stream.ReadTimeout = 10000;
+			while (text.ToString().IndexOf(marker) < 0 || !text.ToString().EndsWith("|"))
+				text.Append((char) stream.ReadByte());
+			return text.ToString();
+		}
+
+		[Fact]
+		public void QueueKeepsItsOrderAndSurvivesARestart()
+		{
+			Peer alice = MakeEngine("alice", false, "", new Hashtable());
+			ConnectionOptions engine = alice.Engine;
+			foreach (string name in new string[] { "a", "b", "c", "d" })
+				engine.QueueDownload(@"Share\" + name, "nobody", 10, alice.Downloads + name, name == "d" ? "TTH:ABC" : null, null);
+			engine.QueueDownload(@"Share\a", "nobody", 10, alice.Downloads + "a", null, null);
+			engine.vzc("nobody", new ArrayList(new string[] { @"Share\d", @"Share\b", @"Share\a" }));
+			engine.ozc("nobody", @"Share\b");
+			engine.xad("nobody", true);
+			Assert.True(engine.yxc("nobody"));
+			Assert.Equal(new string[] { @"Share\a", @"Share\c", @"Share\d" }, alice.Listener.Queued.ToArray());
+			engine.shutdown();
+
+			ConnectionOptions again = new ConnectionOptions(new Hashtable(), null, new UserInfo("alice"));
+			Listener listener = new Listener();
+			again.SetStatusListener(listener);
+			Assert.Equal(new string[] { @"Share\d", @"Share\a", @"Share\c" }, listener.Queued.ToArray());
+			Assert.True(again.yxc("nobody"));
+			again.qzc("nobody");
+			Assert.Empty(listener.Queued);
+			again.shutdown();
+		}
+	}
+}
