@@ -31,6 +31,7 @@ namespace jk
 		private volatile bool closed;
 		private long lastPosition;
 		private int retrySeconds = -1;
+		private bool hasSlot;
 
 		/// <summary>The peer's nick, once it sent $MyNick.</summary>
 		internal string Nick;
@@ -101,7 +102,6 @@ namespace jk
 
 		private void Run()
 		{
-			bool slot = false;
 			try
 			{
 				if (this.client == null)
@@ -123,7 +123,7 @@ namespace jk
 				}
 				else
 				{
-					slot = this.UploadAll();
+					this.UploadAll();
 				}
 			}
 			catch (Exception)
@@ -131,7 +131,7 @@ namespace jk
 			}
 			finally
 			{
-				if (slot)
+				if (this.hasSlot)
 				{
 					this.engine.ReleaseSlot();
 				}
@@ -376,11 +376,11 @@ namespace jk
 
 		#region uploads
 		/// <summary>
-		/// Serves the peer's requests until it closes; returns true if an upload slot was taken.
+		/// Serves the peer's requests until it closes; the upload slot taken for the first file
+		/// stays with the connection.
 		/// </summary>
-		private bool UploadAll()
+		private void UploadAll()
 		{
-			bool slot = false;
 			while (!this.closed)
 			{
 				string[] parts = Encoding.UTF8.GetString(this.ReadCommand()).Split(' ');
@@ -411,19 +411,18 @@ namespace jk
 					this.Send("$Error File Not Available|");
 					continue;
 				}
-				if (!slot)
+				if (!this.hasSlot)
 				{
 					if (!this.engine.TakeSlot(this.Nick))
 					{
 						this.Send("$MaxedOut|");
-						return false;
+						return;
 					}
-					slot = true;
+					this.hasSlot = true;
 				}
 				count = count < 0 ? shared.Size - start : Math.Min(count, shared.Size - start);
 				this.Upload(shared, parts[2], start, count);
 			}
-			return slot;
 		}
 
 		private void Upload(ShareIndex.SharedFile shared, string escapedName, long start, long count)

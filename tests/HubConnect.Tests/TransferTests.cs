@@ -305,19 +305,32 @@ namespace HubConnect.Tests
 				DateTime wait = DateTime.Now.AddSeconds(4);
 				PumpUntil(() => DateTime.Now > wait, 10);
 				Assert.Empty(p[0].Listener.Finished);
-				Assert.Equal(1, p[0].Listener.Queued.Count);
+				Assert.Single(p[0].Listener.Queued);
 			}
 			PumpUntil(() => p[0].Listener.Finished.Count > 0, 30);
 			Assert.Equal(0, p[1].Engine.azc(1));
 		}
 
+		/// <summary>
+		/// A free port that the connection settings accept (they clamp it to at most 32000).
+		/// </summary>
 		private static int FreePort()
 		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint) probe.LocalEndpoint).Port;
-			probe.Stop();
-			return port;
+			Random random = new Random();
+			while (true)
+			{
+				int port = random.Next(20000, 32000);
+				try
+				{
+					TcpListener probe = new TcpListener(IPAddress.Any, port);
+					probe.Start();
+					probe.Stop();
+					return port;
+				}
+				catch (SocketException)
+				{
+				}
+			}
 		}
 
 		private static void Write(NetworkStream stream, string text)
