@@ -24,10 +24,12 @@ namespace HubConnect.Tests
 
 		public CoreTests()
 		{
+			// The program's folders live under the application-data folder: keep them out of the
+			// real home, in a folder that stays for the whole test run.
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME",
+				Path.Combine(Path.GetTempPath(), "HubConnect.Tests.config"));
 			temp = Path.Combine(Path.GetTempPath(), "core-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(temp);
-			// The program's folders live under the application-data folder; keep them in temp.
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", temp);
 		}
 
 		public void Dispose()
