@@ -561,7 +561,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
     }
 
     /// <summary>
-    /// Hubs are always opened on port 411, regardless of any port written in addr.
+    /// A hub address without a port is opened on port 411.
     /// </summary>
     public void OpenHub( string addr ) {
 	    int tab = AppContext.Shared.AddHubTab(addr);
