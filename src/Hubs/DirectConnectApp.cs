@@ -192,6 +192,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 				 @"\Direct Connect Downloads\" );
 
 	    AssertHelper.RegisterProtocol( "dchub", "Direct Connect Protocol" );
+	    LaunchReporter( false );
 	    
 	    new DirectConnectApp();
 	    	    

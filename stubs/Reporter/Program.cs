@@ -1,7 +1,8 @@
 // Stand-in for the crash reporter program (DCReporter.exe beside HubConnect.exe) that
 // DirectConnectApp.LaunchReporter starts with two quoted arguments: the program's version and the
 // path of its crash report. Instead of sending the report anywhere, it appends a line
-// "version<TAB>report path" to reports.log beside itself and prints the same line.
+// "version<TAB>report path" and the report itself to reports.log beside itself, prints the line and
+// deletes the report, as a sent report is gone from the next start.
 using System;
 using System.IO;
 
@@ -18,7 +19,10 @@ namespace ReporterStandIn
 			// so the folder is taken from the path with its backslashes made separators.
 			string exe = typeof(Program).Assembly.Location.Replace('\\', Path.DirectorySeparatorChar);
 			string log = Path.Combine(Path.GetDirectoryName(exe), "reports.log");
-			File.AppendAllText(log, line + Environment.NewLine);
+			string path = report.Replace('\\', Path.DirectorySeparatorChar);
+			File.AppendAllText(log, line + Environment.NewLine + (File.Exists(path) ? File.ReadAllText(path) : ""));
+			if (File.Exists(path))
+				File.Delete(path);
 			Console.WriteLine(line);
 			return 0;
 		}
