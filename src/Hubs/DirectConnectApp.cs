@@ -192,6 +192,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 				 @"\Direct Connect Downloads\" );
 
 	    AssertHelper.RegisterProtocol( "dchub", "Direct Connect Protocol" );
+	    LaunchReporter( false );
 	    
 	    new DirectConnectApp();
 	    	    
@@ -561,7 +562,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
     }
 
     /// <summary>
-    /// Hubs are always opened on port 411, regardless of any port written in addr.
+    /// A hub address without a port is opened on port 411.
     /// </summary>
     public void OpenHub( string addr ) {
 	    int tab = AppContext.Shared.AddHubTab(addr);
