@@ -32,7 +32,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	// Windows Forms and the clipboard and drag-and-drop COM calls need a single-threaded
 	// apartment. The attribute is repeated here so the setting holds even if the attribute is not
 	// applied.
-	Thread.CurrentThread.ApartmentState = ApartmentState.STA;
+	Thread.CurrentThread.TrySetApartmentState( ApartmentState.STA );
 	CoreHelpers.init();
 	int result = -1;
 	
@@ -244,7 +244,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	    try {
 		string key = (string) ((DictionaryEntry) iter.Current).Key;
 		string file = (string) ((DictionaryEntry) iter.Current).Value;
-		Image image = Image.FromFile( dir + @"Emoticons\" + file );
+		Image image = Image.FromStream( File.OpenRead( dir + @"Emoticons\" + file ) );
 		
 		m_emoticons.Add( key, image );
 	    } catch {}

@@ -28,7 +28,7 @@ namespace App.Hubs
 
 			public MenuItem(OpMenuItem cmd) : base()
 			{
-				Icon = AssertHelper.LoadBitmap(cmd.IconPath);
+				Icon = AssertHelper.LoadImage(cmd.IconPath);
 				Text = cmd.Name;
 				user = cmd.TargetUser;
 				message = cmd.Command;

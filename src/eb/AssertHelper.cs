@@ -219,14 +219,6 @@ namespace eb
 
 #region images and fonts
 		/// <summary>
-		/// An image file as a Bitmap, or null when it cannot be read. The file is not kept open.
-		/// </summary>
-		public static Image LoadBitmap(string path)
-		{
-			return LoadImage(path);
-		}
-
-		/// <summary>
 		/// An image file, or null when it cannot be read. The file is not kept open.
 		/// </summary>
 		public static Image LoadImage(string path)
