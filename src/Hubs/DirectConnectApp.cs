@@ -32,7 +32,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	// Windows Forms and the clipboard and drag-and-drop COM calls need a single-threaded
 	// apartment. The attribute is repeated here so the setting holds even if the attribute is not
 	// applied.
-	Thread.CurrentThread.ApartmentState = ApartmentState.STA;
+	Thread.CurrentThread.TrySetApartmentState( ApartmentState.STA );
 	CoreHelpers.init();
 	int result = -1;
 	
@@ -192,6 +192,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 				 @"\Direct Connect Downloads\" );
 
 	    AssertHelper.RegisterProtocol( "dchub", "Direct Connect Protocol" );
+	    LaunchReporter( false );
 	    
 	    new DirectConnectApp();
 	    	    
@@ -243,7 +244,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	    try {
 		string key = (string) ((DictionaryEntry) iter.Current).Key;
 		string file = (string) ((DictionaryEntry) iter.Current).Value;
-		Image image = Image.FromFile( dir + @"Emoticons\" + file );
+		Image image = Image.FromStream( File.OpenRead( dir + @"Emoticons\" + file ) );
 		
 		m_emoticons.Add( key, image );
 	    } catch {}
@@ -561,7 +562,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
     }
 
     /// <summary>
-    /// Hubs are always opened on port 411, regardless of any port written in addr.
+    /// A hub address without a port is opened on port 411.
     /// </summary>
     public void OpenHub( string addr ) {
 	    int tab = AppContext.Shared.AddHubTab(addr);
