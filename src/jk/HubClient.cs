@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using App.Hubs;
 using eb.gbb;
@@ -48,6 +49,10 @@ namespace jk {
 		}
 
 		private const string ClientVersion = "2.0";
+
+		/// <summary>The hubs' text encoding: Windows-1252, or Latin-1 where it is missing.</summary>
+		internal static readonly Encoding Wire = WireEncoding();
+		private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 		private static readonly object TcpConnected = new object();
 		private static readonly object TcpClosed = new object();
 
@@ -104,7 +109,7 @@ namespace jk {
 				string pending = "";
 				int n;
 				while ((n = c.stream.Read(buffer, 0, buffer.Length)) > 0) {
-					string[] parts = (pending + UdpSocket.Wire.GetString(buffer, 0, n)).Split('|');
+					string[] parts = (pending + Wire.GetString(buffer, 0, n)).Split('|');
 					pending = parts[parts.Length - 1];
 					lock (c.inbox) {
 						for (int i = 0; i < parts.Length - 1; i++) {
@@ -224,11 +229,14 @@ namespace jk {
 
 		/// <summary>Sends command + "|" to the hub, if connected.</summary>
 		internal void SendCommand(string command) {
+			Send(Wire.GetBytes(command + "|"));
+		}
+
+		private void Send(byte[] bytes) {
 			Connection c = connection;
 			if (c == null || c.stream == null) {
 				return;
 			}
-			byte[] bytes = UdpSocket.Wire.GetBytes(command + "|");
 			try {
 				c.stream.Write(bytes, 0, bytes.Length);
 			} catch (Exception) {
@@ -267,11 +275,12 @@ namespace jk {
 			string arg = space == -1 ? "" : command.Substring(space + 1);
 			switch (verb) {
 				case "$Lock":
-					SendCommand("$Key " + NmdcLock.ToKey(arg));
+					// the key's bytes must go out unchanged, hence Latin-1 for it alone
+					Send(Latin1.GetBytes("$Key " + NmdcLock.ToKey(arg) + "|"));
 					SendCommand("$ValidateNick " + nick);
 					break;
 				case "$ValidateDenide":
-					events.ShowSystemMessage("The nick " + nick + " is already taken on this hub");
+					Drop("The nick " + nick + " is already taken on this hub");
 					break;
 				case "$GetPass":
 					events.OnPasswordRequired(hubName.Length > 0 ? hubName : address.toString(), StoredPassword());
@@ -283,9 +292,8 @@ namespace jk {
 				case "$Hello":
 					if (arg.Equals(nick) && !loggedIn) {
 						LoggedIn();
-					} else {
-						AddUser(new UserInfo(arg));
 					}
+					AddUser(new UserInfo(arg));
 					break;
 				case "$LogedIn":
 					GrantOperator(true);
@@ -310,8 +318,8 @@ namespace jk {
 					PrivateMessage(command);
 					break;
 				case "$Search":
-					// our own searches come back too
-					if (!arg.StartsWith("Hub:" + nick + " ")) {
+					// our own searches may come back too
+					if (!arg.StartsWith("Hub:" + nick + " ") && !arg.StartsWith(LocalAddress() + ":" + SocketManager.SearchPort + " ")) {
 						options.OnSearchRequest(this, command);
 					}
 					break;
@@ -519,6 +527,14 @@ namespace jk {
 		#endregion
 
 		#region helpers
+
+		private static Encoding WireEncoding() {
+			try {
+				return Encoding.GetEncoding(1252);
+			} catch (Exception) {
+				return Encoding.GetEncoding(28591);
+			}
+		}
 
 		private static string Escape(string text) {
 			return text.Replace("$", "&#36;").Replace("|", "&#124;");

@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 
 namespace jk {
 	/// <summary>
@@ -9,8 +8,6 @@ namespace jk {
 	/// listener. Text goes on the wire in the hubs' single-byte encoding.
 	/// </summary>
 	public class UdpSocket {
-		internal static readonly Encoding Wire = Encoding.GetEncoding(28591);
-
 		private readonly SocketListener listener;
 		private Socket socket;
 		private readonly byte[] buffer = new byte[65536];
@@ -64,7 +61,7 @@ namespace jk {
 				}
 				IPEndPoint sender = (IPEndPoint)from;
 				count++;
-				listener.OnDataReceived(this, sender.Address.ToString(), sender.Port, Wire.GetString(buffer, 0, length));
+				listener.OnDataReceived(this, sender.Address.ToString(), sender.Port, HubClient.Wire.GetString(buffer, 0, length));
 			}
 			return count;
 		}
@@ -82,7 +79,7 @@ namespace jk {
 				if (socket == null || address == null) {
 					return;
 				}
-				byte[] bytes = Wire.GetBytes(data);
+				byte[] bytes = HubClient.Wire.GetBytes(data);
 				socket.SendTo(bytes, new IPEndPoint(address, port));
 			} catch (SocketException e) {
 				listener.Error(this, e.ErrorCode, e.Message);
