@@ -15,6 +15,11 @@ using AppContext = App.HubConnect.AppContext;
 namespace jk {
     public class ConnectionOptions {
         public ConnectionOptions(Hashtable transferDirs, object shareDatabase, UserInfo localUser) { }
+        internal void OnConnectToMe(HubClient hub, string host, int port) { throw new NotImplementedException(); }
+        internal void OnRevConnectToMe(HubClient hub, string nick) { throw new NotImplementedException(); }
+        internal void OnSearchRequest(HubClient hub, string command) { throw new NotImplementedException(); }
+        internal void RequestFileList(HubClient hub, string nick) { throw new NotImplementedException(); }
+        internal void RequestConnection(HubClient hub, string nick) { throw new NotImplementedException(); }
         public void ApplySettings() { throw new NotImplementedException(); }
         public void SetDirectories(Hashtable dirs) { throw new NotImplementedException(); }
         public void SetBufferSize(int size) { throw new NotImplementedException(); }

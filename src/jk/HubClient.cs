@@ -485,7 +485,7 @@ namespace jk {
 				return;
 			}
 			int port = SocketManager.SearchPort;
-			string from = local.IsPassive() || port == 0 ? "Hub:" + nick : LocalAddress() + ":" + port;
+			string from = IsPassive(local) || port == 0 ? "Hub:" + nick : LocalAddress() + ":" + port;
 			SocketManager.SearchSent();
 			SendCommand("$Search " + from + " " + query.toString());
 		}
@@ -518,7 +518,7 @@ namespace jk {
 		}
 
 		private void SendMyInfo(UserInfo user) {
-			user.SetTag("HC V:" + ClientVersion + ",M:" + (user.IsPassive() ? "P" : "A")
+			user.SetTag("HC V:" + ClientVersion + ",M:" + (IsPassive(user) ? "P" : "A")
 				+ ",H:" + events.CountUsersByFlags(1) + "/" + events.CountUsersByFlags(2) + "/" + events.CountUsersByFlags(4)
 				+ (user.GetSpeed().Length > 0 ? ",S:" + user.GetSpeed() : ""));
 			SendCommand(user.ToMyInfo());
@@ -527,6 +527,12 @@ namespace jk {
 		#endregion
 
 		#region helpers
+
+		// passive when our user is, or when the connection settings say so (as the engine decides)
+		private static bool IsPassive(UserInfo user) {
+			PreferenceStore prefs = AppSettings.GetPreferences();
+			return user.IsPassive() || prefs != null && !prefs.GetBool("ActiveMode", true);
+		}
 
 		private static Encoding WireEncoding() {
 			try {
