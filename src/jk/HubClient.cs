@@ -448,8 +448,15 @@ namespace jk {
 				hubName.Length > 0 ? hubName : puc(true), user.csc());
 		}
 
-		/// <summary>Last-seen time, hub and description of a user seen in any hub, null if never seen.</summary>
+		/// <summary>
+		/// Last-seen time, hub and description of a user seen in any hub (now, while the user is
+		/// online), null if never seen.
+		/// </summary>
 		public static UserStatus FindUserStatus(string user) {
+			HubClient hub = FindUserHub(user);
+			if (hub != null) {
+				hub.Seen((UserInfo)hub.users[user]);
+			}
 			return (UserStatus)lastSeen[user];
 		}
 
