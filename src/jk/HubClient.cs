@@ -286,7 +286,9 @@ namespace jk {
 					events.OnPasswordRequired(hubName.Length > 0 ? hubName : address.toString(), StoredPassword());
 					break;
 				case "$BadPass":
-					StorePassword(false);
+					if (password != null) {
+						StorePassword(false);
+					}
 					events.ShowSystemMessage("The hub refused the password");
 					break;
 				case "$Hello":
@@ -575,23 +577,36 @@ namespace jk {
 
 		// the password saved for this hub and nick ("succeeded|user|password" by address)
 		private string StoredPassword() {
-			if (AppSettings.GetPreferences() == null) {
-				return null;
-			}
-			string entry = CoreHelpers.eqb(AppSettings.fqb())[address.toString()] as string;
+			string entry = (string)Passwords()[address.toString()];
 			string[] parts = entry == null ? new string[0] : entry.Split('|');
 			return parts.Length == 3 && parts[1].Equals(nick) && parts[2].Length > 0 ? parts[2] : null;
 		}
 
 		// saves the password we sent with whether the hub took it
 		private void StorePassword(bool succeeded) {
-			if (password == null || AppSettings.GetPreferences() == null) {
+			Hashtable table = Passwords();
+			table[address.toString()] = (succeeded ? "true" : "false") + "|" + nick + "|" + password;
+			password = null;
+			if (AppSettings.GetPreferences() == null) {
 				return;
 			}
-			Hashtable table = new Hashtable(CoreHelpers.eqb(AppSettings.fqb()));
-			table[address.toString()] = (succeeded ? "true" : "false") + "|" + nick + "|" + password;
-			CoreHelpers.mqb(AppSettings.fqb(), table);
-			password = null;
+			try {
+				CoreHelpers.mqb(AppSettings.fqb(), table);
+			} catch (IOException) {
+			} catch (UnauthorizedAccessException) {
+			}
+		}
+
+		// the password file (empty without settings, as in a program that only talks to hubs)
+		private static Hashtable Passwords() {
+			try {
+				if (AppSettings.GetPreferences() != null) {
+					return new Hashtable(CoreHelpers.eqb(AppSettings.fqb()));
+				}
+			} catch (IOException) {
+			} catch (UnauthorizedAccessException) {
+			}
+			return new Hashtable();
 		}
 
 		#endregion
