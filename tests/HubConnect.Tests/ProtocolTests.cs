@@ -202,6 +202,13 @@ namespace HubConnect.Tests {
 		}
 
 		[Fact]
+		public void KeyIsComputedFromTheLockWithEscapes() {
+			// worked by hand: XOR of neighbours (first: with the last two and 5), nibbles swapped
+			Assert.Equal("T0\x10", NmdcLock.ToKey("ABC Pk=x"));
+			Assert.Equal("\x04/%DCN096%/@", NmdcLock.ToKey("AGC"));
+		}
+
+		[Fact]
 		public void QueryMatchesOnlyFittingResults() {
 			SearchQuery query = new SearchQuery("old song");
 			query.setType(2);
