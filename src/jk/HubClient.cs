@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using App.Hubs;
 using eb.gbb;
@@ -48,6 +49,10 @@ namespace jk {
 		}
 
 		private const string ClientVersion = "2.0";
+
+		/// <summary>The hubs' text encoding: Windows-1252, or Latin-1 where it is missing.</summary>
+		internal static readonly Encoding Wire = WireEncoding();
+		private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 		private static readonly object TcpConnected = new object();
 		private static readonly object TcpClosed = new object();
 
@@ -104,7 +109,7 @@ namespace jk {
 				string pending = "";
 				int n;
 				while ((n = c.stream.Read(buffer, 0, buffer.Length)) > 0) {
-					string[] parts = (pending + UdpSocket.Wire.GetString(buffer, 0, n)).Split('|');
+					string[] parts = (pending + Wire.GetString(buffer, 0, n)).Split('|');
 					pending = parts[parts.Length - 1];
 					lock (c.inbox) {
 						for (int i = 0; i < parts.Length - 1; i++) {
@@ -224,11 +229,14 @@ namespace jk {
 
 		/// <summary>Sends command + "|" to the hub, if connected.</summary>
 		internal void SendCommand(string command) {
+			Send(Wire.GetBytes(command + "|"));
+		}
+
+		private void Send(byte[] bytes) {
 			Connection c = connection;
 			if (c == null || c.stream == null) {
 				return;
 			}
-			byte[] bytes = UdpSocket.Wire.GetBytes(command + "|");
 			try {
 				c.stream.Write(bytes, 0, bytes.Length);
 			} catch (Exception) {
@@ -267,25 +275,27 @@ namespace jk {
 			string arg = space == -1 ? "" : command.Substring(space + 1);
 			switch (verb) {
 				case "$Lock":
-					SendCommand("$Key " + NmdcLock.ToKey(arg));
+					// the key's bytes must go out unchanged, hence Latin-1 for it alone
+					Send(Latin1.GetBytes("$Key " + NmdcLock.ToKey(arg) + "|"));
 					SendCommand("$ValidateNick " + nick);
 					break;
 				case "$ValidateDenide":
-					events.ShowSystemMessage("The nick " + nick + " is already taken on this hub");
+					Drop("The nick " + nick + " is already taken on this hub");
 					break;
 				case "$GetPass":
 					events.OnPasswordRequired(hubName.Length > 0 ? hubName : address.toString(), StoredPassword());
 					break;
 				case "$BadPass":
-					StorePassword(false);
+					if (password != null) {
+						StorePassword(false);
+					}
 					events.ShowSystemMessage("The hub refused the password");
 					break;
 				case "$Hello":
 					if (arg.Equals(nick) && !loggedIn) {
 						LoggedIn();
-					} else {
-						AddUser(new UserInfo(arg));
 					}
+					AddUser(new UserInfo(arg));
 					break;
 				case "$LogedIn":
 					GrantOperator(true);
@@ -310,8 +320,8 @@ namespace jk {
 					PrivateMessage(command);
 					break;
 				case "$Search":
-					// our own searches come back too
-					if (!arg.StartsWith("Hub:" + nick + " ")) {
+					// our own searches may come back too
+					if (!arg.StartsWith("Hub:" + nick + " ") && !arg.StartsWith(LocalAddress() + ":" + SocketManager.SearchPort + " ")) {
 						options.OnSearchRequest(this, command);
 					}
 					break;
@@ -440,8 +450,15 @@ namespace jk {
 				hubName.Length > 0 ? hubName : puc(true), user.csc());
 		}
 
-		/// <summary>Last-seen time, hub and description of a user seen in any hub, null if never seen.</summary>
+		/// <summary>
+		/// Last-seen time, hub and description of a user seen in any hub (now, while the user is
+		/// online), null if never seen.
+		/// </summary>
 		public static UserStatus FindUserStatus(string user) {
+			HubClient hub = FindUserHub(user);
+			if (hub != null) {
+				hub.Seen((UserInfo)hub.users[user]);
+			}
 			return (UserStatus)lastSeen[user];
 		}
 
@@ -477,7 +494,7 @@ namespace jk {
 				return;
 			}
 			int port = SocketManager.SearchPort;
-			string from = local.IsPassive() || port == 0 ? "Hub:" + nick : LocalAddress() + ":" + port;
+			string from = IsPassive(local) || port == 0 ? "Hub:" + nick : LocalAddress() + ":" + port;
 			SocketManager.SearchSent();
 			SendCommand("$Search " + from + " " + query.toString());
 		}
@@ -510,7 +527,7 @@ namespace jk {
 		}
 
 		private void SendMyInfo(UserInfo user) {
-			user.SetTag("HC V:" + ClientVersion + ",M:" + (user.IsPassive() ? "P" : "A")
+			user.SetTag("HC V:" + ClientVersion + ",M:" + (IsPassive(user) ? "P" : "A")
 				+ ",H:" + events.CountUsersByFlags(1) + "/" + events.CountUsersByFlags(2) + "/" + events.CountUsersByFlags(4)
 				+ (user.GetSpeed().Length > 0 ? ",S:" + user.GetSpeed() : ""));
 			SendCommand(user.ToMyInfo());
@@ -519,6 +536,20 @@ namespace jk {
 		#endregion
 
 		#region helpers
+
+		// passive when our user is, or when the connection settings say so (as the engine decides)
+		private static bool IsPassive(UserInfo user) {
+			PreferenceStore prefs = AppSettings.GetPreferences();
+			return user.IsPassive() || prefs != null && !prefs.GetBool("ActiveMode", true);
+		}
+
+		private static Encoding WireEncoding() {
+			try {
+				return Encoding.GetEncoding(1252);
+			} catch (Exception) {
+				return Encoding.GetEncoding(28591);
+			}
+		}
 
 		private static string Escape(string text) {
 			return text.Replace("$", "&#36;").Replace("|", "&#124;");
@@ -546,23 +577,36 @@ namespace jk {
 
 		// the password saved for this hub and nick ("succeeded|user|password" by address)
 		private string StoredPassword() {
-			if (AppSettings.GetPreferences() == null) {
-				return null;
-			}
-			string entry = CoreHelpers.eqb(AppSettings.fqb())[address.toString()] as string;
+			string entry = (string)Passwords()[address.toString()];
 			string[] parts = entry == null ? new string[0] : entry.Split('|');
 			return parts.Length == 3 && parts[1].Equals(nick) && parts[2].Length > 0 ? parts[2] : null;
 		}
 
 		// saves the password we sent with whether the hub took it
 		private void StorePassword(bool succeeded) {
-			if (password == null || AppSettings.GetPreferences() == null) {
+			Hashtable table = Passwords();
+			table[address.toString()] = (succeeded ? "true" : "false") + "|" + nick + "|" + password;
+			password = null;
+			if (AppSettings.GetPreferences() == null) {
 				return;
 			}
-			Hashtable table = new Hashtable(CoreHelpers.eqb(AppSettings.fqb()));
-			table[address.toString()] = (succeeded ? "true" : "false") + "|" + nick + "|" + password;
-			CoreHelpers.mqb(AppSettings.fqb(), table);
-			password = null;
+			try {
+				CoreHelpers.mqb(AppSettings.fqb(), table);
+			} catch (IOException) {
+			} catch (UnauthorizedAccessException) {
+			}
+		}
+
+		// the password file (empty without settings, as in a program that only talks to hubs)
+		private static Hashtable Passwords() {
+			try {
+				if (AppSettings.GetPreferences() != null) {
+					return new Hashtable(CoreHelpers.eqb(AppSettings.fqb()));
+				}
+			} catch (IOException) {
+			} catch (UnauthorizedAccessException) {
+			}
+			return new Hashtable();
 		}
 
 		#endregion
