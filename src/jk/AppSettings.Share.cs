@@ -183,6 +183,32 @@ namespace jk
 			}
 
 			/// <summary>
+			/// The node at the given path below this one ("folder\\file"), or null.
+			/// </summary>
+			internal SearchTree Find(string path)
+			{
+				SearchTree node = this;
+				foreach (string part in path.Split('\\'))
+				{
+					SearchTree next = null;
+					foreach (SearchTree child in node.children)
+					{
+						if (child.name == part)
+						{
+							next = child;
+							break;
+						}
+					}
+					if (next == null)
+					{
+						return null;
+					}
+					node = next;
+				}
+				return node;
+			}
+
+			/// <summary>
 			/// The child folder with this name, made when missing.
 			/// </summary>
 			internal SearchTree Folder(string folderName)

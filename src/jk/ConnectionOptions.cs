@@ -183,18 +183,28 @@ namespace jk
 
 		/// <summary>
 		/// Queues a file again (user, remote path, size, local path, TTH root hash or null); nothing
-		/// happens when the user's queue holds it already.
+		/// happens when the user's queue holds it already. Without a hash, the hash of the user's
+		/// file list (while a browser holds it) is taken.
 		/// </summary>
 		public void vad(string user, string remotePath, long size, string localPath, string rootHash)
 		{
-			TransferFile file = new TransferFile(user, remotePath, size, localPath, rootHash);
-			file.queued = true;
 			lock (this.sync)
 			{
 				if (this.FindQueued(user, remotePath) != null)
 				{
 					return;
 				}
+				AppSettings.SearchTree list = (AppSettings.SearchTree) this.fileLists[user];
+				if (string.IsNullOrEmpty(rootHash) && list != null)
+				{
+					AppSettings.SearchTree node = list.Find(remotePath);
+					rootHash = node == null ? null : node.Hash;
+				}
+			}
+			TransferFile file = new TransferFile(user, remotePath, size, localPath, rootHash);
+			file.queued = true;
+			lock (this.sync)
+			{
 				if (!this.queues.ContainsKey(user))
 				{
 					this.queues[user] = new ArrayList();
@@ -427,8 +437,9 @@ namespace jk
 			{
 				foreach (PeerConnection peer in this.peers)
 				{
-					if (!peer.Downloading && user == peer.Nick
-						&& (localPath == null || localPath == peer.Current.localPath))
+					TransferFile current = peer.Current;
+					if (!peer.Downloading && user == peer.Nick && current != null
+						&& (localPath == null || localPath == current.localPath))
 					{
 						peer.Close();
 					}
@@ -569,7 +580,8 @@ namespace jk
 		}
 
 		/// <summary>
-		/// The browser of the user's file list closed: the list is dropped.
+		/// The browser of the user's file list closed: the list, kept until now for the hashes of
+		/// the files queued from it, is dropped.
 		/// </summary>
 		public void ReleaseFileList(string user)
 		{
@@ -833,9 +845,11 @@ namespace jk
 			done.queued = false;
 			done.localPath = target;
 			done.position = done.size;
+			bool wasQueued;
 			lock (this.sync)
 			{
-				if (this.FindQueued(entry.user, entry.remotePath) == entry)
+				wasQueued = this.FindQueued(entry.user, entry.remotePath) == entry;
+				if (wasQueued)
 				{
 					this.Unqueue(entry);
 				}
@@ -844,7 +858,10 @@ namespace jk
 			{
 				if (this.listener != null)
 				{
-					this.listener.OnTransferRemoved(entry);
+					if (wasQueued)
+					{
+						this.listener.OnTransferRemoved(entry);
+					}
 					this.listener.OnTransferAdded(done, false);
 				}
 			});
@@ -941,7 +958,7 @@ namespace jk
 			{
 				using (UdpClient udp = new UdpClient())
 				{
-					byte[] data = Encoding.UTF8.GetBytes(text);
+					byte[] data = HubClient.Wire.GetBytes(text);
 					udp.Send(data, data.Length, address.Substring(0, colon), port);
 				}
 			}

@@ -321,6 +321,10 @@ namespace jk
 				entry.size = current.size;
 				this.engine.AddDownloaded(range[1]);
 			}
+			if (entry.rootHash.Length == 0)
+			{
+				entry.rootHash = TigerTree.HashFile(path, entry.size) ?? "";
+			}
 			entry.position = entry.size;
 			this.engine.DownloadFinished(entry);
 			return null;

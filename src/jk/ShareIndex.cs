@@ -11,7 +11,8 @@ namespace jk
 	/// <summary>
 	/// The index of the shared folders (AppSettings.ShareDatabase): every shared file under its
 	/// share path "ShareName\sub\file", the file list that peers download (files.xml.bz2) and the
-	/// answers to searches. The folders are read on a background thread; readers wait for it.
+	/// answers to searches. The folders are read on a background thread (readers wait for it), then
+	/// the files are hashed there.
 	/// </summary>
 	internal class ShareIndex
 	{
@@ -30,17 +31,18 @@ namespace jk
 
 		private readonly ManualResetEvent ready = new ManualResetEvent(false);
 		private readonly Hashtable byPath = new Hashtable(StringComparer.OrdinalIgnoreCase);
-		private readonly Hashtable byHash = new Hashtable();
 		private readonly ArrayList files = new ArrayList();
 		private readonly Hashtable folders;
 		private long totalSize;
 		private byte[] listBytes;
+		private volatile bool hashed;
 
 		internal ShareIndex(Hashtable folders)
 		{
 			this.folders = folders == null ? new Hashtable() : (Hashtable) folders.Clone();
 			Thread scan = new Thread(this.Scan);
 			scan.IsBackground = true;
+			scan.Priority = ThreadPriority.BelowNormal;
 			scan.Start();
 		}
 
@@ -52,19 +54,16 @@ namespace jk
 				{
 					this.ScanFolder(CoreHelpers.NativePath((string) entry.Value), (string) entry.Key);
 				}
-				foreach (SharedFile file in this.files)
-				{
-					file.Hash = TigerTree.HashFile(file.LocalPath, file.Size);
-					if (file.Hash != null)
-					{
-						this.byHash[file.Hash] = file;
-					}
-				}
 			}
 			finally
 			{
 				this.ready.Set();
 			}
+			foreach (SharedFile file in this.files)
+			{
+				file.Hash = TigerTree.HashFile(file.LocalPath, file.Size);
+			}
+			this.hashed = true;
 		}
 
 		private void ScanFolder(string folder, string sharePath)
@@ -128,15 +127,18 @@ namespace jk
 
 		/// <summary>
 		/// The file list as peers receive it: bzip2-compressed XML, a Directory element per folder
-		/// and a File element (Name, Size, TTH) per file.
+		/// and a File element (Name, Size, TTH once hashed) per file. It is kept once all files
+		/// are hashed.
 		/// </summary>
 		internal byte[] FileList()
 		{
 			this.WaitReady(Timeout.Infinite);
 			lock (this)
 			{
-				if (this.listBytes == null)
+				byte[] list = this.listBytes;
+				if (list == null)
 				{
+					bool complete = this.hashed;
 					AppSettings.SearchTree root = new AppSettings.SearchTree(null, "", true);
 					foreach (SharedFile file in this.files)
 					{
@@ -160,9 +162,13 @@ namespace jk
 					}
 					MemoryStream packed = new MemoryStream();
 					BZip2.Compress(new MemoryStream(xml.ToArray()), packed, true, 9);
-					this.listBytes = packed.ToArray();
+					list = packed.ToArray();
+					if (complete)
+					{
+						this.listBytes = list;
+					}
 				}
-				return this.listBytes;
+				return list;
 			}
 		}
 
@@ -192,19 +198,19 @@ namespace jk
 			{
 				return found;
 			}
-			if (tth != null)
-			{
-				if (this.byHash[tth] != null)
-				{
-					found.Add(this.byHash[tth]);
-				}
-				return found;
-			}
 			foreach (SharedFile file in this.files)
 			{
 				if (found.Count >= max)
 				{
 					break;
+				}
+				if (tth != null)
+				{
+					if (tth == file.Hash)
+					{
+						found.Add(file);
+					}
+					continue;
 				}
 				if (sizeLimit > 0 && (atMost ? file.Size > sizeLimit : file.Size < sizeLimit))
 				{

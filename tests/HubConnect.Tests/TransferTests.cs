@@ -241,7 +241,10 @@ namespace HubConnect.Tests
 			Assert.Empty(p[0].Listener.Queued);
 			Assert.Equal(data.Length, p[0].Engine.TotalDownloaded());
 			PumpUntil(() => p[1].Listener.Finished.Count > 0, 10);
-			Assert.True(((TransferFile) p[1].Listener.Finished[0]).kzc());
+			TransferFile upload = (TransferFile) p[1].Listener.Finished[0];
+			Assert.True(upload.kzc());
+			Assert.Equal(39, done.lxc().Length);
+			Assert.Equal(upload.lxc(), done.lxc());
 		}
 
 		[Fact]
