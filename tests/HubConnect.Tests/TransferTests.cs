@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Windows.Forms;
 using App.Hubs;
 using eb.gbb;
 using jk;
@@ -349,6 +350,39 @@ namespace HubConnect.Tests
 			while (text.ToString().IndexOf(marker) < 0 || !text.ToString().EndsWith("|"))
 				text.Append((char) stream.ReadByte());
 			return text.ToString();
+		}
+
+		private class SizeForm : Form
+		{
+			public int Expected;
+			public long Bytes = -1;
+			protected override void WndProc(ref Message m)
+			{
+				if (m.Msg == Expected)
+					Bytes = m.WParam.ToInt32() * 0x100000000L + (uint) m.LParam.ToInt32();
+				base.WndProc(ref m);
+			}
+		}
+
+		[Fact]
+		public void FolderSizeArrivesAsWindowMessage()
+		{
+			string folder = Path.Combine(temp, "sized");
+			Directory.CreateDirectory(Path.Combine(folder, "sub"));
+			File.WriteAllBytes(Path.Combine(folder, "a"), new byte[1000]);
+			File.WriteAllBytes(Path.Combine(folder, "sub", "b"), new byte[234]);
+			using (SizeForm form = new SizeForm())
+			{
+				form.Expected = AppSettings.tqb(folder, form.Handle.ToInt32());
+				Assert.InRange(form.Expected, 0xc000, 0xffff);
+				DateTime deadline = DateTime.Now.AddSeconds(10);
+				while (form.Bytes != 1234 && DateTime.Now < deadline)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(10);
+				}
+				Assert.Equal(1234, form.Bytes);
+			}
 		}
 
 		[Fact]
