@@ -384,7 +384,6 @@ namespace jk
 				this.ozc(user, stopped.remotePath);
 				return;
 			}
-			ArrayList order;
 			lock (this.sync)
 			{
 				ArrayList queue = (ArrayList) this.queues[user];
@@ -394,12 +393,8 @@ namespace jk
 				}
 				queue.Remove(stopped);
 				queue.Insert(atFront ? 0 : queue.Count, stopped);
-				order = new ArrayList();
-				foreach (TransferFile file in queue)
-				{
-					order.Add(file.remotePath);
-				}
 			}
+			stopped.position = PartialLength(stopped);
 			if (this.listener != null)
 			{
 				this.listener.OnTransferRemoved(stopped);
@@ -739,7 +734,7 @@ namespace jk
 			{
 				foreach (PeerConnection peer in this.peers)
 				{
-					if (peer != asking && peer.Downloading && peer.Nick == user)
+					if (peer != asking && peer.Downloading && !peer.Closed && peer.Nick == user)
 					{
 						return false;
 					}
@@ -824,9 +819,10 @@ namespace jk
 			string source = CoreHelpers.NativePath(entry.localPath);
 			string target = entry.localPath;
 			string below = RelativeTo(CoreHelpers.NativePath(this.downloadDir), source);
-			if (below != null && this.completeDir.Length > 0)
+			string complete = CoreHelpers.NativePath(this.completeDir);
+			if (below != null && complete.Length > 0 && RelativeTo(complete, source) == null)
 			{
-				target = Path.Combine(CoreHelpers.NativePath(this.completeDir), below);
+				target = Path.Combine(complete, below);
 				try
 				{
 					Directory.CreateDirectory(Path.GetDirectoryName(target));

@@ -68,6 +68,14 @@ namespace jk
 			thread.Start();
 		}
 
+		internal bool Closed
+		{
+			get
+			{
+				return this.closed;
+			}
+		}
+
 		internal void Close()
 		{
 			this.closed = true;
