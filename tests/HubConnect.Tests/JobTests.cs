@@ -1,0 +1,233 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Windows.Forms;
+using App.HubConnect;
+using App.Hubs;
+using App.Hubs.Lists;
+using eb;
+using jk;
+using Xunit;
+using AppContext = App.HubConnect.AppContext;
+using static HubConnect.Tests.AppFixture;
+
+namespace HubConnect.Tests
+{
+	/// <summary>
+	/// The jobs of the start, the settings, the hub lists and the hub session, through the
+	/// program's own windows and handlers against the hub stand-in.
+	/// </summary>
+	[Collection("App")]
+	public class JobTests
+	{
+		private readonly AppFixture f;
+
+		public JobTests(AppFixture fixture)
+		{
+			f = fixture;
+		}
+
+		private static string Chat(Control view)
+		{
+			return ((Control) Field(view, "txtMessages")).Text;
+		}
+
+		private static void Enter(Control view, string text)
+		{
+			Control input = (Control) Field(view, "txtChat");
+			input.Text = text;
+			Call(view, "txtChat_OnSend", input, EventArgs.Empty);
+		}
+
+		// Job 1: the first start shows the main window with the welcome page, the toolbars and
+		// search box, the transfers panel and the Connect view, and asks for the user's details.
+		[Fact]
+		public void StartShowsMainWindowAndAsksForDetails()
+		{
+			f.Run(() =>
+			{
+				Assert.True(f.AskedForDetails);
+				Assert.True(f.Main.Visible);
+				Assert.EndsWith("DCOline.htm", ((AxSHDocVw.AxWebBrowser) Field(f.Main, "welcomeBrowser")).LocationURL);
+				Assert.True(f.Main.GetSearchBox().Visible);
+				Assert.True(((Control) Field(f.Main, "transfersPanel")).Height > 0);
+				Assert.True(f.ConnectViewAtStart);
+			});
+		}
+
+		// Job 2: preferences typed in the form are saved on OK, applied to the hubs and the
+		// engine, and read back by a new form (as after a restart); the connection dialog saves
+		// the port.
+		[Fact]
+		public void PreferencesAreSavedAppliedAndReadBack()
+		{
+			f.Run(() =>
+			{
+				f.Session();
+				f.Main.ShowSettingsForm();
+				PreferencesForm form = PreferencesForm.Shared;
+				f.Pump(0.3);
+				((Control) Field(form, "txtName")).Text = Nick;
+				((Control) Field(form, "txtEmail")).Text = "me@example.org";
+				((Control) Field(form, "cboConnection")).Text = "DSL";
+				((CheckBox) Field(form, "chkTimeStamp")).Checked = true;
+				// As the Add button does after its folder dialog.
+				string share = Path.Combine(f.Temp, "prefs-share");
+				Directory.CreateDirectory(share);
+				ListView shares = (ListView) Field(form, "lvwSharedFolders");
+				shares.Items.Clear();
+				Type folderItem = typeof(PreferencesForm).GetNestedType("FolderItem", System.Reflection.BindingFlags.NonPublic);
+				shares.Items.Add((ListViewItem) Activator.CreateInstance(folderItem, "Stuff", share, 0));
+				typeof(PreferencesForm).GetField("sharesChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(form, true);
+				Call(form, "cmdOk_Click", form, EventArgs.Empty);
+				f.Pump(0.3);
+				Assert.False(form.Visible);
+
+				PreferenceStore saved = new PreferenceStore(AppSettings.PreferencesDirectory(), null, false);
+				Assert.Equal("me@example.org", saved.GetString("dcEmail", ""));
+				Assert.True(saved.GetBool("ShowTimeStamps", false));
+				Assert.Equal(share, (string) AppSettings.LoadTransferDirs(AppSettings.TransfersFile())["Stuff"]);
+				Assert.Equal("me@example.org", f.Session().GetLocalUser().dsc());
+
+				PreferencesForm again = PreferencesForm.Shared;
+				Assert.NotSame(form, again);
+				again.Show();
+				f.Pump(0.3);
+				Assert.Equal("me@example.org", ((Control) Field(again, "txtEmail")).Text);
+				again.Close();
+
+				ConnectionPreferencesForm connection = ConnectionPreferencesForm.Shared;
+				connection.Show();
+				f.Pump(0.3);
+				((Control) Field(connection, "downloadPortCombo")).Text = "4123";
+				Call(connection, "OkButton_Click", connection, EventArgs.Empty);
+				Assert.Equal(4123, f.App.Preferences.GetInt("DownloadPort", 0, 0x7d00, 0));
+				f.App.Preferences.SetInt("DownloadPort", 0);
+			});
+		}
+
+		// Job 3: the Connect view adds a hub to the favourites, filters the list and connects to
+		// the typed address, which is then in the recent hubs.
+		[Fact]
+		public void ConnectViewKeepsFavoritesFiltersAndConnects()
+		{
+			f.Run(() =>
+			{
+				f.Session();
+				f.Main.ConnectToHub();
+				ConnectView view = ConnectView.Current;
+				HubListController.Shared.AddHub("Other hub", "127.0.0.1:1", "far away", 3);
+				string address = "127.0.0.1:" + f.Hub2.Port;
+				HubListController.Shared.AddHub("Second hub", address, "ours", 1);
+				HubListController.Shared.SelectList("Favorites", view.hubListView, view.statusLabel);
+				Assert.Equal(2, view.hubListView.Items.Count);
+
+				view.FilterBox.Text = "ours";
+				Call(view, "cmdFilter_Click", view, EventArgs.Empty);
+				Assert.Equal(1, view.hubListView.Items.Count);
+				Assert.Equal(address, ((HubItem) view.hubListView.Items[0]).Address);
+
+				view.hubListView.Items[0].Selected = true;
+				((Control) Field(view, "txtAddress")).Text = address;
+				Call(view, "cmdConnect_Click", view, EventArgs.Empty);
+				CloseSession(f.WaitSession(address));
+				HubListController.Shared.SelectList("Recent", view.hubListView, view.statusLabel);
+				bool recent = false;
+				foreach (HubItem item in view.hubListView.Items)
+					recent |= item.Address == address;
+				Assert.True(recent);
+			});
+		}
+
+		// Job 4: a dchub:// link opens the hub; we log in with the password, see the hub name,
+		// the users and their share; /part disconnects and Reconnect logs in again.
+		[Fact]
+		public void HubSessionLogsInListsUsersDisconnectsAndReconnects()
+		{
+			f.Run(() =>
+			{
+				HubSession session = f.Session();
+				f.MakePeer("bob", new Hashtable());
+				Assert.True(session.IsPasswordAccepted);
+				f.PumpUntil(() => session.Name == "Test Hub", 10);
+				HubView view = View(session);
+				f.PumpUntil(() => view.infoPanel.DescriptionText.StartsWith("2 Users"), 10);
+
+				Enter(view, "/part");
+				f.PumpUntil(() => !session.Connected, 10);
+				Assert.Equal("Disconnected", view.infoPanel.SubtitleText);
+
+				AppContext.Shared.FocusWindow(view);
+				f.Click("OnReconnectClicked");
+				f.PumpUntil(() => session.Connected && session.ContainsUser("bob"), 20);
+				f.DropPeers();
+			});
+		}
+
+		// Job 5: main chat both ways, links and emoticon-free text kept, and slash commands run
+		// locally (/away sets away mode, unknown ones show the help).
+		[Fact]
+		public void MainChatSendsReceivesAndRunsCommands()
+		{
+			f.Run(() =>
+			{
+				HubSession session = f.Session();
+				AppFixture.Peer bob = f.MakePeer("bob", new Hashtable());
+				HubView view = View(session);
+
+				Enter(view, "hello all");
+				f.PumpUntil(() => bob.Events.Chat.Contains("<" + Nick + "> hello all"), 10);
+				bob.Hub.jqc("see dchub://127.0.0.1:" + f.Hub.Port + " now");
+				f.PumpUntil(() => Chat(view).Contains("<bob> see dchub://"), 10);
+
+				Enter(view, "/away gone fishing");
+				Assert.True(f.App.ManualAway);
+				Assert.Equal("gone fishing", f.App.StatusText);
+				Enter(view, "/here");
+				Assert.False(f.App.ManualAway);
+				Enter(view, "/nosuch");
+				Assert.Contains("/Join (Address:Port)", Chat(view));
+				f.DropPeers();
+			});
+		}
+
+		// Job 6: a private message opens a tab for its sender and is logged; the reply reaches the
+		// sender; in away mode the away text is sent back.
+		[Fact]
+		public void PrivateMessagesOpenTabReplyLogAndAnswerAway()
+		{
+			f.Run(() =>
+			{
+				f.Session();
+				AppFixture.Peer carol = f.MakePeer("carol", new Hashtable());
+				f.App.StatusText = "at lunch";
+				f.App.ManualAway = true;
+				carol.Hub.xn(Nick, "are you there?");
+				f.PumpUntil(() => carol.Events.Private.Count > 0, 10);
+				f.App.ManualAway = false;
+				Assert.Contains("AWAY: at lunch", (string) carol.Events.Private[0]);
+
+				MessageView view = null;
+				f.PumpUntil(() => (view = FindView<MessageView>(v => v.RemoteUser == "carol")) != null, 5);
+				Assert.Contains("are you there?", Chat(view));
+				Enter(view, "yes, back now");
+				f.PumpUntil(() => carol.Events.Private.Count > 1, 10);
+				Assert.Contains("yes, back now", (string) carol.Events.Private[1]);
+				Assert.Contains("yes, back now", File.ReadAllText(AppSettings.GetLogFolder() + "carol.txt"));
+				f.DropPeers();
+			});
+		}
+
+		/// <summary>The first open view of type T that matches.</summary>
+		public static T FindView<T>(Func<T, bool> match) where T : class
+		{
+			foreach (object entry in (ArrayList) Field(AppContext.Shared, "entries"))
+			{
+				T view = Field(entry, "View") as T;
+				if (view != null && match(view))
+					return view;
+			}
+			return null;
+		}
+	}
+}
