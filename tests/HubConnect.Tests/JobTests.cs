@@ -48,7 +48,7 @@ namespace HubConnect.Tests
 			{
 				Assert.True(f.AskedForDetails);
 				Assert.True(f.Main.Visible);
-				Assert.EndsWith("DCOline.htm", ((AxSHDocVw.AxWebBrowser) Field(f.Main, "welcomeBrowser")).LocationURL);
+				Assert.EndsWith("DCOline.htm", f.WelcomeAtStart);
 				Assert.True(f.Main.GetSearchBox().Visible);
 				Assert.True(((Control) Field(f.Main, "transfersPanel")).Height > 0);
 				Assert.True(f.ConnectViewAtStart);
