@@ -216,9 +216,13 @@ namespace wbb.Magic.Controls
 			page.Visible = false;
 			Controls.Add(page);
 			page.Bounds = PageArea;
-			if (page == pendingSelection || (selected == null && !Updating))
+			if (page == pendingSelection)
 			{
 				pendingSelection = null;
+				Select(page);
+			}
+			else if (selected == null && !Updating)
+			{
 				Select(page);
 			}
 			ArrangeTabs();
