@@ -26,6 +26,8 @@ namespace bd.bg
 		public ClickableMenuItem()
 		{
 			OwnerDraw = true;
+			// A handler, not an override: Mono asks for the size only when one is attached.
+			MeasureItem += new MeasureItemEventHandler(OnMeasure);
 		}
 
 		public ClickableMenuItem(string text, EventHandler onClick) : this(text, null, -1, Shortcut.None, onClick)
@@ -114,12 +116,12 @@ namespace bd.bg
 			format.LineAlignment = StringAlignment.Center;
 			format.Alignment = alignment;
 			format.HotkeyPrefix = System.Drawing.Text.HotkeyPrefix.Show;
+			format.FormatFlags = StringFormatFlags.NoWrap;
 			return format;
 		}
 
-		protected override void OnMeasureItem(MeasureItemEventArgs e)
+		private void OnMeasure(object sender, MeasureItemEventArgs e)
 		{
-			base.OnMeasureItem(e);
 			if (IsSeparator)
 			{
 				e.ItemHeight = 7;
@@ -128,7 +130,7 @@ namespace bd.bg
 			}
 			Font font = SystemInformation.MenuFont;
 			SizeF text = e.Graphics.MeasureString(Text + "    " + ShortcutText, font);
-			e.ItemWidth = IconColumn + (int)text.Width + 16;
+			e.ItemWidth = IconColumn + (int)text.Width + 24;
 			e.ItemHeight = Math.Max(20, font.Height + 6);
 		}
 

@@ -243,8 +243,8 @@ namespace bd.ke
 				}
 				FlatAppearance.BorderSize = (appearance == ToolBarAppearance.Normal || item.Checked) ? 1 : 0;
 				BackColor = item.Checked ? SystemColors.ControlLightLight : SystemColors.Control;
-				int width = Text.Length > 0 ? TextRenderer.MeasureText(Text, Font).Width + 10 : 6;
-				Size = new Size(width + (hasImage ? 20 : 0), ButtonHeight);
+				int width = Text.Length > 0 ? TextRenderer.MeasureText(Text, Font).Width + 6 : 6;
+				Size = new Size(width + (hasImage ? 18 : 0), ButtonHeight);
 			}
 
 			protected override void OnClick(EventArgs e)
