@@ -1,20 +1,16 @@
-// Temporary skeleton (build scaffolding): replaced by the real code.
 using System;
-using System.Collections;
-using System.ComponentModel;
-using System.Drawing;
-using System.Windows.Forms;
-using System.Text.RegularExpressions;
-using System.Xml;
-using jk;
-using eb;
-using App.Hubs;
-using App.HubConnect;
-using App.Hubs.Lists;
-using AppContext = App.HubConnect.AppContext;
+
 namespace App.Hubs {
-    public abstract class IShareProvider {
-        public abstract void SearchResult(ChatMessage result);
-        public abstract void NotifyUserActivity(string user, long time);
-    }
+	/// <summary>
+	/// Receives what the network layer (jk.SocketManager) hears outside the hub connections:
+	/// search results sent straight to us over UDP, and the response times of the users who sent
+	/// them.
+	/// </summary>
+	public abstract class IShareProvider {
+		/// <summary>A search result arrived.</summary>
+		public abstract void SearchResult(ChatMessage result);
+
+		/// <summary>user answered our last search after time milliseconds.</summary>
+		public abstract void NotifyUserActivity(string user, long time);
+	}
 }
