@@ -7,7 +7,7 @@ namespace bd.General
 	/// <summary>
 	/// Theme colours.
 	/// </summary>
-	public class SkinColors
+	public static class SkinColors
 	{
 		/// <summary>
 		/// Background of the main window and its banner panel.
