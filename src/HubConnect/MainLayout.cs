@@ -297,6 +297,8 @@ namespace App.HubConnect
 			viewsTabs.ContextMenu = new ContextMenuControl(viewItems);
 			viewsTabs.ContextMenu.Popup += new EventHandler(this.OnViewsMenuPopup);
 			this.Activated += new EventHandler(this.OnFormActivated);
+			// Shown as well: without a window manager (Xvfb) the form is never activated.
+			this.Shown += new EventHandler(this.OnFormActivated);
 			viewsTabs.MouseUp += new MouseEventHandler(this.OnViewsMouseUp);
 
 			// Tray icon.

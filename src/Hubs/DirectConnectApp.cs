@@ -32,7 +32,8 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	// Windows Forms and the clipboard and drag-and-drop COM calls need a single-threaded
 	// apartment. The attribute is repeated here so the setting holds even if the attribute is not
 	// applied.
-	Thread.CurrentThread.TrySetApartmentState( ApartmentState.STA );
+	if ( Thread.CurrentThread.GetApartmentState() != ApartmentState.STA )
+		Thread.CurrentThread.ApartmentState = ApartmentState.STA;
 	CoreHelpers.init();
 	int result = -1;
 	
