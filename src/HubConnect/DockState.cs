@@ -1,19 +1,14 @@
-// Temporary skeleton (build scaffolding): replaced by the real code.
-using System;
-using System.Collections;
-using System.ComponentModel;
-using System.Drawing;
-using System.Windows.Forms;
-using System.Text.RegularExpressions;
-using System.Xml;
-using jk;
-using eb;
-using App.Hubs;
-using App.HubConnect;
-using App.Hubs.Lists;
-using AppContext = App.HubConnect.AppContext;
 namespace App.HubConnect {
+    /// <summary>
+    /// The kind of view a ConnectionState renders, set once when AppContext opens it. A floating
+    /// window is named after it ("HubHolder", ...), so each kind keeps its own window bounds.
+    /// </summary>
     public enum DockState {
         NotSet,
+        Hub,
+        Message,
+        Browse,
+        Search,
+        Connect
     }
 }
