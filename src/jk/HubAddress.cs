@@ -1,22 +1,52 @@
-// Temporary skeleton (build scaffolding): replaced by the real code.
-using System;
-using System.Collections;
-using System.ComponentModel;
-using System.Drawing;
-using System.Windows.Forms;
-using System.Text.RegularExpressions;
-using System.Xml;
-using jk;
-using eb;
-using App.Hubs;
-using App.HubConnect;
-using App.Hubs.Lists;
-using AppContext = App.HubConnect.AppContext;
-namespace jk {
-    public class HubAddress {
-        public HubAddress(string address, ushort defaultPort) { }
-        public string toString() { throw new NotImplementedException(); }
-        public int port() { throw new NotImplementedException(); }
-        public string address() { throw new NotImplementedException(); }
-    }
+using System.Globalization;
+
+namespace jk
+{
+	/// <summary>
+	/// A hub address read from "host[:port]"; without a port the given default applies.
+	/// </summary>
+	public class HubAddress
+	{
+		private string host;
+		private int portNumber;
+
+		public HubAddress(string address, ushort defaultPort)
+		{
+			string text = address.Trim();
+			int colon = text.LastIndexOf(':');
+			ushort port;
+			if (colon >= 0 && ushort.TryParse(text.Substring(colon + 1), NumberStyles.None,
+				CultureInfo.InvariantCulture, out port))
+			{
+				host = text.Substring(0, colon);
+				portNumber = port;
+			}
+			else
+			{
+				host = text;
+				portNumber = defaultPort;
+			}
+		}
+
+		/// <summary>
+		/// "host:port".
+		/// </summary>
+		public string toString()
+		{
+			return host + ":" + portNumber;
+		}
+
+		public int port()
+		{
+			return portNumber;
+		}
+
+		/// <summary>
+		/// The host name or IP address, without the port.
+		/// </summary>
+		public string address()
+		{
+			return host;
+		}
+	}
 }
