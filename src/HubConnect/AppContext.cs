@@ -93,9 +93,10 @@ namespace App.HubConnect {
         /// </summary>
         private ConnectionState focusing;
         /// <summary>
-        /// Set while a view is being placed, so tab selection events wait for it to be ready.
+        /// Set while a view is being placed, so tab selection events wait for it to be ready, and
+        /// while every view closes with the main window.
         /// </summary>
-        private bool placing;
+        private bool holdUpdates;
         #endregion
 
         #region Constructors.
@@ -257,7 +258,7 @@ namespace App.HubConnect {
             entries.Add(entry);
             byHandle[entry.Handle] = entry;
 
-            placing = true;
+            holdUpdates = true;
             try {
                 if (prefs.GetBool(windowPreference, false)) {
                     Float(entry);
@@ -274,7 +275,7 @@ namespace App.HubConnect {
                     ((ViewBase)view).Reload();
                 }
             } finally {
-                placing = false;
+                holdUpdates = false;
             }
             if (inFront) {
                 BringForward(entry);
@@ -451,7 +452,7 @@ namespace App.HubConnect {
         }
 
         private void OnPageVisibleChanged(object sender, EventArgs e) {
-            if (!placing) {
+            if (!holdUpdates) {
                 UpdateViews();
             }
         }
@@ -502,16 +503,13 @@ namespace App.HubConnect {
 
         private void Float(ViewEntry entry) {
             ConnectionState view = entry.View;
-            Size size = entry.Page.ClientSize;
             if (tabs.TabPages.Contains(entry.Page)) {
                 tabs.TabPages.Remove(entry.Page);
             }
+            // The window takes the bounds last saved for this kind of view when it loads.
             ConnectionState.DockHolder holder = new ConnectionState.DockHolder(view.DockState);
             holder.Text = entry.Page.Title;
             holder.Icon = IconOf(entry.Icon);
-            if (size.Width > 0 && size.Height > 0) {
-                holder.ClientSize = size;
-            }
             entry.Page.Controls.Remove(view);
             holder.Controls.Add(view);
             entry.Holder = holder;
@@ -573,7 +571,9 @@ namespace App.HubConnect {
                 tabs.TabPages.Remove(entry.Page);
             }
             entry.Page.Dispose();
-            UpdateViews();
+            if (!holdUpdates) {
+                UpdateViews();
+            }
         }
 
         /// <summary>
@@ -587,7 +587,8 @@ namespace App.HubConnect {
         }
 
         /// <summary>
-        /// Keeps a top-level window of the program in the Window menu while it is open.
+        /// Keeps a top-level window of the program in the Window menu while it is open, and
+        /// closes it with the main window.
         /// </summary>
         public void RegisterForm(Form form) {
             forms.Add(form);
@@ -600,11 +601,15 @@ namespace App.HubConnect {
 
         /// <summary>
         /// When the main window has closed, every view is closed as if its tab was, so views save
-        /// their layout and sessions end.
+        /// their layout and sessions end, and the registered windows close.
         /// </summary>
         private void OnMainClosed(object sender, EventArgs e) {
+            holdUpdates = true;
             foreach (ViewEntry entry in (ArrayList)entries.Clone()) {
                 close(entry.Holder != null ? (Control)entry.Holder : entry.Page);
+            }
+            foreach (Form form in (ArrayList)forms.Clone()) {
+                form.Close();
             }
         }
         #endregion
