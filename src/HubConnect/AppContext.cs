@@ -496,7 +496,12 @@ namespace App.HubConnect {
         public void FloatTab(wbb.Magic.Controls.TabPage page) {
             ViewEntry entry = FindByContainer(page);
             if (entry != null && entry.Holder == null) {
-                Float(entry);
+                holdUpdates = true;
+                try {
+                    Float(entry);
+                } finally {
+                    holdUpdates = false;
+                }
                 BringForward(entry);
             }
         }
@@ -525,12 +530,17 @@ namespace App.HubConnect {
             if (entry == null) {
                 return;
             }
-            holder.Controls.Remove(entry.View);
-            entry.Page.Controls.Add(entry.View);
-            // Cleared before closing, so the close that follows finds no view in the window.
-            entry.Holder = null;
-            holder.Close();
-            tabs.TabPages.Add(entry.Page);
+            holdUpdates = true;
+            try {
+                holder.Controls.Remove(entry.View);
+                entry.Page.Controls.Add(entry.View);
+                // Cleared before closing, so the close that follows finds no view in the window.
+                entry.Holder = null;
+                holder.Close();
+                tabs.TabPages.Add(entry.Page);
+            } finally {
+                holdUpdates = false;
+            }
             BringForward(entry);
         }
         #endregion
