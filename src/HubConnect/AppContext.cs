@@ -569,9 +569,6 @@ namespace App.HubConnect {
             if (view is ViewBase) {
                 ((ViewBase)view).ClearAll();
             }
-            if (current == view) {
-                current = null;
-            }
             entry.Page.VisibleChanged -= new EventHandler(OnPageVisibleChanged);
             if (entry.Holder != null) {
                 if (entry.Holder != holder) {
@@ -579,6 +576,10 @@ namespace App.HubConnect {
                 }
             } else {
                 tabs.TabPages.Remove(entry.Page);
+            }
+            // The view of the selected tab comes to the front in place of the closed one.
+            if (current == view) {
+                SelectedTabToFront();
             }
             entry.Page.Dispose();
             if (!holdUpdates) {
