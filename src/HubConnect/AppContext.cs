@@ -89,10 +89,6 @@ namespace App.HubConnect {
         /// </summary>
         private wbb.Magic.Controls.TabPage lastSelected;
         /// <summary>
-        /// The view being brought forward; its focus hooks call FocusWindow again.
-        /// </summary>
-        private ConnectionState focusing;
-        /// <summary>
         /// Set while a view is being placed, so tab selection events wait for it to be ready, and
         /// while every view closes with the main window.
         /// </summary>
@@ -346,9 +342,9 @@ namespace App.HubConnect {
         /// <summary>
         /// With dockMode 0, brings view forward (selects its tab or activates its window), makes
         /// it the current view, gives it back its own icon and lets it focus its input. Any
-        /// other dockMode is the index of an icon: a view that is not being brought forward
-        /// shows it to ask for attention (new chat, new results); the view being brought
-        /// forward, whose focus hooks pass their own icon, shows it as is.
+        /// other dockMode is the index of an icon for the view's tab or window: a view behind
+        /// asks for attention with it (67 new chat, 69 new results), and the focus hooks of the
+        /// view being brought forward pass its own icon.
         /// </summary>
         public void FocusWindow(ConnectionState view, int dockMode = 0) {
             ViewEntry entry = Find(view);
@@ -359,40 +355,34 @@ namespace App.HubConnect {
                 SetIcon(entry, dockMode);
                 return;
             }
-            if (focusing != view) {
-                BringForward(entry);
-            }
+            BringForward(entry);
         }
 
         private void BringForward(ViewEntry entry) {
             ConnectionState view = entry.View;
-            focusing = view;
-            try {
-                if (entry.Holder != null) {
-                    if (entry.Holder.WindowState == FormWindowState.Minimized) {
-                        entry.Holder.WindowState = FormWindowState.Normal;
-                    }
-                    entry.Holder.Show();
-                    entry.Holder.Activate();
-                } else {
-                    if (!tabs.TabPages.Contains(entry.Page)) {
-                        tabs.TabPages.Add(entry.Page);
-                    }
-                    tabs.SelectedTab = entry.Page;
+            if (entry.Holder != null) {
+                if (entry.Holder.WindowState == FormWindowState.Minimized) {
+                    entry.Holder.WindowState = FormWindowState.Normal;
                 }
-                UpdateViews();
-                current = view;
-                SetIcon(entry, entry.BaseIcon);
-                view.Focus();
-                ViewBase viewBase = view as ViewBase;
-                if (viewBase != null) {
-                    viewBase.OnNavigate();
-                    viewBase.FocusInput();
-                } else if (view is SearchView) {
-                    ((SearchView)view).FocusSearch();
+                entry.Holder.Show();
+                entry.Holder.Activate();
+            } else {
+                if (!tabs.TabPages.Contains(entry.Page)) {
+                    tabs.TabPages.Add(entry.Page);
                 }
-            } finally {
-                focusing = null;
+                tabs.SelectedTab = entry.Page;
+            }
+            UpdateViews();
+            current = view;
+            SetIcon(entry, entry.BaseIcon);
+            view.Focus();
+            // The focus hooks pass the view's own icon back to FocusWindow.
+            ViewBase viewBase = view as ViewBase;
+            if (viewBase != null) {
+                viewBase.OnNavigate();
+                viewBase.FocusInput();
+            } else if (view is SearchView) {
+                ((SearchView)view).FocusSearch();
             }
         }
 
