@@ -293,6 +293,7 @@ namespace App.HubConnect {
 			AdvancedButton.zg = DirectConnectApp.Shared.Preferences.GetBool("GUI.Search.ShowAdvanced", true);
 			SearchView_Advanced();
 			ResultsList.DoubleClick+=new EventHandler(ResultsList_DoubleClick);
+			ResultsList.KeyUp+=new KeyEventHandler(ResultsList_KeyUp);
 		}
 		private void ResultsList_DoubleClick(object sender, System.EventArgs e)
 		{
