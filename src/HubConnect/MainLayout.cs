@@ -223,14 +223,14 @@ namespace App.HubConnect
 
 			this.resumeMenuItem.Click += new EventHandler(this.OnSharedActionUec);
 			this.pauseMenuItem.Click += new EventHandler(this.OnSharedActionWec);
-			this.skipMenuItem.Click += new EventHandler(this.OnSharedActionXec);
-			this.stopMenuItem.Click += new EventHandler(this.OnSharedActionYec);
+			this.skipMenuItem.Click += new EventHandler(this.OnSharedActionDfc);
+			this.stopMenuItem.Click += new EventHandler(this.OnSharedActionEfc);
 			this.removeMenuItem.Click += new EventHandler(this.OnSharedActionZec);
 			this.openFilesMenuItem.Click += new EventHandler(this.OnSharedActionAfc);
 			this.openFoldersMenuItem.Click += new EventHandler(this.OnSharedActionBfc);
 			this.findSimilarMenuItem.Click += new EventHandler(this.OnSharedActionCfc);
-			this.browseUsersMenuItem.Click += new EventHandler(this.OnSharedActionDfc);
-			this.messageUsersMenuItem.Click += new EventHandler(this.OnSharedActionEfc);
+			this.browseUsersMenuItem.Click += new EventHandler(this.OnSharedActionYec);
+			this.messageUsersMenuItem.Click += new EventHandler(this.OnSharedActionXec);
 			// These positions are those of the items copied from transfersMenuButton. The
 			// separators at 4, 8 and 16 get no handler.
 			this.transferContextMenu.MenuItems[0].Click += new EventHandler(this.OnSharedActionUec);
