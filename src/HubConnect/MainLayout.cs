@@ -226,9 +226,14 @@ namespace App.HubConnect
 			this.skipMenuItem.Click += new EventHandler(this.OnSharedActionDfc);
 			this.stopMenuItem.Click += new EventHandler(this.OnSharedActionEfc);
 			this.removeMenuItem.Click += new EventHandler(this.OnSharedActionZec);
+			this.removeAllMenuItem.Click += new EventHandler(this.OnSharedActionJfc);
+			this.deleteFilesMenuItem.Click += new EventHandler(this.OnSharedActionKfc);
+			this.moveFilesMenuItem.Click += new EventHandler(this.OnSharedActionLfc);
 			this.openFilesMenuItem.Click += new EventHandler(this.OnSharedActionAfc);
 			this.openFoldersMenuItem.Click += new EventHandler(this.OnSharedActionBfc);
 			this.findSimilarMenuItem.Click += new EventHandler(this.OnSharedActionCfc);
+			this.findExactMenuItem.Click += new EventHandler(this.OnCopyHashClicked);
+			this.autoCompleteMenuItem.Click += new EventHandler(this.OnRequeueClicked);
 			this.browseUsersMenuItem.Click += new EventHandler(this.OnSharedActionYec);
 			this.messageUsersMenuItem.Click += new EventHandler(this.OnSharedActionXec);
 			// These positions are those of the items copied from transfersMenuButton. The
