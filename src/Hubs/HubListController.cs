@@ -221,7 +221,7 @@ namespace App.Hubs
 
 			this.favoritesList.Hubs.Add(val);
 			val.Selected = true;
-			recentList.save();
+			favoritesList.save();
 		}
 
 		public void AddHub(string name, string address, string description, int userCount)
