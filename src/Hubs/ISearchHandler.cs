@@ -439,7 +439,7 @@ namespace App.Hubs
 
 		public void ShowQuery(ISearchHandler search, SearchQuery query)
 		{
-			SearchPanel.Shared.AddHistoryItem(view.SearchBox, query.toString());
+			SearchPanel.Shared.AddHistoryItem(view.SearchBox, query.GetQueryText());
 			view.InfoPanel.RequestUpdate();
 		}
 
