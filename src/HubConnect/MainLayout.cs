@@ -2112,8 +2112,8 @@ namespace App.HubConnect
                 UiStrings.NineLabel,
                 UiStrings.TenLabel
             };
-            int transfers = TransferPanel.Shared.GetFreeSlots();
-            // Confirmation is asked only for a positive count from GetFreeSlots. Answering No
+            int transfers = TransferPanel.Shared.Engine.gzc().Count;
+            // Confirmation is asked only while transfers are running. Answering No
             // cancels the close and skips all saving below.
             if (transfers > 0)
             {
