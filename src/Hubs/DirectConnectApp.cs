@@ -737,7 +737,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 		// Example: the file "/music/a.mp3" gives dir "/music" and remote path "music\a.mp3". The
 		// leading separator is dropped by Remove(0,1).
 		string dir = CoreHelpers.UpToLast( url.file(), "/" );
-		string local_path = DownloadDirectory + dir;
+		string local_path = DownloadDirectory + url.file();
 		string remote_path = url.file().Replace('/','\\');
 
 		remote_path = remote_path.Remove(0,1);
