@@ -843,8 +843,8 @@ namespace App.Hubs
 				// folder column is empty.
 				if (s.IndexOf("\\") != -1)
 				{
-					s = CoreHelpers.TextAfter(s, "\\");
-					t = CoreHelpers.TextBefore(t, "\\");
+					s = CoreHelpers.AfterLast(s, "\\");
+					t = CoreHelpers.UpToLast(t, "\\");
 				}
 				else
 				{
