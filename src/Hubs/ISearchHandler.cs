@@ -701,7 +701,7 @@ namespace App.Hubs
 			while (i.MoveNext())
 			{
 				FileTypeResolver rs = (FileTypeResolver) i.Current;
-				HubSession.SendToUserInHubs(rs.RemoteUser, rs.Detail, rs.RemotePath, true);
+				HubSession.SendToUserInHubs(rs.RemoteUser, null, rs.RemotePath, true);
 			}
 		}
 		
