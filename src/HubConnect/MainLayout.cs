@@ -223,14 +223,19 @@ namespace App.HubConnect
 
 			this.resumeMenuItem.Click += new EventHandler(this.OnSharedActionUec);
 			this.pauseMenuItem.Click += new EventHandler(this.OnSharedActionWec);
-			this.skipMenuItem.Click += new EventHandler(this.OnSharedActionXec);
-			this.stopMenuItem.Click += new EventHandler(this.OnSharedActionYec);
+			this.skipMenuItem.Click += new EventHandler(this.OnSharedActionDfc);
+			this.stopMenuItem.Click += new EventHandler(this.OnSharedActionEfc);
 			this.removeMenuItem.Click += new EventHandler(this.OnSharedActionZec);
+			this.removeAllMenuItem.Click += new EventHandler(this.OnSharedActionJfc);
+			this.deleteFilesMenuItem.Click += new EventHandler(this.OnSharedActionKfc);
+			this.moveFilesMenuItem.Click += new EventHandler(this.OnSharedActionLfc);
 			this.openFilesMenuItem.Click += new EventHandler(this.OnSharedActionAfc);
 			this.openFoldersMenuItem.Click += new EventHandler(this.OnSharedActionBfc);
 			this.findSimilarMenuItem.Click += new EventHandler(this.OnSharedActionCfc);
-			this.browseUsersMenuItem.Click += new EventHandler(this.OnSharedActionDfc);
-			this.messageUsersMenuItem.Click += new EventHandler(this.OnSharedActionEfc);
+			this.findExactMenuItem.Click += new EventHandler(this.OnCopyHashClicked);
+			this.autoCompleteMenuItem.Click += new EventHandler(this.OnRequeueClicked);
+			this.browseUsersMenuItem.Click += new EventHandler(this.OnSharedActionYec);
+			this.messageUsersMenuItem.Click += new EventHandler(this.OnSharedActionXec);
 			// These positions are those of the items copied from transfersMenuButton. The
 			// separators at 4, 8 and 16 get no handler.
 			this.transferContextMenu.MenuItems[0].Click += new EventHandler(this.OnSharedActionUec);
@@ -2109,8 +2114,8 @@ namespace App.HubConnect
                 UiStrings.NineLabel,
                 UiStrings.TenLabel
             };
-            int transfers = TransferPanel.Shared.GetFreeSlots();
-            // Confirmation is asked only for a positive count from GetFreeSlots. Answering No
+            int transfers = TransferPanel.Shared.Engine.gzc().Count;
+            // Confirmation is asked only while transfers are running. Answering No
             // cancels the close and skips all saving below.
             if (transfers > 0)
             {
