@@ -710,7 +710,7 @@ namespace App.Hubs
 			// Directory results are opened for browsing instead of being queued.
 			if (r.Directory)
 			{
-				HubSession.SendToUserInHubs(r.RemoteUser, r.Detail, r.RemotePath, true);
+				HubSession.SendToUserInHubs(r.RemoteUser, null, r.RemotePath, true);
 			}
 			else
 			{
