@@ -610,7 +610,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	HubSession.UpdateUserInAll( m_server );
 	AppContext.Shared.MainForm.ShowTransfers();
 	AppContext.Shared.ApplyPreferences( m_prefs );
-	AppContext.Shared.MainForm.ConnectToHub();
+	AppContext.Shared.MainForm.RefreshConnectionState();
 	HubListController.Shared.ReloadSources();
 	
 	// Reapplying settings always removes the operator menu entries. They come back only when
@@ -977,7 +977,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	    }
 	
 	m_internode_server.SetStatusListener( TransferPanel.Shared );
-	st.ConnectToHub();
+	st.RefreshConnectionState();
 	
 	// A user with no nick is asked for one before connecting.
 	if ( m_server.getName().Length == 0 ) {
