@@ -439,7 +439,7 @@ namespace App.Hubs
 
 		public void ShowQuery(ISearchHandler search, SearchQuery query)
 		{
-			SearchPanel.Shared.AddHistoryItem(view.SearchBox, query.toString());
+			SearchPanel.Shared.AddHistoryItem(view.SearchBox, query.GetQueryText());
 			view.InfoPanel.RequestUpdate();
 		}
 
@@ -701,7 +701,7 @@ namespace App.Hubs
 			while (i.MoveNext())
 			{
 				FileTypeResolver rs = (FileTypeResolver) i.Current;
-				HubSession.SendToUserInHubs(rs.RemoteUser, rs.Detail, rs.RemotePath, true);
+				HubSession.SendToUserInHubs(rs.RemoteUser, null, rs.RemotePath, true);
 			}
 		}
 		
@@ -710,7 +710,7 @@ namespace App.Hubs
 			// Directory results are opened for browsing instead of being queued.
 			if (r.Directory)
 			{
-				HubSession.SendToUserInHubs(r.RemoteUser, r.Detail, r.RemotePath, true);
+				HubSession.SendToUserInHubs(r.RemoteUser, null, r.RemotePath, true);
 			}
 			else
 			{
@@ -843,8 +843,8 @@ namespace App.Hubs
 				// folder column is empty.
 				if (s.IndexOf("\\") != -1)
 				{
-					s = CoreHelpers.TextAfter(s, "\\");
-					t = CoreHelpers.TextBefore(t, "\\");
+					s = CoreHelpers.AfterLast(s, "\\");
+					t = CoreHelpers.UpToLast(t, "\\");
 				}
 				else
 				{
