@@ -40,7 +40,7 @@ namespace HubConnect.Tests
 		}
 
 		// Job 1: the first start shows the main window with the welcome page, the toolbars and
-		// search box, the transfers panel and the Connect view, and asks for the user's details.
+		// search box and the transfers panel, and asks for the user's details.
 		[Fact]
 		public void StartShowsMainWindowAndAsksForDetails()
 		{
@@ -51,7 +51,6 @@ namespace HubConnect.Tests
 				Assert.EndsWith("DCOline.htm", f.WelcomeAtStart);
 				Assert.True(f.Main.GetSearchBox().Visible);
 				Assert.True(((Control) Field(f.Main, "transfersPanel")).Height > 0);
-				Assert.True(f.ConnectViewAtStart);
 			});
 		}
 

@@ -41,23 +41,27 @@ namespace HubConnect.Tests
 			return files;
 		}
 
-		/// <summary>A finished download of name in the history list.</summary>
+		/// <summary>A finished download of name in the history list (found by its path: under Mono
+		/// the engine's paths have no backslash, so the list's file name is the whole path).</summary>
 		private TransferPanel.HistoryItem Finished(string name)
 		{
 			foreach (TransferPanel.HistoryItem item in f.Main.historyList.Items)
-				if (item.FileName == name && item.Download)
+				if (item.LocalPath.Replace('\\', '/').EndsWith("/" + name) && item.Download)
 					return item;
 			return null;
 		}
 
 		// Job 7: the search box opens a search tab that lists another user's matching file, keeps
-		// the query in the history, and downloads the chosen result.
-		[Fact(Skip = "results from the other user do not reach the search tab within 15 s (cause not found yet)")]
+		// the query in the history, and downloads the chosen result. We search passively: in one
+		// process every HubClient shares the UDP search port, so the other party would take an
+		// active search from 127.0.0.1 for its own.
+		[Fact]
 		public void SearchListsResultsKeepsHistoryAndDownloads()
 		{
 			f.Run(() =>
 			{
 				f.Session();
+				f.App.SetPassiveMode(true);
 				byte[] tune = Content(3000, 1);
 				f.MakePeer("dave", Files(Path.Combine("songs", "tune.mp3"), tune, "notes.txt", Content(10, 2)));
 				f.PumpUntil(() => f.Main.GetSearchBox().Enabled, 15);
@@ -76,6 +80,7 @@ namespace HubConnect.Tests
 				f.PumpUntil(() => Finished("tune.mp3") != null, 30);
 				Assert.Equal(tune, File.ReadAllBytes(Finished("tune.mp3").LocalPath.Replace('\\', Path.DirectorySeparatorChar)));
 				f.DropPeers();
+				f.App.SetPassiveMode(false);
 			});
 		}
 	}
