@@ -29,13 +29,13 @@ namespace HubConnect.Tests
 
 		// Job 10: a queue file (old .config form and .xml form) is imported into the download
 		// queue, one entry a source, shown under its user in the transfers panel.
-		[Fact(Skip = "QueueDownloadList gives 0 for the .config file; cause not found yet")]
+		[Fact]
 		public void QueueImportFromConfigAndXml()
 		{
 			f.Run(() =>
 			{
 				string config = Path.Combine(f.Temp, "queue.config");
-				File.WriteAllText(config, "erin|x\r\n\tA\t0\t120\t" + f.Downloads + "a.bin\tdir\\a.bin\r\n\tB\t0\t7\t" + f.Downloads + "b.bin\tdir\\b.bin\r\n");
+				File.WriteAllText(config, "erin|x\r\n\tA\t120\t" + f.Downloads + "a.bin\tdir\\a.bin\r\n\tB\t7\t" + f.Downloads + "b.bin\tdir\\b.bin\r\n");
 				Assert.Equal(2, f.App.QueueDownloadList(config));
 				string xml = Path.Combine(f.Temp, "queue.xml");
 				File.WriteAllText(xml, "<Downloads><Download Target=\"" + f.Downloads + "c.bin\" Size=\"9\"><Source Nick=\"frank\" Path=\"x\\c.bin\"/></Download></Downloads>");
@@ -47,6 +47,9 @@ namespace HubConnect.Tests
 					users.Add(item.Text);
 				Assert.True(users.Contains("erin"));
 				Assert.True(users.Contains("frank"));
+				// The queue tab of the transfers panel shows the queue lists.
+				((wbb.Magic.Controls.TabControl) Field(f.Main, "transfersTabs")).SelectedTab = f.Main.waitingTab;
+				f.Pump(0.2);
 				foreach (ListViewItem item in f.Main.queueUsersList.Items)
 					item.Selected = item.Text == "erin";
 				TransferPanel.Shared.RefreshQueueList();
@@ -64,7 +67,7 @@ namespace HubConnect.Tests
 
 		// Job 13: a view's tab floats into its own window, docks back with Ctrl+D, moves right,
 		// shows in the Window menu and closes.
-		[Fact(Skip = "DockHolder.HandleClosing: GetSystemMenu P/Invoke gives DllNotFoundException libwin32stand.so in the test host")]
+		[Fact]
 		public void TabsFloatDockMoveListAndClose()
 		{
 			f.Run(() =>
@@ -136,11 +139,12 @@ namespace HubConnect.Tests
 
 		// Job 16: a second launch finds the first through its port file and hands over its
 		// dchub:// link over UDP on 127.0.0.1; the first opens the hub.
-		[Fact(Skip = "the link sent by the second SingleInstance opens no session within 20 s; cause not found yet")]
+		[Fact]
 		public void SecondLaunchHandsItsLinkToTheFirst()
 		{
 			f.Run(() =>
 			{
+				f.Session();
 				Type single = typeof(DirectConnectApp).GetNestedType("SingleInstance", BindingFlags.NonPublic);
 				FieldInfo created = single.GetField("s_created", BindingFlags.NonPublic | BindingFlags.Static);
 				created.SetValue(null, false);
