@@ -83,5 +83,141 @@ namespace HubConnect.Tests
 				f.App.SetPassiveMode(false);
 			});
 		}
+	
+		/// <summary>Our own shared folder "Mine" holding the given files, applied as the
+		/// preferences' OK applies edited shares.</summary>
+		private string ShareFolder(Hashtable files)
+		{
+			string folder = Path.Combine(f.Temp, "mine");
+			Directory.CreateDirectory(folder);
+			foreach (DictionaryEntry file in files)
+				File.WriteAllBytes(Path.Combine(folder, (string) file.Key), (byte[]) file.Value);
+			Hashtable dirs = new Hashtable(f.App.Transfers);
+			dirs["Mine"] = folder;
+			f.App.ApplySettings(dirs);
+			return folder;
+		}
+
+		// Job 8: browsing a user asks for the file list and shows its folder tree; a search in it
+		// finds a file; a folder chosen in the tree is queued whole and arrives.
+		[Fact]
+		public void BrowseShowsTreeFindsAndDownloadsFolder()
+		{
+			f.Run(() =>
+			{
+				HubSession session = f.Session();
+				byte[] a = Content(500, 3);
+				f.MakePeer("gina", Files(Path.Combine("music", "a.mp3"), a, Path.Combine("music", "b.mp3"), Content(600, 4), Path.Combine("doc", "readme.txt"), Content(20, 5)));
+				HubView hub = View(session);
+				AppContext.Shared.FocusWindow(hub);
+				Assert.True(session.SelectUser("gina"));
+				hub.BrowseFiles();
+				BrowseView view = null;
+				f.PumpUntil(() => (view = JobTests.FindView<BrowseView>(v => v.RemoteUser == "gina")) != null, 20);
+
+				ArrayList folders = new ArrayList();
+				foreach (TreeNode top in view.folderTree.Nodes)
+				{
+					folders.Add(top.Text);
+					foreach (TreeNode node in top.Nodes)
+						folders.Add(node.Text);
+				}
+				Assert.Contains("music", folders.ToArray());
+				Assert.Contains("doc", folders.ToArray());
+
+				view.searchBox.Text = "readme";
+				Call(view, "OnSearchClick", view, EventArgs.Empty);
+				Assert.Equal("readme.txt", view.fileList.SelectedItems[0].Text);
+
+				view.folderTree.SelectPath(Path.Combine("Share", "music").Replace('/', '\\'), '\\');
+				Assert.Equal("music", view.folderTree.SelectedNode.Text);
+				Call(view, "OnFolderSelected", view, new TreeViewEventArgs(view.folderTree.SelectedNode));
+				Call(view, "OnDownloadClick", view, EventArgs.Empty);
+				f.PumpUntil(() => Finished("a.mp3") != null && Finished("b.mp3") != null, 30);
+				Assert.Equal(a, File.ReadAllBytes(Finished("a.mp3").LocalPath.Replace('\\', Path.DirectorySeparatorChar)));
+				AppContext.Shared.CloseView(view);
+				f.DropPeers();
+			});
+		}
+
+		// Job 9: a user downloads one of our shared files (the upload shows in the history), and
+		// the queue of a user who is away keeps the order set from the Move menu and loses the
+		// entry removed from the menu.
+		[Fact]
+		public void UploadToPeerAndQueueOrderAndRemove()
+		{
+			f.Run(() =>
+			{
+				f.Session();
+				byte[] song = Content(4000, 6);
+				ShareFolder(Files("song.bin", song));
+				AppFixture.Peer hank = f.MakePeer("hank", new Hashtable());
+				hank.Engine.QueueDownload("Mine\\song.bin", Nick, song.Length, hank.Downloads + "song.bin", null, null);
+				f.PumpUntil(() => hank.Listener.Finished.Count > 0, 30);
+				f.PumpUntil(() =>
+				{
+					foreach (TransferPanel.HistoryItem item in f.Main.historyList.Items)
+						if (!item.Download && item.RemoteUser == "hank")
+							return true;
+					return false;
+				}, 10);
+				Assert.Equal(song, File.ReadAllBytes(((TransferFile) hank.Listener.Finished[0]).GetLocalPath().Replace('\\', Path.DirectorySeparatorChar)));
+				f.DropPeers();
+
+				foreach (string name in new string[] { "one", "two", "three" })
+					f.App.DownloadQueue.QueueDownload("x\\" + name, "ivan", 10, f.Downloads + name, null, null);
+				((wbb.Magic.Controls.TabControl) Field(f.Main, "transfersTabs")).SelectedTab = f.Main.waitingTab;
+				f.Pump(0.2);
+				foreach (ListViewItem user in f.Main.queueUsersList.Items)
+					user.Selected = user.Text == "ivan";
+				TransferPanel.Shared.RefreshQueueList();
+				f.Main.queueList.Items[2].Selected = true;
+				f.Main.queueList.Focus();
+				f.Click("OnMoveToTopClicked");
+				Assert.Equal("x\\three", ((TransferPanel.QueueItem) f.Main.queueList.Items[0]).RemotePath);
+				TransferPanel.Shared.RefreshQueueList();
+				Assert.Equal("x\\three", ((TransferPanel.QueueItem) f.Main.queueList.Items[0]).RemotePath);
+
+				f.Main.queueList.SelectedItems.Clear();
+				f.Main.queueList.Items[1].Selected = true;
+				f.Click("OnSharedActionZec");
+				Assert.Equal(2, f.Main.queueList.Items.Count);
+				foreach (TransferPanel.QueueItem item in f.Main.queueList.Items)
+					Assert.NotEqual("x\\one", item.RemotePath);
+				f.Main.queueList.Items[0].Selected = f.Main.queueList.Items[1].Selected = true;
+				f.Click("OnSharedActionZec");
+			});
+		}
+
+		// Job 11: a file added to a shared folder is offered after Refresh Share: a (passive)
+		// user's search finds it through the hub, and the file list the user receives holds it.
+		[Fact]
+		public void SharedFolderRefreshAnswersSearchesAndFileList()
+		{
+			f.Run(() =>
+			{
+				f.Session();
+				string folder = ShareFolder(new Hashtable());
+				AppFixture.Peer leo = f.MakePeer("leo", new Hashtable(), true);
+				File.WriteAllBytes(Path.Combine(folder, "fresh-report.pdf"), Content(700, 7));
+				f.Click("OnRefreshShareClicked");
+				f.Pump(1);
+				leo.Hub.fvc(new SearchQuery("fresh report"));
+				f.PumpUntil(() => leo.Events.Results.Count > 0, 15);
+				ChatMessage result = (ChatMessage) leo.Events.Results[0];
+				Assert.Equal(Nick, result.getField(0));
+				Assert.Equal("Mine\\fresh-report.pdf", result.getField(1));
+				Assert.Equal("700", result.getField(2));
+
+				leo.Hub.dvc(Nick);
+				BrowseView list = null;
+				f.PumpUntil(() => (list = JobTests.FindView<BrowseView>(v => v.RemoteUser == Nick)) != null, 20);
+				list.searchBox.Text = "fresh";
+				Call(list, "OnSearchClick", list, EventArgs.Empty);
+				Assert.Equal("fresh-report.pdf", list.fileList.SelectedItems[0].Text);
+				AppContext.Shared.CloseView(list);
+				f.DropPeers();
+			});
+		}
 	}
 }
