@@ -185,5 +185,116 @@ namespace HubConnect.Tests
 				Assert.Equal(2, said.Count);
 			});
 		}
+	
+		/// <summary>Answers the prompts of PasswordDialog in turn with the given texts.</summary>
+		private void Answer(params string[] answers)
+		{
+			Queue left = new Queue(answers);
+			f.DialogHandler = form =>
+			{
+				if (!(form is PasswordDialog) || left.Count == 0)
+					return false;
+				((Control) Field(form, "historyComboBox")).Text = (string) left.Dequeue();
+				form.DialogResult = DialogResult.OK;
+				return true;
+			};
+		}
+
+		// Job 12: as operator we get the operator menu; Redirect and Kick ask for a reason (and
+		// an address) and act on the user selected in the hub; a command of OpCommands.xml joins
+		// the menu and sends its text about the selected user.
+		[Fact]
+		public void OperatorRedirectsKicksAndRunsMenuCommands()
+		{
+			f.Run(() =>
+			{
+				HubSession session = f.Session();
+				AppFixture.Peer jack = f.MakePeer("jack", new Hashtable());
+				AppFixture.Peer kim = f.MakePeer("kim", new Hashtable());
+				Assert.True(session.Operator);
+				Assert.True(((bd.bg.ToolBarButtonItem) Field(f.Main, "operatorMenuButton")).Visible);
+				HubView view = View(session);
+				AppContext.Shared.FocusWindow(view);
+
+				File.WriteAllText(AssertHelper.ConfigDirectory + "DCSettings" + Path.DirectorySeparatorChar + "OpCommands.xml",
+					"<OperatorCommands><OperatorCommand Name=\"Warn\" TargetUser=\"\" Command=\"stop it &lt;selected&gt;\" IconPath=\"\" MessageType=\"Main Chat\"/></OperatorCommands>");
+				session.SelectUser("kim");
+				f.Main.OnOperatorMenuPopup(f.Main.operatorContextMenu, EventArgs.Empty);
+				MenuItem warn = null;
+				foreach (MenuItem item in f.Main.operatorContextMenu.MenuItems)
+					if (item.Text == "Warn")
+						warn = item;
+				warn.PerformClick();
+				f.PumpUntil(() => kim.Events.Chat.Contains("<" + Nick + "> stop it kim"), 10);
+
+				session.SelectUser("jack");
+				Answer("flooding", "127.0.0.1:" + f.Hub2.Port);
+				f.Click("OnRedirectClicked");
+				f.PumpUntil(() => jack.Events.RedirectedTo != null, 10);
+				Assert.Equal("127.0.0.1:" + f.Hub2.Port, jack.Events.RedirectedTo);
+
+				session.SelectUser("kim");
+				Answer("spam");
+				f.Click("OnKickClicked");
+				f.PumpUntil(() => kim.Events.Disconnected && !session.ContainsUser("kim"), 10);
+				Assert.Contains("kim is being kicked because: spam", ((Control) Field(view, "txtMessages")).Text);
+				f.DropPeers();
+			});
+		}
+
+		// Job 15: the away button marks us away for the others; closing the window with a peer
+		// connection open asks first and No keeps it open; column widths and window bounds saved are
+		// restored; a start restores the saved connections.
+		[Fact]
+		public void AwayExitQuestionLayoutAndRestoredConnections()
+		{
+			f.Run(() =>
+			{
+				HubSession session = f.Session();
+				AppFixture.Peer mia = f.MakePeer("mia", new Hashtable());
+				f.Click("OnAwayClicked");
+				f.PumpUntil(() => ((UserInfo) mia.Events.Users[Nick]).IsAway(), 10);
+				f.Click("OnAwayClicked");
+				f.PumpUntil(() => !((UserInfo) mia.Events.Users[Nick]).IsAway(), 10);
+
+				// A peer connection to mia is open, so the window asks before closing; a close
+				// without the question would end the program under the other tests.
+				mia.Engine.QueueDownload("Mine\\none.bin", Nick, 10, mia.Downloads + "none.bin", null, null);
+				f.PumpUntil(() => f.App.DownloadQueue.gzc().Count > 0, 15);
+				ArrayList asked = new ArrayList();
+				f.DialogHandler = form =>
+				{
+					if (form.Text != UiStrings.ExitDirectConnectTitle)
+						return false;
+					asked.Add(form.Text);
+					form.DialogResult = DialogResult.No;
+					return true;
+				};
+				f.Click("OnExitClicked");
+				Assert.Single(asked);
+				Assert.True(f.Main.Visible);
+				f.DropPeers();
+
+				ColumnHeader column = f.Main.historyList.Columns[0];
+				column.Width = 77;
+				f.App.SaveColumns(f.Main.historyList, "MainWindow");
+				column.Width = 150;
+				f.App.RestoreColumns(f.Main.historyList, "MainWindow");
+				Assert.Equal(77, f.Main.historyList.Columns[0].Width);
+				f.Main.Width = 700;
+				f.App.SaveWindowBounds(f.Main);
+				f.Main.Width = 650;
+				f.App.RestoreWindowBounds(f.Main);
+				Assert.Equal(700, f.Main.Width);
+
+				// A start with restoring on opens the hubs saved at the last exit (OtherHandler
+				// does it once, on its first tick after the start).
+				string address = "127.0.0.1:" + f.Hub2.Port;
+				f.App.Preferences.SetBool("GUIRestoresConnections", true);
+				f.App.Preferences.SetString("ActiveConnections", "dchub://" + address + "/");
+				typeof(DirectConnectApp).GetField("m_already_auto_connected", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(f.App, false);
+				CloseSession(f.WaitSession(address));
+			});
+		}
 	}
 }
