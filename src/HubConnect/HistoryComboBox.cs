@@ -99,6 +99,42 @@ namespace App.HubConnect
 		}
 
 		//
+		// Fill Items directly between these two calls; the index is rebuilt at the end
+		//
+
+		public void BeginHistoryUpdate()
+		{
+			BeginUpdate();
+		}
+
+		public void EndHistoryUpdate()
+		{
+			RebuildIndex();
+			EndUpdate();
+		}
+
+		//
+		// Forget the selected entry and any pending completion, keeping the text
+		//
+
+		public void ResetSelection()
+		{
+			timer.Stop();
+			string temp = this.Text;
+			SelectedIndex = -1;
+			this.Text = temp;
+		}
+
+		/// <summary>
+		/// Clears the typed text and the selection.
+		/// </summary>
+		public void uh()
+		{
+			ResetSelection();
+			this.Text = "";
+		}
+
+		//
 		// Move an item to the top, keeping at most limit items
 		//
 		
