@@ -58,14 +58,15 @@ namespace eb
 			PlaceShadow();
 		}
 
-		protected override void OnVisibleChanged(EventArgs e)
+		protected override void SetVisibleCore(bool value)
 		{
-			base.OnVisibleChanged(e);
-			if (Visible && !zub.Visible)
+			// The shadow is shown first, so the popup comes on screen above it.
+			if (value && !zub.Visible)
 			{
 				PlaceShadow();
 				zub.Show();
 			}
+			base.SetVisibleCore(value);
 		}
 
 		protected override void OnClosed(EventArgs e)
