@@ -88,7 +88,7 @@ namespace eb
 			{
 				string old = base.Text;
 				base.Text = value;
-				int cut = value != null && old.EndsWith(value) ? old.Length - value.Length : int.MaxValue;
+				int cut = value != null && old.EndsWith(value, StringComparison.Ordinal) ? old.Length - value.Length : int.MaxValue;
 				for (int i = icons.Count - 1; i >= 0; i--)
 				{
 					PlacedIcon icon = (PlacedIcon)icons[i];
