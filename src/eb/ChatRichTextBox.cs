@@ -168,10 +168,19 @@ namespace eb
 			return found;
 		}
 
+		/// <summary>
+		/// An image is drawn no taller than a line.
+		/// </summary>
+		private Size DrawnSize(Image image)
+		{
+			int height = Math.Min(image.Height, Font.Height);
+			return new Size(image.Width * height / image.Height, height);
+		}
+
 		private int SpacesFor(Image image)
 		{
 			int space = TextRenderer.MeasureText("x x", Font).Width - TextRenderer.MeasureText("xx", Font).Width;
-			return Math.Max(1, (image.Width + space - 1) / Math.Max(1, space));
+			return Math.Max(1, (DrawnSize(image).Width + space - 1) / Math.Max(1, space));
 		}
 
 		private void Append(string text, Font font, Color color)
@@ -196,8 +205,9 @@ namespace eb
 					foreach (PlacedIcon icon in icons)
 					{
 						Point at = GetPositionFromCharIndex(icon.Index);
-						if (at.Y > -icon.Image.Height && at.Y < ClientSize.Height)
-							g.DrawImage(icon.Image, at.X, at.Y, icon.Image.Width, icon.Image.Height);
+						Size size = DrawnSize(icon.Image);
+						if (at.Y > -size.Height && at.Y < ClientSize.Height)
+							g.DrawImage(icon.Image, new Rectangle(at, size));
 					}
 				}
 			}
