@@ -47,6 +47,10 @@ namespace eb
 
 		public event LinkClickHandler Navigate;
 
+		/// <summary>
+		/// Hub addresses ("dchub") and web addresses ("url") are links from the start; the views add
+		/// their own types and answer these two in their Navigate handlers.
+		/// </summary>
 		public ChatRichTextBox()
 		{
 			AddTypedLink(new ChatLinkStyle("dchub", new Regex(@"^dchub://\S+$", RegexOptions.IgnoreCase), null));
