@@ -321,7 +321,7 @@ namespace jk {
 					break;
 				case "$Search":
 					// our own searches may come back too
-					if (!arg.StartsWith("Hub:" + nick + " ") && !arg.StartsWith(LocalAddress() + ":" + SocketManager.SearchPort + " ")) {
+					if (!arg.StartsWith("Hub:" + nick + " ") && !arg.StartsWith(SearchAddress() + " ")) {
 						options.OnSearchRequest(this, command);
 					}
 					break;
@@ -494,7 +494,7 @@ namespace jk {
 				return;
 			}
 			int port = SocketManager.SearchPort;
-			string from = IsPassive(local) || port == 0 ? "Hub:" + nick : LocalAddress() + ":" + port;
+			string from = IsPassive(local) || port == 0 ? "Hub:" + nick : SearchAddress();
 			SocketManager.SearchSent();
 			SendCommand("$Search " + from + " " + query.toString());
 		}
@@ -573,6 +573,17 @@ namespace jk {
 			} catch (IOException) {
 			} catch (UnauthorizedAccessException) {
 			}
+		}
+
+		// "ip:port" where our active-mode results arrive: the address of the connection settings
+		// ("DownloadIP", as the engine uses it) or ours on the hub connection, and the UDP port
+		private string SearchAddress() {
+			PreferenceStore prefs = AppSettings.GetPreferences();
+			string ip = prefs == null ? "Default" : prefs.GetString("DownloadIP", "Default").Trim();
+			if (ip.Length == 0 || ip.Equals("Default")) {
+				ip = LocalAddress();
+			}
+			return ip + ":" + SocketManager.SearchPort;
 		}
 
 		// the password saved for this hub and nick ("succeeded|user|password" by address)
