@@ -205,21 +205,21 @@ namespace jk {
 
 		/// <summary>The hub's end of the connection, "ip:port" (the address we connect to while not connected).</summary>
 		public string ruc(bool withPort) {
-			try {
-				IPEndPoint remote = (IPEndPoint)connection.tcp.Client.RemoteEndPoint;
-				return withPort ? remote.Address + ":" + remote.Port : remote.Address.ToString();
-			} catch (Exception) {
+			Connection c = connection;
+			if (c == null || c.stream == null) {
 				return puc(withPort);
 			}
+			IPEndPoint remote = (IPEndPoint)c.tcp.Client.RemoteEndPoint;
+			return withPort ? remote.Address + ":" + remote.Port : remote.Address.ToString();
 		}
 
 		/// <summary>Our IP address on the hub connection (for $ConnectToMe and active searches).</summary>
 		internal string LocalAddress() {
-			try {
-				return ((IPEndPoint)connection.tcp.Client.LocalEndPoint).Address.ToString();
-			} catch (Exception) {
-				return "127.0.0.1";
+			Connection c = connection;
+			if (c == null || c.stream == null) {
+				return IPAddress.Loopback.ToString();
 			}
+			return ((IPEndPoint)c.tcp.Client.LocalEndPoint).Address.ToString();
 		}
 
 		/// <summary>The hub's name ($HubName), "" until it tells it.</summary>
