@@ -201,6 +201,23 @@ namespace HubConnect.Tests {
 			Assert.Equal(new[] { "joe", "music\\old", "", "0/2", "Some Hub (10.0.0.1:411)" }, Fields(folder, 5));
 		}
 
+		private class Datagrams : SocketListener {
+			public readonly ArrayList Received = new ArrayList();
+			public override void Error(UdpSocket on, int code, string description) { Received.Add("error " + description); }
+			public override void OnDataReceived(UdpSocket on, string ip, int port, string data) { Received.Add(ip + " " + data); }
+		}
+
+		[Fact]
+		public void DatagramArrivesWhenPolled() {
+			Datagrams listener = new Datagrams();
+			UdpSocket receiver = new UdpSocket(listener);
+			receiver.Bind(0, true);
+			new UdpSocket(new Datagrams()).Send("127.0.0.1", (ushort)receiver.port(), "dchub://127.0.0.1:4111");
+			Stopwatch watch = Stopwatch.StartNew();
+			while (receiver.Poll() == 0 && watch.ElapsedMilliseconds < 5000) System.Threading.Thread.Sleep(10);
+			Assert.Equal(new[] { "127.0.0.1 dchub://127.0.0.1:4111" }, listener.Received.ToArray());
+		}
+
 		[Fact]
 		public void KeyIsComputedFromTheLockWithEscapes() {
 			// worked by hand: XOR of neighbours (first: with the last two and 5), nibbles swapped
