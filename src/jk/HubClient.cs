@@ -70,6 +70,7 @@ namespace jk {
 		private string hubName = "";
 		private string password = null; // the password we sent, until the hub answers
 		private bool loggedIn = false;
+		private long sentShareSize = -1; // the share size in our last $MyINFO
 		private bool isOperator = false;
 
 		public HubClient(IHubEvents events, UserInfo localUser, ConnectionOptions options) {
@@ -145,9 +146,15 @@ namespace jk {
 				handled++;
 				if (item == TcpClosed) {
 					Drop(c.error != null ? "Connection to " + address.toString() + " failed: " + c.error : "The hub closed the connection");
-				} else if (item != TcpConnected) {
+				} else if (item == TcpConnected) {
+					events.OnConnected();
+				} else {
 					Handle((string)item);
 				}
+			}
+			// the engine sets our share size once its share is read
+			if (loggedIn && local.bsc() != sentShareSize) {
+				SendMyInfo(local);
 			}
 			return handled;
 		}
@@ -190,9 +197,9 @@ namespace jk {
 			}
 		}
 
-		/// <summary>Are we logged in to the hub.</summary>
+		/// <summary>Are we connected to the hub.</summary>
 		public bool uuc() {
-			return connection != null && loggedIn;
+			return connection != null && connection.stream != null;
 		}
 
 		/// <summary>The hub address we connect to, "host:port".</summary>
@@ -363,7 +370,6 @@ namespace jk {
 			SendCommand("$Version 1,0091");
 			SendCommand("$GetNickList");
 			SendMyInfo(local);
-			events.OnConnected();
 		}
 
 		private void AddUser(UserInfo user) {
@@ -490,7 +496,7 @@ namespace jk {
 
 		/// <summary>Sends a search: through our UDP port in active mode, through the hub in passive mode.</summary>
 		public void fvc(SearchQuery query) {
-			if (!uuc()) {
+			if (!loggedIn) {
 				return;
 			}
 			int port = SocketManager.SearchPort;
@@ -511,7 +517,7 @@ namespace jk {
 
 		/// <summary>Sends user's (our) $MyINFO again after it changed.</summary>
 		public void avc(UserInfo user) {
-			if (uuc()) {
+			if (loggedIn) {
 				SendMyInfo(user);
 			}
 		}
@@ -531,6 +537,9 @@ namespace jk {
 				+ ",H:" + events.CountUsersByFlags(1) + "/" + events.CountUsersByFlags(2) + "/" + events.CountUsersByFlags(4)
 				+ (user.GetSpeed().Length > 0 ? ",S:" + user.GetSpeed() : ""));
 			SendCommand(user.ToMyInfo());
+			if (user == local) {
+				sentShareSize = local.bsc();
+			}
 		}
 
 		#endregion

@@ -62,7 +62,7 @@ namespace HubConnect.Tests {
 			events.Client = new HubClient(events, me, null);
 			clients.Add(events.Client);
 			events.Client.connect(new HubAddress("127.0.0.1:" + hub.Port, 411));
-			Until(() => events.Has("connected") || events.Has("disconnected"));
+			Until(() => events.Users.Contains(nick) || events.Has("disconnected"));
 			return events;
 		}
 
@@ -88,7 +88,7 @@ namespace HubConnect.Tests {
 			Recorder a = LogIn("alice");
 			Recorder b = LogIn("bob");
 			Until(() => a.Users.Contains("bob") && b.Users.Contains("alice") && ((UserInfo)a.Users["bob"]).csc().Length > 0);
-			Assert.True(a.Has("name Test Hub") && a.Client.uuc());
+			Assert.True(a.Has("connected") && a.Has("name Test Hub") && a.Client.uuc());
 			UserInfo bob = (UserInfo)a.Users["bob"];
 			Assert.StartsWith("tester<", bob.csc());
 			Assert.True(bob.nsc());
@@ -154,9 +154,9 @@ namespace HubConnect.Tests {
 		public void WrongPasswordIsRefusedAndRightOneAccepted() {
 			StartHub("password dave secret");
 			Recorder wrong = LogIn("dave", "guess");
-			Assert.True(wrong.Has("password?") && wrong.Has("disconnected") && !wrong.Has("connected"));
+			Assert.True(wrong.Has("password?") && wrong.Has("disconnected") && !wrong.Users.Contains("dave"));
 			Recorder right = LogIn("dave", "secret");
-			Assert.True(right.Has("password?") && right.Has("connected"));
+			Assert.True(right.Has("password?") && right.Users.Contains("dave") && right.Client.uuc());
 		}
 
 		[Fact]

@@ -9,7 +9,7 @@ namespace eb.gbb {
 	/// thread, from inside HubClient.wsc().
 	/// </summary>
 	public abstract class IHubEvents {
-		/// <summary>We are logged in to the hub.</summary>
+		/// <summary>The connection to the hub is made (the log-in follows).</summary>
 		public abstract void OnConnected();
 
 		/// <summary>The connection ended (closed by either side, or never made).</summary>
