@@ -40,18 +40,20 @@ namespace HubConnect.Tests {
 		}
 
 		private HubServer hub;
+		private string settings;
 		private readonly ArrayList clients = new ArrayList();
 
 		private void StartHub(params string[] settings) {
-			string path = Path.GetTempFileName();
-			File.WriteAllLines(path, settings);
-			hub = new HubServer(0, path);
+			this.settings = Path.GetTempFileName();
+			File.WriteAllLines(this.settings, settings);
+			hub = new HubServer(0, this.settings);
 			hub.Start();
 		}
 
 		public void Dispose() {
 			foreach (HubClient c in clients) c.otc();
 			if (hub != null) hub.Stop();
+			if (settings != null) File.Delete(settings);
 		}
 
 		private Recorder LogIn(string nick, string password = null) {
