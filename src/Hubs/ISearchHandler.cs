@@ -356,10 +356,10 @@ namespace App.Hubs
 	{
 		/// <summary>
 		/// The type combo index plus one gives the query type, so index 0 maps to AnyType and index
-		/// 8 maps to FolderType.
+		/// 7 maps to FolderType.
 		/// </summary>
 		private const int AnyType = 1;
-		private const int FolderType = 9;
+		private const int FolderType = 8;
 
 		private SearchView view;
 		int handle;
