@@ -32,7 +32,8 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	// Windows Forms and the clipboard and drag-and-drop COM calls need a single-threaded
 	// apartment. The attribute is repeated here so the setting holds even if the attribute is not
 	// applied.
-	Thread.CurrentThread.TrySetApartmentState( ApartmentState.STA );
+	if ( Thread.CurrentThread.GetApartmentState() != ApartmentState.STA )
+		Thread.CurrentThread.ApartmentState = ApartmentState.STA;
 	CoreHelpers.init();
 	int result = -1;
 	
@@ -609,7 +610,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	HubSession.UpdateUserInAll( m_server );
 	AppContext.Shared.MainForm.ShowTransfers();
 	AppContext.Shared.ApplyPreferences( m_prefs );
-	AppContext.Shared.MainForm.ConnectToHub();
+	AppContext.Shared.MainForm.RefreshConnectionState();
 	HubListController.Shared.ReloadSources();
 	
 	// Reapplying settings always removes the operator menu entries. They come back only when
@@ -737,7 +738,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 		// Example: the file "/music/a.mp3" gives dir "/music" and remote path "music\a.mp3". The
 		// leading separator is dropped by Remove(0,1).
 		string dir = CoreHelpers.UpToLast( url.file(), "/" );
-		string local_path = DownloadDirectory + dir;
+		string local_path = DownloadDirectory + url.file();
 		string remote_path = url.file().Replace('/','\\');
 
 		remote_path = remote_path.Remove(0,1);
@@ -976,7 +977,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	    }
 	
 	m_internode_server.SetStatusListener( TransferPanel.Shared );
-	st.ConnectToHub();
+	st.RefreshConnectionState();
 	
 	// A user with no nick is asked for one before connecting.
 	if ( m_server.getName().Length == 0 ) {

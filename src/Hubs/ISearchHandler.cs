@@ -356,10 +356,10 @@ namespace App.Hubs
 	{
 		/// <summary>
 		/// The type combo index plus one gives the query type, so index 0 maps to AnyType and index
-		/// 8 maps to FolderType.
+		/// 7 maps to FolderType.
 		/// </summary>
 		private const int AnyType = 1;
-		private const int FolderType = 9;
+		private const int FolderType = 8;
 
 		private SearchView view;
 		int handle;
@@ -439,7 +439,7 @@ namespace App.Hubs
 
 		public void ShowQuery(ISearchHandler search, SearchQuery query)
 		{
-			SearchPanel.Shared.AddHistoryItem(view.SearchBox, query.toString());
+			SearchPanel.Shared.AddHistoryItem(view.SearchBox, query.GetQueryText());
 			view.InfoPanel.RequestUpdate();
 		}
 
@@ -701,7 +701,7 @@ namespace App.Hubs
 			while (i.MoveNext())
 			{
 				FileTypeResolver rs = (FileTypeResolver) i.Current;
-				HubSession.SendToUserInHubs(rs.RemoteUser, rs.Detail, rs.RemotePath, true);
+				HubSession.SendToUserInHubs(rs.RemoteUser, null, rs.RemotePath, true);
 			}
 		}
 		
@@ -710,7 +710,7 @@ namespace App.Hubs
 			// Directory results are opened for browsing instead of being queued.
 			if (r.Directory)
 			{
-				HubSession.SendToUserInHubs(r.RemoteUser, r.Detail, r.RemotePath, true);
+				HubSession.SendToUserInHubs(r.RemoteUser, null, r.RemotePath, true);
 			}
 			else
 			{
@@ -843,8 +843,8 @@ namespace App.Hubs
 				// folder column is empty.
 				if (s.IndexOf("\\") != -1)
 				{
-					s = CoreHelpers.TextAfter(s, "\\");
-					t = CoreHelpers.TextBefore(t, "\\");
+					s = CoreHelpers.AfterLast(s, "\\");
+					t = CoreHelpers.UpToLast(t, "\\");
 				}
 				else
 				{

@@ -70,6 +70,7 @@ namespace jk {
 		private string hubName = "";
 		private string password = null; // the password we sent, until the hub answers
 		private bool loggedIn = false;
+		private long sentShareSize = -1; // the share size in our last $MyINFO
 		private bool isOperator = false;
 
 		public HubClient(IHubEvents events, UserInfo localUser, ConnectionOptions options) {
@@ -145,9 +146,15 @@ namespace jk {
 				handled++;
 				if (item == TcpClosed) {
 					Drop(c.error != null ? "Connection to " + address.toString() + " failed: " + c.error : "The hub closed the connection");
-				} else if (item != TcpConnected) {
+				} else if (item == TcpConnected) {
+					events.OnConnected();
+				} else {
 					Handle((string)item);
 				}
+			}
+			// the engine sets our share size once its share is read
+			if (loggedIn && local.bsc() != sentShareSize) {
+				SendMyInfo(local);
 			}
 			return handled;
 		}
@@ -190,9 +197,9 @@ namespace jk {
 			}
 		}
 
-		/// <summary>Are we logged in to the hub.</summary>
+		/// <summary>Are we connected to the hub.</summary>
 		public bool uuc() {
-			return connection != null && loggedIn;
+			return connection != null && connection.stream != null;
 		}
 
 		/// <summary>The hub address we connect to, "host:port".</summary>
@@ -205,21 +212,21 @@ namespace jk {
 
 		/// <summary>The hub's end of the connection, "ip:port" (the address we connect to while not connected).</summary>
 		public string ruc(bool withPort) {
-			try {
-				IPEndPoint remote = (IPEndPoint)connection.tcp.Client.RemoteEndPoint;
-				return withPort ? remote.Address + ":" + remote.Port : remote.Address.ToString();
-			} catch (Exception) {
+			Connection c = connection;
+			if (c == null || c.stream == null) {
 				return puc(withPort);
 			}
+			IPEndPoint remote = (IPEndPoint)c.tcp.Client.RemoteEndPoint;
+			return withPort ? remote.Address + ":" + remote.Port : remote.Address.ToString();
 		}
 
 		/// <summary>Our IP address on the hub connection (for $ConnectToMe and active searches).</summary>
 		internal string LocalAddress() {
-			try {
-				return ((IPEndPoint)connection.tcp.Client.LocalEndPoint).Address.ToString();
-			} catch (Exception) {
-				return "127.0.0.1";
+			Connection c = connection;
+			if (c == null || c.stream == null) {
+				return IPAddress.Loopback.ToString();
 			}
+			return ((IPEndPoint)c.tcp.Client.LocalEndPoint).Address.ToString();
 		}
 
 		/// <summary>The hub's name ($HubName), "" until it tells it.</summary>
@@ -321,7 +328,7 @@ namespace jk {
 					break;
 				case "$Search":
 					// our own searches may come back too
-					if (!arg.StartsWith("Hub:" + nick + " ") && !arg.StartsWith(LocalAddress() + ":" + SocketManager.SearchPort + " ")) {
+					if (!arg.StartsWith("Hub:" + nick + " ") && !arg.StartsWith(SearchAddress() + " ")) {
 						options.OnSearchRequest(this, command);
 					}
 					break;
@@ -363,7 +370,6 @@ namespace jk {
 			SendCommand("$Version 1,0091");
 			SendCommand("$GetNickList");
 			SendMyInfo(local);
-			events.OnConnected();
 		}
 
 		private void AddUser(UserInfo user) {
@@ -490,11 +496,11 @@ namespace jk {
 
 		/// <summary>Sends a search: through our UDP port in active mode, through the hub in passive mode.</summary>
 		public void fvc(SearchQuery query) {
-			if (!uuc()) {
+			if (!loggedIn) {
 				return;
 			}
 			int port = SocketManager.SearchPort;
-			string from = IsPassive(local) || port == 0 ? "Hub:" + nick : LocalAddress() + ":" + port;
+			string from = IsPassive(local) || port == 0 ? "Hub:" + nick : SearchAddress();
 			SocketManager.SearchSent();
 			SendCommand("$Search " + from + " " + query.toString());
 		}
@@ -511,7 +517,7 @@ namespace jk {
 
 		/// <summary>Sends user's (our) $MyINFO again after it changed.</summary>
 		public void avc(UserInfo user) {
-			if (uuc()) {
+			if (loggedIn) {
 				SendMyInfo(user);
 			}
 		}
@@ -531,6 +537,9 @@ namespace jk {
 				+ ",H:" + events.CountUsersByFlags(1) + "/" + events.CountUsersByFlags(2) + "/" + events.CountUsersByFlags(4)
 				+ (user.GetSpeed().Length > 0 ? ",S:" + user.GetSpeed() : ""));
 			SendCommand(user.ToMyInfo());
+			if (user == local) {
+				sentShareSize = local.bsc();
+			}
 		}
 
 		#endregion
@@ -573,6 +582,17 @@ namespace jk {
 			} catch (IOException) {
 			} catch (UnauthorizedAccessException) {
 			}
+		}
+
+		// "ip:port" where our active-mode results arrive: the address of the connection settings
+		// ("DownloadIP", as the engine uses it) or ours on the hub connection, and the UDP port
+		private string SearchAddress() {
+			PreferenceStore prefs = AppSettings.GetPreferences();
+			string ip = prefs == null ? "Default" : prefs.GetString("DownloadIP", "Default").Trim();
+			if (ip.Length == 0 || ip.Equals("Default")) {
+				ip = LocalAddress();
+			}
+			return ip + ":" + SocketManager.SearchPort;
 		}
 
 		// the password saved for this hub and nick ("succeeded|user|password" by address)
