@@ -1,19 +1,31 @@
-// Temporary skeleton (build scaffolding): replaced by the real code.
-using System;
-using System.Collections;
-using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Text.RegularExpressions;
-using System.Xml;
-using jk;
-using eb;
-using App.Hubs;
-using App.HubConnect;
-using App.Hubs.Lists;
-using AppContext = App.HubConnect.AppContext;
-namespace eb {
-    public class BorderedPanel : Panel {
-        public Color BorderColor { get; set; }
-    }
+
+namespace eb
+{
+	/// <summary>
+	/// Panel framed by a one-pixel line of BorderColor.
+	/// </summary>
+	public class BorderedPanel : Panel
+	{
+		private Color borderColor = SystemColors.ControlDark;
+
+		public BorderedPanel()
+		{
+			ResizeRedraw = true;
+		}
+
+		public Color BorderColor
+		{
+			get { return borderColor; }
+			set { borderColor = value; Invalidate(); }
+		}
+
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			base.OnPaint(e);
+			using (Pen pen = new Pen(borderColor))
+				e.Graphics.DrawRectangle(pen, 0, 0, ClientSize.Width - 1, ClientSize.Height - 1);
+		}
+	}
 }

@@ -1,20 +1,37 @@
-// Temporary skeleton (build scaffolding): replaced by the real code.
 using System;
-using System.Collections;
-using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Text.RegularExpressions;
-using System.Xml;
-using jk;
-using eb;
-using App.Hubs;
-using App.HubConnect;
-using App.Hubs.Lists;
-using AppContext = App.HubConnect.AppContext;
-namespace eb {
-    public class ChatTextBox : TextBox {
-        public Color BorderColor { get; set; }
-        public event EventHandler OnSend;
-    }
+
+namespace eb
+{
+	/// <summary>
+	/// Chat input line: Enter raises OnSend instead of starting a new line.
+	/// </summary>
+	public class ChatTextBox : TextBox
+	{
+		private Color borderColor;
+
+		public event EventHandler OnSend;
+
+		public Color BorderColor
+		{
+			get { return borderColor; }
+			set
+			{
+				borderColor = value;
+				BorderStyle = BorderStyle.FixedSingle;
+			}
+		}
+
+		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+		{
+			if (keyData == Keys.Enter)
+			{
+				if (OnSend != null)
+					OnSend(this, EventArgs.Empty);
+				return true;
+			}
+			return base.ProcessCmdKey(ref msg, keyData);
+		}
+	}
 }

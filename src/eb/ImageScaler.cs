@@ -1,19 +1,30 @@
-// Temporary skeleton (build scaffolding): replaced by the real code.
-using System;
-using System.Collections;
-using System.ComponentModel;
 using System.Drawing;
-using System.Windows.Forms;
-using System.Text.RegularExpressions;
-using System.Xml;
-using jk;
-using eb;
-using App.Hubs;
-using App.HubConnect;
-using App.Hubs.Lists;
-using AppContext = App.HubConnect.AppContext;
-namespace eb {
-    public static class ImageScaler {
-        public static Bitmap kfb(Bitmap source) { throw new NotImplementedException(); }
-    }
+using System.Drawing.Imaging;
+
+namespace eb
+{
+	/// <summary>
+	/// Image helpers.
+	/// </summary>
+	public class ImageScaler
+	{
+		/// <summary>
+		/// A greyed copy of the bitmap (grey levels, half faded to white), as used for away users.
+		/// </summary>
+		public static Bitmap kfb(Bitmap source)
+		{
+			Bitmap grey = new Bitmap(source.Width, source.Height, PixelFormat.Format32bppArgb);
+			for (int y = 0; y < source.Height; y++)
+			{
+				for (int x = 0; x < source.Width; x++)
+				{
+					Color c = source.GetPixel(x, y);
+					int level = (c.R * 30 + c.G * 59 + c.B * 11) / 100;
+					level = (level + 255) / 2;
+					grey.SetPixel(x, y, Color.FromArgb(c.A, level, level, level));
+				}
+			}
+			return grey;
+		}
+	}
 }

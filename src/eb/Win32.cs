@@ -1,19 +1,14 @@
-// Temporary skeleton (build scaffolding): replaced by the real code.
 using System;
-using System.Collections;
-using System.ComponentModel;
-using System.Drawing;
-using System.Windows.Forms;
-using System.Text.RegularExpressions;
-using System.Xml;
-using jk;
-using eb;
-using App.Hubs;
-using App.HubConnect;
-using App.Hubs.Lists;
-using AppContext = App.HubConnect.AppContext;
-namespace eb {
-    public static class Win32 {
-        public static bool LockWindowUpdate(IntPtr hWnd) { throw new NotImplementedException(); }
-    }
+using System.Runtime.InteropServices;
+
+namespace eb
+{
+	/// <summary>
+	/// Calls into user32.dll (mapped to the native stand-in of stubs/Win32 off Windows).
+	/// </summary>
+	public class Win32
+	{
+		[DllImport("user32.dll")]
+		public static extern bool LockWindowUpdate(IntPtr hWnd);
+	}
 }

@@ -40,18 +40,20 @@ namespace HubConnect.Tests {
 		}
 
 		private HubServer hub;
+		private string settings;
 		private readonly ArrayList clients = new ArrayList();
 
 		private void StartHub(params string[] settings) {
-			string path = Path.GetTempFileName();
-			File.WriteAllLines(path, settings);
-			hub = new HubServer(0, path);
+			this.settings = Path.GetTempFileName();
+			File.WriteAllLines(this.settings, settings);
+			hub = new HubServer(0, this.settings);
 			hub.Start();
 		}
 
 		public void Dispose() {
 			foreach (HubClient c in clients) c.otc();
 			if (hub != null) hub.Stop();
+			if (settings != null) File.Delete(settings);
 		}
 
 		private Recorder LogIn(string nick, string password = null) {
@@ -62,7 +64,7 @@ namespace HubConnect.Tests {
 			events.Client = new HubClient(events, me, null);
 			clients.Add(events.Client);
 			events.Client.connect(new HubAddress("127.0.0.1:" + hub.Port, 411));
-			Until(() => events.Has("connected") || events.Has("disconnected"));
+			Until(() => events.Users.Contains(nick) || events.Has("disconnected"));
 			return events;
 		}
 
@@ -88,7 +90,7 @@ namespace HubConnect.Tests {
 			Recorder a = LogIn("alice");
 			Recorder b = LogIn("bob");
 			Until(() => a.Users.Contains("bob") && b.Users.Contains("alice") && ((UserInfo)a.Users["bob"]).csc().Length > 0);
-			Assert.True(a.Has("name Test Hub") && a.Client.uuc());
+			Assert.True(a.Has("connected") && a.Has("name Test Hub") && a.Client.uuc());
 			UserInfo bob = (UserInfo)a.Users["bob"];
 			Assert.StartsWith("tester<", bob.csc());
 			Assert.True(bob.nsc());
@@ -154,9 +156,9 @@ namespace HubConnect.Tests {
 		public void WrongPasswordIsRefusedAndRightOneAccepted() {
 			StartHub("password dave secret");
 			Recorder wrong = LogIn("dave", "guess");
-			Assert.True(wrong.Has("password?") && wrong.Has("disconnected") && !wrong.Has("connected"));
+			Assert.True(wrong.Has("password?") && wrong.Has("disconnected") && !wrong.Users.Contains("dave"));
 			Recorder right = LogIn("dave", "secret");
-			Assert.True(right.Has("password?") && right.Has("connected"));
+			Assert.True(right.Has("password?") && right.Users.Contains("dave") && right.Client.uuc());
 		}
 
 		[Fact]
@@ -199,6 +201,23 @@ namespace HubConnect.Tests {
 			Assert.Equal(new[] { "joe", "a b\\c d.mp3", "42", "1/4", "Some Hub (10.0.0.1:411)" }, Fields(file, 5));
 			ChatMessage folder = ChatMessage.FromSearchResult("$SR joe music\\old 0/2\x05Some Hub (10.0.0.1:411)");
 			Assert.Equal(new[] { "joe", "music\\old", "", "0/2", "Some Hub (10.0.0.1:411)" }, Fields(folder, 5));
+		}
+
+		private class Datagrams : SocketListener {
+			public readonly ArrayList Received = new ArrayList();
+			public override void Error(UdpSocket on, int code, string description) { Received.Add("error " + description); }
+			public override void OnDataReceived(UdpSocket on, string ip, int port, string data) { Received.Add(ip + " " + data); }
+		}
+
+		[Fact]
+		public void DatagramArrivesWhenPolled() {
+			Datagrams listener = new Datagrams();
+			UdpSocket receiver = new UdpSocket(listener);
+			receiver.Bind(0, true);
+			new UdpSocket(new Datagrams()).Send("127.0.0.1", (ushort)receiver.port(), "dchub://127.0.0.1:4111");
+			Stopwatch watch = Stopwatch.StartNew();
+			while (receiver.Poll() == 0 && watch.ElapsedMilliseconds < 5000) System.Threading.Thread.Sleep(10);
+			Assert.Equal(new[] { "127.0.0.1 dchub://127.0.0.1:4111" }, listener.Received.ToArray());
 		}
 
 		[Fact]
