@@ -162,7 +162,7 @@ namespace HubConnect.Tests
 			});
 		}
 
-		// Job 5: main chat both ways, links and emoticon-free text kept, and slash commands run
+		// Job 5: main chat both ways, a hub link in the chat opens the hub, and slash commands run
 		// locally (/away sets away mode, unknown ones show the help).
 		[Fact]
 		public void MainChatSendsReceivesAndRunsCommands()
@@ -175,8 +175,12 @@ namespace HubConnect.Tests
 
 				Enter(view, "hello all");
 				f.PumpUntil(() => bob.Events.Chat.Contains("<" + Nick + "> hello all"), 10);
-				bob.Hub.jqc("see dchub://127.0.0.1:" + f.Hub.Port + " now");
-				f.PumpUntil(() => Chat(view).Contains("<bob> see dchub://"), 10);
+				string link = "dchub://127.0.0.1:" + f.Hub2.Port;
+				bob.Hub.jqc("see " + link + " now");
+				f.PumpUntil(() => Chat(view).Contains("<bob> see " + link), 10);
+				// A click on the link in the chat text opens that hub.
+				Call(view, "OnNavigate", Field(view, "txtMessages"), "dchub", link);
+				CloseSession(f.WaitSession("127.0.0.1:" + f.Hub2.Port));
 
 				Enter(view, "/away gone fishing");
 				Assert.True(f.App.ManualAway);

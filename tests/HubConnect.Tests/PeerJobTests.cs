@@ -51,8 +51,8 @@ namespace HubConnect.Tests
 			return null;
 		}
 
-		// Job 7: the search box opens a search tab that lists another user's matching file, keeps
-		// the query in the history, and downloads the chosen result. We search passively: in one
+		// Job 7: a search tab with the type filter set lists another user's matching audio file
+		// (not the text file), keeps the query in the history, and downloads the chosen result. We search passively: in one
 		// process every HubClient shares the UDP search port, so the other party would take an
 		// active search from 127.0.0.1 for its own.
 		[Fact]
@@ -63,12 +63,19 @@ namespace HubConnect.Tests
 				f.Session();
 				f.App.SetPassiveMode(true);
 				byte[] tune = Content(3000, 1);
-				f.MakePeer("dave", Files(Path.Combine("songs", "tune.mp3"), tune, "notes.txt", Content(10, 2)));
+				f.MakePeer("dave", Files(Path.Combine("songs", "tune.mp3"), tune, "tune-notes.txt", Content(10, 2)));
 				f.PumpUntil(() => f.Main.GetSearchBox().Enabled, 15);
-				f.Main.GetSearchBox().Text = "tune";
-				f.Click("OnSearchButtonClick");
-				SearchView view = JobTests.FindView<SearchView>(v => true);
+				ArrayList before = new ArrayList();
+				JobTests.FindView<SearchView>(v => { before.Add(v); return false; });
+				f.Click("OnSearchClicked");
+				SearchView view = JobTests.FindView<SearchView>(v => !before.Contains(v));
+				view.SearchBox.Text = "tune";
+				view.TypeCheckBox.Checked = true;
+				view.TypeCombo.Text = "Audio";
+				view.SizeCheckBox.Checked = false;
+				Call(view, "SearchButton_Click", view, EventArgs.Empty);
 				f.PumpUntil(() => view.ResultsList.Items.Count > 0, 15);
+				f.Pump(1);
 				ISearchHandler.FileTypeResolver result = (ISearchHandler.FileTypeResolver) view.ResultsList.Items[0];
 				Assert.Equal("dave", result.RemoteUser);
 				Assert.Equal("tune.mp3", result.FileName);
