@@ -57,7 +57,7 @@ namespace HubConnect.Tests
 		// Job 2: preferences typed in the form are saved on OK, applied to the hubs and the
 		// engine, and read back by a new form (as after a restart); the connection dialog saves
 		// the port.
-		[Fact(Skip = "PreferencesForm.cs:1380 closing the form calls MainForm.RemoveOwnedForm(null), which throws under Mono")]
+		[Fact(Skip = "PreferencesForm.cs:1381 closing the form calls MainForm.RemoveOwnedForm(null), which throws under Mono (the loop exception ends the program)")]
 		public void PreferencesAreSavedAppliedAndReadBack()
 		{
 			f.Run(() =>
