@@ -138,7 +138,8 @@ namespace HubConnect.Tests
 		}
 
 		// Job 4: a dchub:// link opens the hub; we log in with the password, see the hub name,
-		// the users and their share; /part disconnects and Reconnect logs in again.
+		// the users and their share; /part disconnects, Reconnect logs in again, and a redirect
+		// takes the session to the other hub.
 		[Fact]
 		public void HubSessionLogsInListsUsersDisconnectsAndReconnects()
 		{
@@ -158,6 +159,12 @@ namespace HubConnect.Tests
 				AppContext.Shared.FocusWindow(view);
 				f.Click("OnReconnectClicked");
 				f.PumpUntil(() => session.Connected && session.ContainsUser("bob"), 20);
+
+				// An operator moves us to another hub: the session follows.
+				AppFixture.Peer olga = f.MakePeer("olga", new Hashtable());
+				olga.Hub.uvc(Nick, "127.0.0.1:" + f.Hub2.Port, "moving");
+				f.PumpUntil(() => HubSession.FindSessionByAddress("127.0.0.1:" + f.Hub2.Port) == session, 20);
+				CloseSession(session);
 				f.DropPeers();
 			});
 		}
