@@ -595,11 +595,13 @@ namespace jk {
 			return ip + ":" + SocketManager.SearchPort;
 		}
 
-		// the password saved for this hub and nick ("succeeded|user|password" by address)
+		// the password saved for this hub and nick ("succeeded|user|password" by address, with or
+		// without its port; an empty user stands for the current nick, as the preferences say)
 		private string StoredPassword() {
-			string entry = (string)Passwords()[address.toString()];
+			Hashtable table = Passwords();
+			string entry = (string)(table[address.toString()] ?? table[address.address()]);
 			string[] parts = entry == null ? new string[0] : entry.Split('|');
-			return parts.Length == 3 && parts[1].Equals(nick) && parts[2].Length > 0 ? parts[2] : null;
+			return parts.Length == 3 && (parts[1].Length == 0 || parts[1].Equals(nick)) && parts[2].Length > 0 ? parts[2] : null;
 		}
 
 		// saves the password we sent with whether the hub took it
