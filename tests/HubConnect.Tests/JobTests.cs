@@ -105,8 +105,9 @@ namespace HubConnect.Tests
 			});
 		}
 
-		// Job 3: the Connect view adds a hub to the favourites, filters the list and connects to
-		// the typed address, which is then in the recent hubs.
+		// Job 3: the Connect view shows user lists in text and XML form and refreshes them, adds
+		// to the favourites, filters, connects (the hub is then in the recent hubs) and removes a
+		// favourite.
 		[Fact]
 		public void ConnectViewKeepsFavoritesFiltersAndConnects()
 		{
@@ -115,7 +116,27 @@ namespace HubConnect.Tests
 				f.Session();
 				f.Main.ConnectToHub();
 				ConnectView view = ConnectView.Current;
-				HubListController.Shared.AddHub("Other hub", "127.0.0.1:1", "far away", 3);
+				// User lists from the preferences' sources, in text and in XML form.
+				string text = Path.Combine(f.Temp, "list.txt");
+				string xml = Path.Combine(f.Temp, "list.xml");
+				File.WriteAllText(text, "Text hub|127.0.0.1:5|plain|4\n");
+				File.WriteAllText(xml, "<Hublist><Hubs><Columns><Column Name=\"Name\"/></Columns><Hub Name=\"Xml hub\" Address=\"127.0.0.1:6\"/></Hubs></Hublist>");
+				f.App.Preferences.SetString("UserHubListSources", "false|Plain|" + new Uri(text).AbsoluteUri + "\ntrue|Tagged|" + new Uri(xml).AbsoluteUri + "\n");
+				f.App.ApplySettings(null);
+				HubListController.Shared.SelectList("Plain", view.hubListView, view.statusLabel);
+				f.PumpUntil(() => view.hubListView.Items.Count == 1, 10);
+				Assert.Equal("127.0.0.1:5", ((HubItem) view.hubListView.Items[0]).Address);
+				// Refresh reads a changed list again.
+				File.AppendAllText(text, "Second text hub|127.0.0.1:8|plain|2\n");
+				Call(view, "cmdRefresh_Click", view, EventArgs.Empty);
+				f.PumpUntil(() => view.hubListView.Items.Count == 2, 10);
+				HubListController.Shared.SelectList("Tagged", view.hubListView, view.statusLabel);
+				f.PumpUntil(() => view.hubListView.Items.Count == 1, 10);
+				Assert.Equal("127.0.0.1:6", ((HubItem) view.hubListView.Items[0]).Address);
+
+				// Add To Favorites from a list, and from a hub (as its tab menu does).
+				view.hubListView.Items[0].Selected = true;
+				Call(view, "cmdAdd_Click", view, EventArgs.Empty);
 				string address = "127.0.0.1:" + f.Hub2.Port;
 				HubListController.Shared.AddHub("Second hub", address, "ours", 1);
 				HubListController.Shared.SelectList("Favorites", view.hubListView, view.statusLabel);
@@ -125,7 +146,6 @@ namespace HubConnect.Tests
 				Call(view, "cmdFilter_Click", view, EventArgs.Empty);
 				Assert.Equal(1, view.hubListView.Items.Count);
 				Assert.Equal(address, ((HubItem) view.hubListView.Items[0]).Address);
-
 				view.hubListView.Items[0].Selected = true;
 				((Control) Field(view, "txtAddress")).Text = address;
 				Call(view, "cmdConnect_Click", view, EventArgs.Empty);
@@ -134,6 +154,16 @@ namespace HubConnect.Tests
 				Call(f.Main, "UpdateClientMenu");
 				Menu recent = (Menu) Field(f.Main, "recentHubsMenuItem");
 				Assert.Equal("Second hub", recent.MenuItems[0].Text);
+
+				view.FilterBox.Text = "";
+				Call(view, "cmdFilter_Click", view, EventArgs.Empty);
+				HubListController.Shared.SelectList("Favorites", view.hubListView, view.statusLabel);
+				foreach (HubItem item in view.hubListView.Items)
+					item.Selected = item.Address == "127.0.0.1:6";
+				Call(view, "cmdRemove_Click", view, EventArgs.Empty);
+				HubListController.Shared.SelectList("Favorites", view.hubListView, view.statusLabel);
+				Assert.Equal(1, view.hubListView.Items.Count);
+				Assert.Equal(address, ((HubItem) view.hubListView.Items[0]).Address);
 			});
 		}
 
