@@ -109,7 +109,7 @@ namespace HubConnect.Tests
 		// Job 14: the notepad keeps its text, the stats window opens and Help shows the help page
 		// (the tray alert is the next test).
 		[Fact]
-		public void NotepadStatsTrayAlertAndHelp()
+		public void NotepadStatsAndHelp()
 		{
 			f.Run(() =>
 			{
@@ -205,6 +205,8 @@ namespace HubConnect.Tests
 				DirectConnectApp.ReportCrash("System.Exception", "1.0", "it broke", "at Somewhere()");
 				Assert.Contains("it broke", File.ReadAllText(DirectConnectApp.CrashReportPath));
 				Assert.Contains("Direct Connect Has Encountered An Error", (string) said[0]);
+				Assert.Contains("it broke", (string) said[0]);
+				Assert.Contains("shut down", (string) said[0]);
 
 				DirectConnectApp.LaunchReporter(false);
 				Assert.Contains("Report Previous Error?", (string) said[1]);
@@ -294,12 +296,13 @@ namespace HubConnect.Tests
 				{
 					if (form.Text != UiStrings.ExitDirectConnectTitle)
 						return false;
-					asked.Add(form.Text);
+					asked.Add(TextOf(form));
 					form.DialogResult = DialogResult.No;
 					return true;
 				};
 				f.Click("OnExitClicked");
-				Assert.Single(asked);
+				Assert.Contains(UiStrings.YouHavePrefix, (string) Assert.Single(asked));
+				Assert.Contains("active transfer", (string) asked[0]);
 				Assert.True(f.Main.Visible);
 				f.DropPeers();
 
