@@ -48,15 +48,18 @@ namespace HubConnect.Tests
 			{
 				Assert.True(f.AskedForDetails);
 				Assert.True(f.Main.Visible);
+				Assert.True(f.WelcomeTabAtStart);
 				Assert.EndsWith("DCOline.htm", f.WelcomeAtStart);
+				Assert.True(((Control) Field(f.Main, "mainMenuBar")).Visible);
+				Assert.True(((Control) Field(f.Main, "searchBar")).Visible);
 				Assert.True(f.Main.GetSearchBox().Visible);
 				Assert.True(((Control) Field(f.Main, "transfersPanel")).Height > 0);
 			});
 		}
 
-		// Job 2: preferences typed in the form are saved on OK, applied to the hubs and the
-		// engine, and read back by a new form (as after a restart); the connection dialog saves
-		// the port.
+		// Job 2: preferences typed in the form (identity, sharing, GUI, hub password, hub-list
+		// source, operator menu) are saved on OK, applied, and read back by a new form (as after a
+		// restart); the connection dialog saves the port.
 		[Fact(Skip = "PreferencesForm.cs:1381 closing the form calls MainForm.RemoveOwnedForm(null), which throws under Mono (the loop exception ends the program)")]
 		public void PreferencesAreSavedAppliedAndReadBack()
 		{
@@ -78,6 +81,11 @@ namespace HubConnect.Tests
 				Type folderItem = typeof(PreferencesForm).GetNestedType("FolderItem", System.Reflection.BindingFlags.NonPublic);
 				shares.Items.Add((ListViewItem) Activator.CreateInstance(folderItem, "Stuff", share, 0));
 				typeof(PreferencesForm).GetField("sharesChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(form, true);
+				// A hub password, a hub-list source and an operator command, as their editors add them.
+				string hub2 = "127.0.0.1:" + f.Hub2.Port;
+				((ListView) Field(form, "lvwPasswords")).Items.Add(new PreferencesForm.HubPasswordItem(hub2, Nick, "other", false));
+				((ListView) Field(form, "lvwHubListSources")).Items.Add(new PreferencesForm.HubListSourceItem(true, "Mine", "file:///none.xml"));
+				((ListView) Field(form, "lvwOpMenus")).Items.Add(new OpMenuItem("Warn", "", "stop it", "", "Main Chat"));
 				Call(form, "cmdOk_Click", form, EventArgs.Empty);
 				f.Pump(0.3);
 				Assert.False(form.Visible);
@@ -87,6 +95,12 @@ namespace HubConnect.Tests
 				Assert.True(saved.GetBool("ShowTimeStamps", false));
 				Assert.Equal(share, (string) AppSettings.LoadTransferDirs(AppSettings.TransfersFile())["Stuff"]);
 				Assert.Equal("me@example.org", f.Session().GetLocalUser().dsc());
+				bool password = false;
+				foreach (PreferencesForm.HubPasswordItem item in PreferencesForm.LoadPasswordItems())
+					password |= item.HubAddress == hub2;
+				Assert.True(password);
+				Assert.Contains("Mine", new ArrayList(HubListController.Shared.Names).ToArray());
+				Assert.Equal("Warn", ((OpMenuItem) PreferencesForm.ReadOpMenusXml(AssertHelper.ConfigDirectory + @"DCSettings\OpCommands.xml")[0]).Name);
 
 				PreferencesForm again = PreferencesForm.Shared;
 				Assert.NotSame(form, again);
