@@ -40,12 +40,13 @@ namespace HubConnect.Tests
 		}
 
 		// Job 1: the first start shows the main window with the welcome page, the toolbars and
-		// search box and the transfers panel, and asks for the user's details.
+		// search box and the transfers panel, starts its timers, and asks for the user's details.
 		[Fact]
 		public void StartShowsMainWindowAndAsksForDetails()
 		{
 			f.Run(() =>
 			{
+				Assert.True(f.TimersAtStart);
 				Assert.True(f.AskedForDetails);
 				Assert.True(f.Main.Visible);
 				Assert.True(f.WelcomeTabAtStart);
