@@ -1373,12 +1373,10 @@ public class PreferencesForm : Form {
 
 
 	private void PreferencesForm_Closed(object sender, System.EventArgs e) {
+		AppContext.Shared.MainForm.RemoveOwnedForm(sharedInstance);
 		// Clearing the cached instance makes the next read of Shared build a new form, because a
 		// closed form cannot be shown again.
 		sharedInstance=null;
-		// sharedInstance has already been set to null on the line above, so this call passes null
-		// rather than the closing form.
-		AppContext.Shared.MainForm.RemoveOwnedForm(sharedInstance);
 	}
 
 	private void PreferencesForm_Paint(object sender, System.Windows.Forms.PaintEventArgs e) {

@@ -839,7 +839,8 @@ namespace jk
 			}
 			TransferFile done = entry.Copy();
 			done.queued = false;
-			done.localPath = target;
+			// handed back in the program's own form, with backslashes, as the queue was given
+			done.localPath = target.Replace(Path.DirectorySeparatorChar, '\\');
 			done.position = done.size;
 			bool wasQueued;
 			lock (this.sync)

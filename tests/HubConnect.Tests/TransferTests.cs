@@ -236,7 +236,7 @@ namespace HubConnect.Tests
 
 			TransferFile done = (TransferFile) p[0].Listener.Finished[0];
 			Assert.True(done.sxc());
-			Assert.Equal(Path.Combine(p[0].Complete, "big.bin"), done.GetLocalPath());
+			Assert.Equal(Path.Combine(p[0].Complete, "big.bin").Replace(Path.DirectorySeparatorChar, '\\'), done.GetLocalPath());
 			Assert.Equal(data, File.ReadAllBytes(done.GetLocalPath()));
 			Assert.False(File.Exists(p[0].Downloads + "big.bin"));
 			Assert.Empty(p[0].Listener.Queued);
