@@ -61,7 +61,7 @@ namespace HubConnect.Tests
 		// Job 2: preferences typed in the form (identity, sharing, GUI, hub password, hub-list
 		// source, operator menu) are saved on OK, applied, and read back by a new form (as after a
 		// restart); the connection dialog saves the port.
-		[Fact(Skip = "PreferencesForm.cs:1381 closing the form calls MainForm.RemoveOwnedForm(null), which throws under Mono (the loop exception ends the program)")]
+		[Fact]
 		public void PreferencesAreSavedAppliedAndReadBack()
 		{
 			f.Run(() =>

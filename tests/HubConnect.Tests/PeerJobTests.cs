@@ -41,12 +41,11 @@ namespace HubConnect.Tests
 			return files;
 		}
 
-		/// <summary>A finished download of name in the history list (found by its path: under Mono
-		/// the engine's paths have no backslash, so the list's file name is the whole path).</summary>
+		/// <summary>A finished download of name in the history list.</summary>
 		private TransferPanel.HistoryItem Finished(string name)
 		{
 			foreach (TransferPanel.HistoryItem item in f.Main.historyList.Items)
-				if (item.LocalPath.Replace('\\', '/').EndsWith("/" + name) && item.Download)
+				if (item.FileName == name && item.Download)
 					return item;
 			return null;
 		}

@@ -139,7 +139,7 @@ namespace HubConnect.Tests
 
 		// Job 14, tray: a finished download over 1 MB while the window is not active alerts in
 		// the tray and pops up a notice; activating the window resets the tray.
-		[Fact(Skip = "MainLayout.cs:334 takes the file name after the last backslash of TransferFile.GetLocalPath(); under Mono the engine's finished path has '/' only, so no alert")]
+		[Fact]
 		public void FinishedLargeDownloadAlertsInTray()
 		{
 			f.Run(() =>
