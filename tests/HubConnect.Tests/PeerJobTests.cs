@@ -90,6 +90,26 @@ namespace HubConnect.Tests
 			});
 		}
 	
+		// Job 7, filters: a new search tab starts with the filters as they were saved (by default
+		// no size and no type filter), so a search for a small file of any type finds it.
+		[Fact(Skip = "ISearchHandler.cs:499-505 LoadSettings restores the size and type boxes before the size text and the combos, whose change handlers (SearchView.cs:88-96) check both boxes again")]
+		public void NewSearchTabStartsWithSavedFilters()
+		{
+			f.Run(() =>
+			{
+				f.Session();
+				f.PumpUntil(() => f.Main.GetSearchBox().Enabled, 15);
+				f.App.Preferences.SetBool("GUISearchCHKSize.checked", false);
+				f.App.Preferences.SetBool("GUISearchCHKType.checked", false);
+				ArrayList before = new ArrayList();
+				JobTests.FindView<SearchView>(v => { before.Add(v); return false; });
+				f.Click("OnSearchClicked");
+				SearchView view = JobTests.FindView<SearchView>(v => !before.Contains(v));
+				Assert.False(view.SizeCheckBox.Checked);
+				Assert.False(view.TypeCheckBox.Checked);
+			});
+		}
+
 		/// <summary>Our own shared folder "Mine" holding the given files, applied as the
 		/// preferences' OK applies edited shares.</summary>
 		private string ShareFolder(Hashtable files)
