@@ -166,9 +166,9 @@ namespace HubConnect.Tests
 			});
 		}
 
-		// Job 9: a user downloads one of our shared files (the upload shows in the history), and
-		// the queue of a user who is away keeps the order set from the Move menu and loses the
-		// entry removed from the menu.
+		// Job 9: a user downloads one of our shared files (the upload shows in the history, where
+		// Delete removes the file), and the queue of a user who is away keeps the order set from
+		// the Move menu and loses the entry removed from the menu.
 		[Fact]
 		public void UploadToPeerAndQueueOrderAndRemove()
 		{
@@ -176,29 +176,35 @@ namespace HubConnect.Tests
 			{
 				f.Session();
 				byte[] song = Content(4000, 6);
-				ShareFolder(Files("song.bin", song));
+				string folder = ShareFolder(Files("song.bin", song));
 				AppFixture.Peer hank = f.MakePeer("hank", new Hashtable());
 				hank.Engine.QueueDownload("Mine\\song.bin", Nick, song.Length, hank.Downloads + "song.bin", null, null);
 				f.PumpUntil(() => hank.Listener.Finished.Count > 0, 30);
+				TransferPanel.HistoryItem sent = null;
 				f.PumpUntil(() =>
 				{
 					foreach (TransferPanel.HistoryItem item in f.Main.historyList.Items)
 						if (!item.Download && item.RemoteUser == "hank")
-							return true;
-					return false;
+							sent = item;
+					return sent != null;
 				}, 10);
 				Assert.Equal(song, File.ReadAllBytes(((TransferFile) hank.Listener.Finished[0]).GetLocalPath().Replace('\\', Path.DirectorySeparatorChar)));
 				f.DropPeers();
+				// Delete in the history deletes the file of the finished transfer and its line.
+				f.FocusList(f.Main.historyList);
+				f.Main.historyList.SelectedItems.Clear();
+				sent.Selected = true;
+				f.Click("OnSharedActionKfc");
+				Assert.False(File.Exists(Path.Combine(folder, "song.bin")));
+				Assert.False(f.Main.historyList.Items.Contains(sent));
 
 				foreach (string name in new string[] { "one", "two", "three" })
 					f.App.DownloadQueue.QueueDownload("x\\" + name, "ivan", 10, f.Downloads + name, null, null);
-				((wbb.Magic.Controls.TabControl) Field(f.Main, "transfersTabs")).SelectedTab = f.Main.waitingTab;
-				f.Pump(0.2);
+				f.FocusList(f.Main.queueList);
 				foreach (ListViewItem user in f.Main.queueUsersList.Items)
 					user.Selected = user.Text == "ivan";
 				TransferPanel.Shared.RefreshQueueList();
 				f.Main.queueList.Items[2].Selected = true;
-				f.Main.queueList.Focus();
 				f.Click("OnMoveToTopClicked");
 				Assert.Equal("x\\three", ((TransferPanel.QueueItem) f.Main.queueList.Items[0]).RemotePath);
 				TransferPanel.Shared.RefreshQueueList();

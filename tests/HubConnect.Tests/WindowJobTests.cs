@@ -47,20 +47,17 @@ namespace HubConnect.Tests
 					users.Add(item.Text);
 				Assert.True(users.Contains("erin"));
 				Assert.True(users.Contains("frank"));
-				// The queue tab of the transfers panel shows the queue lists.
-				((wbb.Magic.Controls.TabControl) Field(f.Main, "transfersTabs")).SelectedTab = f.Main.waitingTab;
-				f.Pump(0.2);
+				f.FocusList(f.Main.queueUsersList);
 				foreach (ListViewItem item in f.Main.queueUsersList.Items)
 					item.Selected = item.Text == "erin";
 				TransferPanel.Shared.RefreshQueueList();
 				Assert.Equal(2, f.Main.queueList.Items.Count);
 				Assert.Equal("dir\\a.bin", ((TransferPanel.QueueItem) f.Main.queueList.Items[0]).RemotePath);
 
-				// Remove from the queue as the menu does.
+				// Delete on the users removes their queues.
 				foreach (ListViewItem item in f.Main.queueUsersList.Items)
 					item.Selected = true;
-				f.Main.queueUsersList.Focus();
-				TransferPanel.Shared.RemoveSelectedUsers();
+				Call(f.Main, "OnQueueUsersKeyUp", f.Main.queueUsersList, new KeyEventArgs(Keys.Delete));
 				Assert.Equal(0, f.Main.queueUsersList.Items.Count);
 			});
 		}
