@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -62,8 +63,9 @@ namespace HubConnect.Tests
 			});
 		}
 
-		// Job 13: a view's tab floats into its own window, docks back with Ctrl+D, moves right,
-		// shows in the Window menu and closes.
+		// Job 13: a view's tab floats into its own window, docks back with Ctrl+D and shows in the
+		// Window menu; tabs move left and right and sort; a middle click and the Close item close
+		// tabs.
 		[Fact]
 		public void TabsFloatDockMoveListAndClose()
 		{
@@ -84,17 +86,33 @@ namespace HubConnect.Tests
 				Assert.True(tabs.TabPages.Contains(page));
 				Assert.Same(f.Main, view.FindForm());
 
-				tabs.SelectedTab = tabs.TabPages[0];
-				int first = tabs.TabPages.IndexOf(tabs.SelectedTab);
-				wbb.Magic.Controls.TabPage moved = tabs.SelectedTab;
-				f.Click("OnPushTabRightClicked");
-				Assert.Equal(first + 1, tabs.TabPages.IndexOf(moved));
-
 				Call(f.Main, "BuildWindowMenu");
 				bool listed = false;
 				foreach (MenuItem item in ((bd.bg.ToolBarButtonItem) Field(f.Main, "windowMenuButton")).MenuItems)
 					listed |= item.Text == page.Title;
 				Assert.True(listed);
+
+				// The hub tab pulled left to the front, pushed right, and put back after the
+				// Connect view by Sort (hub tabs rank after it).
+				wbb.Magic.Controls.TabPage hub = (wbb.Magic.Controls.TabPage) View(f.Session()).Parent;
+				tabs.SelectedTab = hub;
+				for (int i = tabs.TabPages.Count; i > 0 && tabs.TabPages.IndexOf(hub) > 0; i--)
+					f.Click("OnPullTabLeftClicked");
+				Assert.Equal(0, tabs.TabPages.IndexOf(hub));
+				f.Click("OnPushTabRightClicked");
+				Assert.Equal(1, tabs.TabPages.IndexOf(hub));
+				tabs.SelectedTab = hub;
+				for (int i = tabs.TabPages.Count; i > 0 && tabs.TabPages.IndexOf(hub) > 0; i--)
+					f.Click("OnPullTabLeftClicked");
+				f.Click("OnSortTabsClicked");
+				Assert.True(tabs.TabPages.IndexOf(page) < tabs.TabPages.IndexOf(hub));
+
+				// A middle click on the hub's tab closes it and ends the session.
+				f.Pump(0.2);
+				Rectangle bounds = ((Rectangle[]) Field(tabs, "tabBounds"))[tabs.TabPages.IndexOf(hub)];
+				Call(f.Main, "OnViewsMouseUp", tabs, new MouseEventArgs(MouseButtons.Middle, 1, bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2, 0));
+				Assert.False(tabs.TabPages.Contains(hub));
+				Assert.Null(HubSession.FindSessionByAddress("127.0.0.1:" + f.Hub.Port));
 
 				tabs.SelectedTab = page;
 				f.Click("OnCloseTabClicked");
