@@ -67,7 +67,7 @@ namespace HubConnect.Tests
 		// Window menu; tabs move left and right and sort; a middle click and the Close item close
 		// tabs.
 		[Fact]
-		public void TabsFloatDockMoveListAndClose()
+		public void TabsFloatDockMoveSortAndClose()
 		{
 			f.Run(() =>
 			{
@@ -289,7 +289,7 @@ namespace HubConnect.Tests
 
 		// Job 15: the away button marks us away for the others; closing the window with a peer
 		// connection open asks first and No keeps it open; column widths and window bounds saved are
-		// restored; a start restores the saved connections.
+		// restored; a start auto-connects or restores the saved connections.
 		[Fact]
 		public void AwayExitQuestionLayoutAndRestoredConnections()
 		{
@@ -333,12 +333,19 @@ namespace HubConnect.Tests
 				f.App.RestoreWindowBounds(f.Main);
 				Assert.Equal(700, f.Main.Width);
 
-				// A start with restoring on opens the hubs saved at the last exit (OtherHandler
-				// does it once, on its first tick after the start).
+				// A start with auto-connect on opens its hub, and one with restoring on opens the
+				// hubs saved at the last exit (the timers do it once, on their first tick after the
+				// start, which the flag stands for).
 				string address = "127.0.0.1:" + f.Hub2.Port;
+				FieldInfo started = typeof(DirectConnectApp).GetField("m_already_auto_connected", BindingFlags.NonPublic | BindingFlags.Instance);
+				f.App.Preferences.SetBool("GUIAutoConnects", true);
+				f.App.Preferences.SetString("GUIAutoConnectHub", address);
+				started.SetValue(f.App, false);
+				CloseSession(f.WaitSession(address));
+				f.App.Preferences.SetBool("GUIAutoConnects", false);
 				f.App.Preferences.SetBool("GUIRestoresConnections", true);
 				f.App.Preferences.SetString("ActiveConnections", "dchub://" + address + "/");
-				typeof(DirectConnectApp).GetField("m_already_auto_connected", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(f.App, false);
+				started.SetValue(f.App, false);
 				CloseSession(f.WaitSession(address));
 			});
 		}
