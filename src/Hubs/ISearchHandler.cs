@@ -495,14 +495,15 @@ namespace App.Hubs
 		public void LoadSettings()
 		{
 			PreferenceStore prefs = AppSettings.GetPreferences();
-			view.PingCheckBox.Checked = prefs.GetBool("GUISearchCHKPing.checked", true);
-			view.SizeCheckBox.Checked = prefs.GetBool("GUISearchCHKSize.checked", false);
-			view.SlotsCheckBox.Checked = prefs.GetBool("GUISearchCHKSlots.checked", true);
-			view.TypeCheckBox.Checked = prefs.GetBool("GUISearchCHKType.checked", false);
 			view.SizeTypeCombo.Text = prefs.GetString("GUISearchCMBSizeType.text", "At least");
 			view.TypeCombo.Text = prefs.GetString("GUISearchCMBType.text", "Any");
 			// 1048576 is 2^20 bytes and 1099511627776 is 2^40 bytes.
 			view.SetSizeLimit(prefs.getLong("GUISearchByteSize", 0L, 1099511627776L, 1048576L));
+			// The boxes come last: changing the combos and the size text checks them.
+			view.PingCheckBox.Checked = prefs.GetBool("GUISearchCHKPing.checked", true);
+			view.SizeCheckBox.Checked = prefs.GetBool("GUISearchCHKSize.checked", false);
+			view.SlotsCheckBox.Checked = prefs.GetBool("GUISearchCHKSlots.checked", true);
+			view.TypeCheckBox.Checked = prefs.GetBool("GUISearchCHKType.checked", false);
 		}
 
 		//
