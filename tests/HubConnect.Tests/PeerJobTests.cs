@@ -50,8 +50,9 @@ namespace HubConnect.Tests
 			return null;
 		}
 
-		// Job 7: a search tab with the type filter set lists another user's matching audio file
-		// (not the text file), keeps the query in the history, and downloads the chosen result. We search passively: in one
+		// Job 7: a new search tab starts with the saved filters; with the type filter set it lists
+		// another user's matching audio file (not the text file), keeps the query in the history,
+		// and downloads the chosen result. We search passively: in one
 		// process every HubClient shares the UDP search port, so the other party would take an
 		// active search from 127.0.0.1 for its own.
 		[Fact]
@@ -64,14 +65,18 @@ namespace HubConnect.Tests
 				byte[] tune = Content(3000, 1);
 				f.MakePeer("dave", Files(Path.Combine("songs", "tune.mp3"), tune, "tune-notes.txt", Content(10, 2)));
 				f.PumpUntil(() => f.Main.GetSearchBox().Enabled, 15);
+				f.App.Preferences.SetBool("GUISearchCHKSize.checked", false);
+				f.App.Preferences.SetBool("GUISearchCHKType.checked", false);
 				ArrayList before = new ArrayList();
 				JobTests.FindView<SearchView>(v => { before.Add(v); return false; });
 				f.Click("OnSearchClicked");
 				SearchView view = JobTests.FindView<SearchView>(v => !before.Contains(v));
+				// The tab starts with the filters as saved (here none).
+				Assert.False(view.SizeCheckBox.Checked);
+				Assert.False(view.TypeCheckBox.Checked);
 				view.SearchBox.Text = "tune";
 				view.TypeCheckBox.Checked = true;
 				view.TypeCombo.Text = "Audio";
-				view.SizeCheckBox.Checked = false;
 				Call(view, "SearchButton_Click", view, EventArgs.Empty);
 				f.PumpUntil(() => view.ResultsList.Items.Count > 0, 15);
 				f.Pump(1);
@@ -90,26 +95,6 @@ namespace HubConnect.Tests
 			});
 		}
 	
-		// Job 7, filters: a new search tab starts with the filters as they were saved (by default
-		// no size and no type filter), so a search for a small file of any type finds it.
-		[Fact(Skip = "ISearchHandler.cs:499-505 LoadSettings restores the size and type boxes before the size text and the combos, whose change handlers (SearchView.cs:88-96) check both boxes again")]
-		public void NewSearchTabStartsWithSavedFilters()
-		{
-			f.Run(() =>
-			{
-				f.Session();
-				f.PumpUntil(() => f.Main.GetSearchBox().Enabled, 15);
-				f.App.Preferences.SetBool("GUISearchCHKSize.checked", false);
-				f.App.Preferences.SetBool("GUISearchCHKType.checked", false);
-				ArrayList before = new ArrayList();
-				JobTests.FindView<SearchView>(v => { before.Add(v); return false; });
-				f.Click("OnSearchClicked");
-				SearchView view = JobTests.FindView<SearchView>(v => !before.Contains(v));
-				Assert.False(view.SizeCheckBox.Checked);
-				Assert.False(view.TypeCheckBox.Checked);
-			});
-		}
-
 		/// <summary>Our own shared folder "Mine" holding the given files, applied as the
 		/// preferences' OK applies edited shares.</summary>
 		private string ShareFolder(Hashtable files)
