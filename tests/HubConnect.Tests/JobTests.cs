@@ -245,8 +245,8 @@ namespace HubConnect.Tests
 			});
 		}
 
-		// Job 6: a private message opens a tab for its sender and is logged; the reply reaches the
-		// sender; in away mode the away text is sent back.
+		// Job 6: a private message opens a tab for its sender, marked as new, and is logged; the
+		// reply reaches the sender; in away mode the away text is sent back.
 		[Fact]
 		public void PrivateMessagesOpenTabReplyLogAndAnswerAway()
 		{
@@ -264,6 +264,8 @@ namespace HubConnect.Tests
 				MessageView view = null;
 				f.PumpUntil(() => (view = FindView<MessageView>(v => v.RemoteUser == "carol")) != null, 5);
 				Assert.Contains("are you there?", Chat(view));
+				// The tab shows the new-message icon.
+				Assert.Equal(56, ((wbb.Magic.Controls.TabPage) view.Parent).ImageIndex);
 				Enter(view, "yes, back now");
 				f.PumpUntil(() => carol.Events.Private.Count > 1, 10);
 				Assert.Contains("yes, back now", (string) carol.Events.Private[1]);
