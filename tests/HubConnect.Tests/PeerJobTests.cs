@@ -152,8 +152,8 @@ namespace HubConnect.Tests
 		}
 
 		// Job 9: a user downloads one of our shared files (the upload shows in the history, where
-		// Delete removes the file), and the queue of a user who is away keeps the order set from
-		// the Move menu and loses the entry removed from the menu.
+		// Delete removes the file); the queue of a user who is away keeps the order set from the
+		// Move menu and loses the entry removed from the menu; a paused queue waits until resumed.
 		[Fact]
 		public void UploadToPeerAndQueueOrderAndRemove()
 		{
@@ -203,6 +203,21 @@ namespace HubConnect.Tests
 					Assert.NotEqual("x\\one", item.RemotePath);
 				f.Main.queueList.Items[0].Selected = f.Main.queueList.Items[1].Selected = true;
 				f.Click("OnSharedActionZec");
+
+				// Pause: a paused user's queue waits while the user is online; Resume lets it run.
+				byte[] tape = Content(2000, 9);
+				f.App.DownloadQueue.QueueDownload("Share\\tape.bin", "pia", tape.Length, f.Downloads + "tape.bin", null, null);
+				f.FocusList(f.Main.queueUsersList);
+				foreach (ListViewItem user in f.Main.queueUsersList.Items)
+					user.Selected = user.Text == "pia";
+				f.Click("OnSharedActionWec");
+				f.MakePeer("pia", Files("tape.bin", tape));
+				f.Pump(3);
+				Assert.Null(Finished("tape.bin"));
+				f.FocusList(f.Main.queueUsersList);
+				f.Click("OnSharedActionUec");
+				f.PumpUntil(() => Finished("tape.bin") != null, 30);
+				f.DropPeers();
 			});
 		}
 
