@@ -287,9 +287,9 @@ namespace HubConnect.Tests
 			});
 		}
 
-		// Job 15: the away button marks us away for the others; closing the window with a peer
-		// connection open asks first and No keeps it open; column widths and window bounds saved are
-		// restored; a start auto-connects or restores the saved connections.
+		// Job 15: the away button and idleness mark us away for the others; closing the window
+		// with a peer connection open asks first and No keeps it open; column widths and window
+		// bounds saved are restored; a start auto-connects or restores the saved connections.
 		[Fact]
 		public void AwayExitQuestionLayoutAndRestoredConnections()
 		{
@@ -300,6 +300,14 @@ namespace HubConnect.Tests
 				f.Click("OnAwayClicked");
 				f.PumpUntil(() => ((UserInfo) mia.Events.Users[Nick]).IsAway(), 10);
 				f.Click("OnAwayClicked");
+				f.PumpUntil(() => !((UserInfo) mia.Events.Users[Nick]).IsAway(), 10);
+				// Idle: a mouse that stays still for over 200 ticks of the 3 s timer makes us away,
+				// and a move brings us back.
+				for (int i = 0; i < 205; i++)
+					Call(f.App, "GuiTimerHandler", null, EventArgs.Empty);
+				f.PumpUntil(() => ((UserInfo) mia.Events.Users[Nick]).IsAway(), 10);
+				typeof(DirectConnectApp).GetField("m_last_mouse", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(f.App, new Point(-7, -7));
+				Call(f.App, "GuiTimerHandler", null, EventArgs.Empty);
 				f.PumpUntil(() => !((UserInfo) mia.Events.Users[Nick]).IsAway(), 10);
 
 				// A peer connection to mia is open, so the window asks before closing; a close
