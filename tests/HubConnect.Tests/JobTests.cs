@@ -231,7 +231,10 @@ namespace HubConnect.Tests
 				bob.Hub.jqc("see " + link + " now");
 				f.PumpUntil(() => Chat(view).Contains("<bob> see " + link), 10);
 				// A click on the link in the chat text opens that hub.
-				Call(view, "OnNavigate", Field(view, "txtMessages"), "dchub", link);
+				RichTextBox messages = (RichTextBox) Field(view, "txtMessages");
+				System.Drawing.Point at = messages.GetPositionFromCharIndex(messages.Text.IndexOf(link) + 3);
+				messages.Select(0, 0);
+				Call(messages, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, at.X + 1, at.Y + 2, 0));
 				CloseSession(f.WaitSession("127.0.0.1:" + f.Hub2.Port));
 
 				Enter(view, "/away gone fishing");
