@@ -310,10 +310,11 @@ namespace HubConnect.Tests
 				Call(f.App, "GuiTimerHandler", null, EventArgs.Empty);
 				f.PumpUntil(() => !((UserInfo) mia.Events.Users[Nick]).IsAway(), 10);
 
-				// A peer connection to mia is open, so the window asks before closing; a close
-				// without the question would end the program under the other tests.
+				// A peer connection to mia is open (counted as OnFormClosing counts transfers), so
+				// the window asks before closing; a close without the question would end the
+				// program under the other tests.
 				mia.Engine.QueueDownload("Mine\\none.bin", Nick, 10, mia.Downloads + "none.bin", null, null);
-				f.PumpUntil(() => f.App.DownloadQueue.gzc().Count > 0, 15);
+				f.PumpUntil(() => TransferPanel.Shared.Engine.gzc().Count > 0, 15);
 				ArrayList asked = new ArrayList();
 				f.DialogHandler = form =>
 				{
