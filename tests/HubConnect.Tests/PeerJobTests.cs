@@ -52,9 +52,9 @@ namespace HubConnect.Tests
 
 		// Job 7: a new search tab starts with the saved filters; with the type filter set it lists
 		// another user's matching audio file (not the text file), keeps the query in the history,
-		// and downloads the chosen result. We search passively: in one
-		// process every HubClient shares the UDP search port, so the other party would take an
-		// active search from 127.0.0.1 for its own.
+		// and downloads the chosen result. We search passively: in one process every HubClient
+		// shares the UDP search port, so the other party would take an active search from
+		// 127.0.0.1 for its own.
 		[Fact]
 		public void SearchListsResultsKeepsHistoryAndDownloads()
 		{
@@ -62,39 +62,50 @@ namespace HubConnect.Tests
 			{
 				f.Session();
 				f.App.SetPassiveMode(true);
-				byte[] tune = Content(3000, 1);
-				f.MakePeer("dave", Files(Path.Combine("songs", "tune.mp3"), tune, "tune-notes.txt", Content(10, 2)));
-				f.PumpUntil(() => f.Main.GetSearchBox().Enabled, 15);
-				f.App.Preferences.SetBool("GUISearchCHKSize.checked", false);
-				f.App.Preferences.SetBool("GUISearchCHKType.checked", false);
-				ArrayList before = new ArrayList();
-				JobTests.FindView<SearchView>(v => { before.Add(v); return false; });
-				f.Click("OnSearchClicked");
-				SearchView view = JobTests.FindView<SearchView>(v => !before.Contains(v));
-				// The tab starts with the filters as saved (here none).
-				Assert.False(view.SizeCheckBox.Checked);
-				Assert.False(view.TypeCheckBox.Checked);
-				view.SearchBox.Text = "tune";
-				view.TypeCheckBox.Checked = true;
-				view.TypeCombo.Text = "Audio";
-				Call(view, "SearchButton_Click", view, EventArgs.Empty);
-				f.PumpUntil(() => view.ResultsList.Items.Count > 0, 15);
-				f.Pump(1);
-				ISearchHandler.FileTypeResolver result = (ISearchHandler.FileTypeResolver) view.ResultsList.Items[0];
-				Assert.Equal("dave", result.RemoteUser);
-				Assert.Equal("tune.mp3", result.FileName);
-				Assert.Equal(1, view.ResultsList.Items.Count);
-				Assert.True(f.Main.GetSearchBox().Items.Contains("tune"));
-
-				result.Selected = true;
-				Call(view, "Download_Click", view, EventArgs.Empty);
-				f.PumpUntil(() => Finished("tune.mp3") != null, 30);
-				Assert.Equal(tune, File.ReadAllBytes(Finished("tune.mp3").LocalPath.Replace('\\', Path.DirectorySeparatorChar)));
-				f.DropPeers();
-				f.App.SetPassiveMode(false);
+				try
+				{
+					Search();
+				}
+				finally
+				{
+					f.App.SetPassiveMode(false);
+				}
 			});
 		}
-	
+
+		private void Search()
+		{
+			byte[] tune = Content(3000, 1);
+			f.MakePeer("dave", Files(Path.Combine("songs", "tune.mp3"), tune, "tune-notes.txt", Content(10, 2)));
+			f.PumpUntil(() => f.Main.GetSearchBox().Enabled, 15);
+			f.App.Preferences.SetBool("GUISearchCHKSize.checked", false);
+			f.App.Preferences.SetBool("GUISearchCHKType.checked", false);
+			ArrayList before = new ArrayList();
+			JobTests.FindView<SearchView>(v => { before.Add(v); return false; });
+			f.Click("OnSearchClicked");
+			SearchView view = JobTests.FindView<SearchView>(v => !before.Contains(v));
+			// The tab starts with the filters as saved (here none).
+			Assert.False(view.SizeCheckBox.Checked);
+			Assert.False(view.TypeCheckBox.Checked);
+			view.SearchBox.Text = "tune";
+			view.TypeCheckBox.Checked = true;
+			view.TypeCombo.Text = "Audio";
+			Call(view, "SearchButton_Click", view, EventArgs.Empty);
+			f.PumpUntil(() => view.ResultsList.Items.Count > 0, 15);
+			f.Pump(1);
+			ISearchHandler.FileTypeResolver result = (ISearchHandler.FileTypeResolver) view.ResultsList.Items[0];
+			Assert.Equal("dave", result.RemoteUser);
+			Assert.Equal("tune.mp3", result.FileName);
+			Assert.Equal(1, view.ResultsList.Items.Count);
+			Assert.True(f.Main.GetSearchBox().Items.Contains("tune"));
+
+			result.Selected = true;
+			Call(view, "Download_Click", view, EventArgs.Empty);
+			f.PumpUntil(() => Finished("tune.mp3") != null, 30);
+			Assert.Equal(tune, File.ReadAllBytes(Finished("tune.mp3").LocalPath.Replace('\\', Path.DirectorySeparatorChar)));
+			f.DropPeers();
+		}
+
 		/// <summary>Our own shared folder "Mine" holding the given files, applied as the
 		/// preferences' OK applies edited shares.</summary>
 		private string ShareFolder(Hashtable files)
