@@ -1144,6 +1144,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
     {
 	private Mutex m_mutex;
 	private UdpSocket m_socket;
+	private System.Net.Sockets.TcpListener m_lock;
 	private bool m_first = false;
 	private string m_port_file = null;
 	private int m_port = -1;
@@ -1157,15 +1158,42 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	    m_socket = new UdpSocket( this );
 	    m_socket.Bind( 0, true );
 
+	    // Under Mono a named mutex is seen by its own process only. A running first instance also
+	    // listens over TCP on the port it published, which no other process can do meanwhile.
+	    if ( m_first ) {
+		int published = AssertHelper.ToInt32( CoreHelpers.FileSizeHelper.ReadAllText( m_port_file ), -1 );
+		System.Net.Sockets.TcpListener probe = Listen( published );
+		if ( published > 0 && probe == null ) {
+		    m_first = false;
+		} else if ( probe != null ) {
+		    probe.Stop();
+		}
+	    }
+
 	    // Only the owner of the mutex publishes its port, so later instances do not overwrite the
 	    // owner's port.
 	    if ( m_first ) {
 		CoreHelpers.FileSizeHelper.WriteFile( m_port_file, "" + m_socket.port() );
+		m_lock = Listen( m_socket.port() );
 		return;
 	    }
 
 	    string text = CoreHelpers.FileSizeHelper.ReadAllText( m_port_file );
 	    m_port = AssertHelper.ToInt32( text, -1 );
+	}
+
+	/// <summary>
+	/// A started TCP listener on the loopback port, or null when the port is taken or not valid.
+	/// </summary>
+	private static System.Net.Sockets.TcpListener Listen( int port )
+	{
+	    try {
+		System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener( System.Net.IPAddress.Loopback, port );
+		listener.Start();
+		return listener;
+	    } catch ( Exception ) {
+		return null;
+	    }
 	}
 
 	public static SingleInstance Create()
@@ -1232,6 +1260,9 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	{
 	    if ( m_mutex != null ) {
 		m_mutex.Close();
+	    }
+	    if ( m_lock != null ) {
+		m_lock.Stop();
 	    }
 	}
 
