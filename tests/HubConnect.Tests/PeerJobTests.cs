@@ -26,21 +26,6 @@ namespace HubConnect.Tests
 			f = fixture;
 		}
 
-		private static byte[] Content(int length, int seed)
-		{
-			byte[] data = new byte[length];
-			new Random(seed).NextBytes(data);
-			return data;
-		}
-
-		private static Hashtable Files(params object[] pairs)
-		{
-			Hashtable files = new Hashtable();
-			for (int i = 0; i < pairs.Length; i += 2)
-				files[pairs[i]] = pairs[i + 1];
-			return files;
-		}
-
 		/// <summary>A finished download of name in the history list.</summary>
 		private TransferPanel.HistoryItem Finished(string name)
 		{
@@ -75,8 +60,8 @@ namespace HubConnect.Tests
 
 		private void Search()
 		{
-			byte[] tune = Content(3000, 1);
-			f.MakePeer("dave", Files(Path.Combine("songs", "tune.mp3"), tune, "tune-notes.txt", Content(10, 2)));
+			byte[] tune = PeerSetup.Content(3000, 1);
+			f.MakePeer("dave", PeerSetup.Files(Path.Combine("songs", "tune.mp3"), tune, "tune-notes.txt", PeerSetup.Content(10, 2)));
 			f.PumpUntil(() => f.Main.GetSearchBox().Enabled, 15);
 			f.App.Preferences.SetBool("GUISearchCHKSize.checked", false);
 			f.App.Preferences.SetBool("GUISearchCHKType.checked", false);
@@ -128,8 +113,8 @@ namespace HubConnect.Tests
 			f.Run(() =>
 			{
 				HubSession session = f.Session();
-				byte[] a = Content(500, 3);
-				f.MakePeer("gina", Files(Path.Combine("music", "a.mp3"), a, Path.Combine("music", "b.mp3"), Content(600, 4), Path.Combine("doc", "readme.txt"), Content(20, 5)));
+				byte[] a = PeerSetup.Content(500, 3);
+				f.MakePeer("gina", PeerSetup.Files(Path.Combine("music", "a.mp3"), a, Path.Combine("music", "b.mp3"), PeerSetup.Content(600, 4), Path.Combine("doc", "readme.txt"), PeerSetup.Content(20, 5)));
 				HubView hub = View(session);
 				AppContext.Shared.FocusWindow(hub);
 				Assert.True(session.SelectUser("gina"));
@@ -171,8 +156,8 @@ namespace HubConnect.Tests
 			f.Run(() =>
 			{
 				f.Session();
-				byte[] song = Content(4000, 6);
-				string folder = ShareFolder(Files("song.bin", song));
+				byte[] song = PeerSetup.Content(4000, 6);
+				string folder = ShareFolder(PeerSetup.Files("song.bin", song));
 				AppFixture.Peer hank = f.MakePeer("hank", new Hashtable());
 				hank.Engine.QueueDownload("Mine\\song.bin", Nick, song.Length, hank.Downloads + "song.bin", null, null);
 				f.PumpUntil(() => hank.Listener.Finished.Count > 0, 30);
@@ -216,13 +201,13 @@ namespace HubConnect.Tests
 				f.Click("OnSharedActionZec");
 
 				// Pause: a paused user's queue waits while the user is online; Resume lets it run.
-				byte[] tape = Content(2000, 9);
+				byte[] tape = PeerSetup.Content(2000, 9);
 				f.App.DownloadQueue.QueueDownload("Share\\tape.bin", "pia", tape.Length, f.Downloads + "tape.bin", null, null);
 				f.FocusList(f.Main.queueUsersList);
 				foreach (ListViewItem user in f.Main.queueUsersList.Items)
 					user.Selected = user.Text == "pia";
 				f.Click("OnSharedActionWec");
-				f.MakePeer("pia", Files("tape.bin", tape));
+				f.MakePeer("pia", PeerSetup.Files("tape.bin", tape));
 				f.Pump(3);
 				Assert.Null(Finished("tape.bin"));
 				f.FocusList(f.Main.queueUsersList);
@@ -242,7 +227,7 @@ namespace HubConnect.Tests
 				f.Session();
 				string folder = ShareFolder(new Hashtable());
 				AppFixture.Peer leo = f.MakePeer("leo", new Hashtable(), true);
-				File.WriteAllBytes(Path.Combine(folder, "fresh-report.pdf"), Content(700, 7));
+				File.WriteAllBytes(Path.Combine(folder, "fresh-report.pdf"), PeerSetup.Content(700, 7));
 				f.Click("OnRefreshShareClicked");
 				f.Pump(1);
 				leo.Hub.fvc(new SearchQuery("fresh report"));

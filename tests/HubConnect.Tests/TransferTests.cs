@@ -117,19 +117,8 @@ namespace HubConnect.Tests
 		{
 			Peer peer = new Peer();
 			peer.Folder = Path.Combine(temp, nick);
-			string shared = Path.Combine(peer.Folder, "share");
-			Directory.CreateDirectory(shared);
-			foreach (DictionaryEntry file in files)
-			{
-				string path = Path.Combine(shared, (string) file.Key);
-				Directory.CreateDirectory(Path.GetDirectoryName(path));
-				File.WriteAllBytes(path, (byte[]) file.Value);
-			}
-			string defaults = Path.Combine(peer.Folder, "DefaultPrefs.config");
-			File.WriteAllText(defaults, "dcDownloadDirectory=" + peer.Downloads + "\ndcCompletedTransfersDir=" + peer.Complete
-				+ "\nActiveMode=" + (passive ? "false" : "true") + "\n" + prefs);
-			AppSettings.Initialize(Path.Combine(peer.Folder, "config") + Path.DirectorySeparatorChar, peer.Downloads);
-			AppSettings.SetPreferences(new PreferenceStore(AppSettings.PreferencesDirectory(), defaults, false));
+			string shared = PeerSetup.Prepare(peer.Folder, files, peer.Downloads, peer.Complete,
+				"ActiveMode=" + (passive ? "false" : "true") + "\n" + prefs);
 			UserInfo user = new UserInfo(nick);
 			user.SetPassive(passive);
 			Hashtable dirs = new Hashtable();
@@ -162,21 +151,6 @@ namespace HubConnect.Tests
 			}
 		}
 
-		private static byte[] Content(int length, int seed)
-		{
-			byte[] data = new byte[length];
-			new Random(seed).NextBytes(data);
-			return data;
-		}
-
-		private static Hashtable Files(params object[] pairs)
-		{
-			Hashtable files = new Hashtable();
-			for (int i = 0; i < pairs.Length; i += 2)
-				files[pairs[i]] = pairs[i + 1];
-			return files;
-		}
-
 		/// <summary>
 		/// Two engines logged in to the hub, seeing each other.
 		/// </summary>
@@ -191,7 +165,7 @@ namespace HubConnect.Tests
 		[Fact]
 		public void BrowsingGivesTheUsersTree()
 		{
-			Peer[] p = Pair(false, Files("a.txt", Content(10, 1), Path.Combine("sub", "b.bin"), Content(300, 2)), "");
+			Peer[] p = Pair(false, PeerSetup.Files("a.txt", PeerSetup.Content(10, 1), Path.Combine("sub", "b.bin"), PeerSetup.Content(300, 2)), "");
 			p[0].Hub.dvc("bob");
 			PumpUntil(() => client.Tree != null, 20);
 
@@ -229,8 +203,8 @@ namespace HubConnect.Tests
 		[InlineData(true)]
 		public void QueuedFileDownloadsWholeIntoComplete(bool passive)
 		{
-			byte[] data = Content(3000000, 3);
-			Peer[] p = Pair(passive, Files("big.bin", data), "");
+			byte[] data = PeerSetup.Content(3000000, 3);
+			Peer[] p = Pair(passive, PeerSetup.Files("big.bin", data), "");
 			p[0].Engine.QueueDownload(@"Share\big.bin", "bob", data.Length, p[0].Downloads + "big.bin", null, null);
 			PumpUntil(() => p[0].Listener.Finished.Count > 0, 30);
 
@@ -251,8 +225,8 @@ namespace HubConnect.Tests
 		[Fact]
 		public void PartialFileResumes()
 		{
-			byte[] data = Content(200000, 4);
-			Peer[] p = Pair(false, Files("part.bin", data), "");
+			byte[] data = PeerSetup.Content(200000, 4);
+			Peer[] p = Pair(false, PeerSetup.Files("part.bin", data), "");
 			// The first half is already here (as zeros, so a fresh download would show).
 			Directory.CreateDirectory(p[0].Downloads);
 			File.WriteAllBytes(p[0].Downloads + "part.bin", new byte[100000]);
@@ -269,7 +243,7 @@ namespace HubConnect.Tests
 		[Fact]
 		public void SearchFindsSharedFileWithSizeAndHash()
 		{
-			Peer[] p = Pair(true, Files("holiday-photo.jpg", Content(4321, 5), "other.txt", Content(7, 6)), "");
+			Peer[] p = Pair(true, PeerSetup.Files("holiday-photo.jpg", PeerSetup.Content(4321, 5), "other.txt", PeerSetup.Content(7, 6)), "");
 			PumpUntil(() => p[1].Hub.rn().bsc() == 4328, 20);
 			p[0].Hub.fvc(new SearchQuery("holiday photo"));
 			PumpUntil(() => p[0].Events.Results.Count > 0, 20);
@@ -290,9 +264,9 @@ namespace HubConnect.Tests
 		[Fact]
 		public void FullUploadSlotMakesTheNextRequestWait()
 		{
-			byte[] big = Content(40000000, 7);
+			byte[] big = PeerSetup.Content(40000000, 7);
 			int port = FreePort();
-			Peer[] p = Pair(false, Files("big.bin", big, "small.bin", Content(5000, 8)), "dcMaxUploads=1\nDownloadPort=" + port + "\n");
+			Peer[] p = Pair(false, PeerSetup.Files("big.bin", big, "small.bin", PeerSetup.Content(5000, 8)), "dcMaxUploads=1\nDownloadPort=" + port + "\n");
 
 			// A bare peer takes bob's only slot and reads nothing, so the upload stalls.
 			using (TcpClient raw = new TcpClient("127.0.0.1", port))
