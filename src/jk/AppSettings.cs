@@ -127,11 +127,14 @@ namespace jk
 		}
 
 		/// <summary>
-		/// The default folder of finished downloads: Complete in the download folder.
+		/// The default folder of finished downloads: Complete beside the download folder (a share
+		/// may not lie inside the download folder).
 		/// </summary>
 		public static string DefaultCompletedDir()
 		{
-			return downloadDirectory + "Complete\\";
+			char[] separators = { '\\', '/' };
+			string download = downloadDirectory.TrimEnd(separators);
+			return download.Substring(0, download.LastIndexOfAny(separators) + 1) + "Complete\\";
 		}
 
 		/// <summary>
