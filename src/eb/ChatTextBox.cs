@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace eb
 {
 	/// <summary>
-	/// Chat input line: Enter raises OnSend instead of starting a new line.
+	/// Chat input line: Enter raises OnSend instead of starting a new line, then empties the line.
 	/// </summary>
 	public class ChatTextBox : TextBox
 	{
@@ -29,6 +29,7 @@ namespace eb
 			{
 				if (OnSend != null)
 					OnSend(this, EventArgs.Empty);
+				Clear();
 				return true;
 			}
 			return base.ProcessCmdKey(ref msg, keyData);

@@ -36,11 +36,12 @@ namespace HubConnect.Tests
 		{
 			Control input = (Control) Field(view, "txtChat");
 			input.Text = text;
-			Call(view, "txtChat_OnSend", input, EventArgs.Empty);
+			Call(input, "ProcessCmdKey", new Message(), Keys.Enter);
 		}
 
 		// Job 1: the first start shows the main window with the welcome page, the toolbars and
-		// search box and the transfers panel, starts its timers, and asks for the user's details.
+		// search box and the transfers panel, starts its timers, and asks for the user's details,
+		// which OK takes with a name typed.
 		[Fact]
 		public void StartShowsMainWindowAndAsksForDetails()
 		{
@@ -48,6 +49,7 @@ namespace HubConnect.Tests
 			{
 				Assert.True(f.TimersAtStart);
 				Assert.True(f.AskedForDetails);
+				Assert.True(f.DetailsTaken);
 				Assert.True(f.Main.Visible);
 				Assert.True(f.WelcomeTabAtStart);
 				Assert.EndsWith("DCOline.htm", f.WelcomeAtStart);
@@ -227,6 +229,7 @@ namespace HubConnect.Tests
 
 				Enter(view, "hello all");
 				f.PumpUntil(() => bob.Events.Chat.Contains("<" + Nick + "> hello all"), 10);
+				Assert.Equal("", ((Control) Field(view, "txtChat")).Text);
 				string link = "dchub://127.0.0.1:" + f.Hub2.Port;
 				bob.Hub.jqc("see " + link + " now");
 				f.PumpUntil(() => Chat(view).Contains("<bob> see " + link), 10);
