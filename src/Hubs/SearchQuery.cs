@@ -100,7 +100,7 @@ namespace App.Hubs {
 				return folder;
 			}
 			if (type > AnyType && type < typeNames.Length) {
-				if (folder || !typeNames[type].Equals(typeOfExtension(Extension(path)))) {
+				if (folder || !IsOfType(path, type)) {
 					return false;
 				}
 			}
@@ -112,6 +112,14 @@ namespace App.Hubs {
 				}
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// Whether a file's path is of a search type: by its extension for types 2..7, any file
+		/// for the others.
+		/// </summary>
+		public static bool IsOfType(string path, int type) {
+			return type <= AnyType || type >= typeNames.Length || typeNames[type].Equals(typeOfExtension(Extension(path)));
 		}
 
 		private static string Extension(string path) {

@@ -911,6 +911,8 @@ namespace jk
 			{
 				tth = pattern.Substring(4);
 			}
+			int type;
+			int.TryParse(terms[3], out type);
 			long size = 0;
 			if (terms[0] == "T")
 			{
@@ -926,12 +928,14 @@ namespace jk
 			{
 				return;
 			}
-			ArrayList found = index.Search(pattern.Split('$'), tth, size, terms[1] == "T", toHub ? 5 : 10);
-			foreach (ShareIndex.SharedFile file in found)
+			ArrayList found = index.Search(pattern.Split('$'), type, tth, size, terms[1] == "T", toHub ? 5 : 10);
+			foreach (object item in found)
 			{
-				string result = "$SR " + this.LocalNick + " " + file.SharePath + "\x05" + file.Size + " "
+				// A folder (a share path alone) is answered without the size part.
+				ShareIndex.SharedFile file = item as ShareIndex.SharedFile;
+				string result = "$SR " + this.LocalNick + " " + (file == null ? (string) item : file.SharePath + "\x05" + file.Size) + " "
 					+ (this.azc() - this.azc(1)) + "/" + this.azc() + "\x05"
-					+ (file.Hash != null ? "TTH:" + file.Hash : hub.HubName) + " (" + hub.ruc(true) + ")";
+					+ (file != null && file.Hash != null ? "TTH:" + file.Hash : hub.HubName) + " (" + hub.ruc(true) + ")";
 				if (toHub)
 				{
 					hub.SendCommand(result + "\x05" + parts[1].Substring(4));

@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using System.Xml;
+using App.Hubs;
 using ICSharpCode.SharpZipLib.BZip2;
 
 namespace jk
@@ -32,6 +33,7 @@ namespace jk
 		private readonly ManualResetEvent ready = new ManualResetEvent(false);
 		private readonly Hashtable byPath = new Hashtable(StringComparer.OrdinalIgnoreCase);
 		private readonly ArrayList files = new ArrayList();
+		private readonly ArrayList folderPaths = new ArrayList();
 		private readonly Hashtable folders;
 		private long totalSize;
 		private byte[] listBytes;
@@ -69,6 +71,7 @@ namespace jk
 		private void ScanFolder(string folder, string sharePath)
 		{
 			string[] names;
+			this.folderPaths.Add(sharePath);
 			try
 			{
 				foreach (string dir in Directory.GetDirectories(folder))
@@ -188,14 +191,27 @@ namespace jk
 		}
 
 		/// <summary>
-		/// Files matching a $Search: every word in the share path (case folded) or the given TTH,
-		/// within the size limit (sizeLimit 0 = none, atMost true = at most that size).
+		/// Files matching a $Search: every word in the share path (case folded) and of the search
+		/// type (SearchQuery.IsOfType), or the given TTH, within the size limit (sizeLimit 0 = none,
+		/// atMost true = at most that size). The folder type (8) gives the share paths of the
+		/// folders whose path holds every word.
 		/// </summary>
-		internal ArrayList Search(string[] words, string tth, long sizeLimit, bool atMost, int max)
+		internal ArrayList Search(string[] words, int type, string tth, long sizeLimit, bool atMost, int max)
 		{
 			ArrayList found = new ArrayList();
 			if (!this.WaitReady(0))
 			{
+				return found;
+			}
+			if (type == 8)
+			{
+				foreach (string folder in this.folderPaths)
+				{
+					if (found.Count < max && HasWords(folder, words))
+					{
+						found.Add(folder);
+					}
+				}
 				return found;
 			}
 			foreach (SharedFile file in this.files)
@@ -216,22 +232,25 @@ namespace jk
 				{
 					continue;
 				}
-				string path = file.SharePath.ToLowerInvariant();
-				bool all = true;
-				foreach (string word in words)
-				{
-					if (word.Length > 0 && path.IndexOf(word.ToLowerInvariant(), StringComparison.Ordinal) < 0)
-					{
-						all = false;
-						break;
-					}
-				}
-				if (all)
+				if (SearchQuery.IsOfType(file.SharePath, type) && HasWords(file.SharePath, words))
 				{
 					found.Add(file);
 				}
 			}
 			return found;
+		}
+
+		private static bool HasWords(string sharePath, string[] words)
+		{
+			string path = sharePath.ToLowerInvariant();
+			foreach (string word in words)
+			{
+				if (word.Length > 0 && path.IndexOf(word.ToLowerInvariant(), StringComparison.Ordinal) < 0)
+				{
+					return false;
+				}
+			}
+			return true;
 		}
 	}
 }

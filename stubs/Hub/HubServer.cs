@@ -309,11 +309,12 @@ namespace HubStandIn
 				Broadcast(NickList(true), null);
 		}
 
-		/// <summary>"$SR ...\x05target": the result goes to target without the trailing "\x05target".</summary>
+		/// <summary>"$SR ...\x05target": the result goes to target without the trailing "\x05target"
+		/// (a folder result has no size part, so one "\x05" fewer than a file's).</summary>
 		void RouteResult(string command)
 		{
 			int last = command.LastIndexOf('\x05');
-			if (last < 0 || command.Split('\x05').Length < 4)
+			if (last < 0 || command.Split('\x05').Length < 3)
 				return;
 			SendTo(command.Substring(last + 1), command.Substring(0, last));
 		}

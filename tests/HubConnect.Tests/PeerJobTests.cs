@@ -37,7 +37,8 @@ namespace HubConnect.Tests
 
 		// Job 7: a new search tab starts with the saved filters; with the type filter set it lists
 		// another user's matching audio file (not the text file), keeps the query in the history,
-		// and downloads the chosen result. We search passively: in one process every HubClient
+		// and downloads the chosen result; a folder search lists the user's folder,
+		// which opens for browsing. We search passively: in one process every HubClient
 		// shares the UDP search port, so the other party would take an active search from
 		// 127.0.0.1 for its own.
 		[Fact]
@@ -88,6 +89,20 @@ namespace HubConnect.Tests
 			Call(view, "Download_Click", view, EventArgs.Empty);
 			f.PumpUntil(() => Finished("tune.mp3") != null, 30);
 			Assert.Equal(tune, File.ReadAllBytes(Finished("tune.mp3").LocalPath.Replace('\\', Path.DirectorySeparatorChar)));
+
+			f.PumpUntil(() => !view.SearchButton.nh(), 15);
+			view.SearchBox.Text = "songs";
+			view.TypeCombo.Text = "Folder";
+			Call(view, "SearchButton_Click", view, EventArgs.Empty);
+			f.PumpUntil(() => view.ResultsList.Items.Count > 0, 15);
+			result = (ISearchHandler.FileTypeResolver) view.ResultsList.Items[0];
+			Assert.True(result.Directory);
+			Assert.Equal("songs", result.FileName);
+			result.Selected = true;
+			Call(view, "Download_Click", view, EventArgs.Empty);
+			BrowseView list = null;
+			f.PumpUntil(() => (list = JobTests.FindView<BrowseView>(v => v.RemoteUser == "dave")) != null, 20);
+			AppContext.Shared.CloseView(list);
 			f.DropPeers();
 		}
 
