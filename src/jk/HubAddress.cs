@@ -3,7 +3,8 @@ using System.Globalization;
 namespace jk
 {
 	/// <summary>
-	/// A hub address read from "host[:port]"; without a port the given default applies.
+	/// A hub address read from "host[:port]" or "dchub://host[:port]"; without a port the given
+	/// default applies.
 	/// </summary>
 	public class HubAddress
 	{
@@ -12,7 +13,8 @@ namespace jk
 
 		public HubAddress(string address, ushort defaultPort)
 		{
-			string text = address.Trim();
+			HubUrl link = HubUrl.parseURL(address);
+			string text = link != null && link.address() != null ? link.address() : address.Trim();
 			int colon = text.LastIndexOf(':');
 			ushort port;
 			if (colon >= 0 && ushort.TryParse(text.Substring(colon + 1), NumberStyles.None,

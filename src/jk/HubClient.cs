@@ -84,11 +84,15 @@ namespace jk {
 
 		#region connection
 
-		/// <summary>Connects to address (closing any current connection).</summary>
+		/// <summary>
+		/// Connects to address (closing any current connection), under the user that the saved
+		/// password entry of the hub names, else our own name.
+		/// </summary>
 		public void connect(HubAddress address) {
 			otc();
 			this.address = address;
-			nick = local.getName();
+			string[] entry = StoredEntry();
+			nick = entry.Length == 3 && entry[1].Length > 0 ? entry[1] : local.getName();
 			hubName = "";
 			Connection c = new Connection();
 			connection = c;
@@ -263,9 +267,14 @@ namespace jk {
 			return null;
 		}
 
-		/// <summary>Our own UserInfo.</summary>
+		/// <summary>Our own UserInfo, under the nick we have on this hub.</summary>
 		public UserInfo rn() {
-			return local;
+			if (nick.Length == 0 || nick.Equals(local.getName())) {
+				return local;
+			}
+			UserInfo self = new UserInfo(nick);
+			self.CopyFrom(local);
+			return self;
 		}
 
 		#endregion
@@ -536,7 +545,7 @@ namespace jk {
 			user.SetTag("HC V:" + ClientVersion + ",M:" + (IsPassive(user) ? "P" : "A")
 				+ ",H:" + events.CountUsersByFlags(1) + "/" + events.CountUsersByFlags(2) + "/" + events.CountUsersByFlags(4)
 				+ (user.GetSpeed().Length > 0 ? ",S:" + user.GetSpeed() : ""));
-			SendCommand(user.ToMyInfo());
+			SendCommand((user == local ? rn() : user).ToMyInfo());
 			if (user == local) {
 				sentShareSize = local.bsc();
 			}
@@ -595,19 +604,26 @@ namespace jk {
 			return ip + ":" + SocketManager.SearchPort;
 		}
 
-		// the password saved for this hub and nick ("succeeded|user|password" by address, with or
-		// without its port; an empty user stands for the current nick, as the preferences say)
-		private string StoredPassword() {
+		// the entry saved for this hub, "succeeded|user|password" split, by address with or without
+		// its port (none: empty); an empty user stands for the current nick, as the preferences say
+		private string[] StoredEntry() {
 			Hashtable table = Passwords();
 			string entry = (string)(table[address.toString()] ?? table[address.address()]);
-			string[] parts = entry == null ? new string[0] : entry.Split('|');
+			return entry == null ? new string[0] : entry.Split('|');
+		}
+
+		// the password saved for this hub and nick
+		private string StoredPassword() {
+			string[] parts = StoredEntry();
 			return parts.Length == 3 && (parts[1].Length == 0 || parts[1].Equals(nick)) && parts[2].Length > 0 ? parts[2] : null;
 		}
 
-		// saves the password we sent with whether the hub took it
+		// saves the password we sent with whether the hub took it, keeping the entry's user (none
+		// for a new entry), so that only a user given in the preferences fixes our nick there
 		private void StorePassword(bool succeeded) {
+			string[] parts = StoredEntry();
 			Hashtable table = Passwords();
-			table[address.toString()] = (succeeded ? "true" : "false") + "|" + nick + "|" + password;
+			table[address.toString()] = (succeeded ? "true" : "false") + "|" + (parts.Length == 3 ? parts[1] : "") + "|" + password;
 			password = null;
 			if (AppSettings.GetPreferences() == null) {
 				return;

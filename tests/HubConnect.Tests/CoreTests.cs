@@ -109,6 +109,7 @@ namespace HubConnect.Tests
 			HubAddress given = new HubAddress(" 127.0.0.1:4012 ", 411);
 			Assert.Equal("127.0.0.1", given.address());
 			Assert.Equal(4012, given.port());
+			Assert.Equal("127.0.0.1:4012", new HubAddress("dchub://127.0.0.1:4012", 411).toString());
 		}
 
 		[Fact]

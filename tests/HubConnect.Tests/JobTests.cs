@@ -84,7 +84,7 @@ namespace HubConnect.Tests
 				typeof(PreferencesForm).GetField("sharesChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(form, true);
 				// A hub password, a hub-list source and an operator command, as their editors add them.
 				string hub2 = "127.0.0.1:" + f.Hub2.Port;
-				((ListView) Field(form, "lvwPasswords")).Items.Add(new PreferencesForm.HubPasswordItem(hub2, Nick, "other", false));
+				((ListView) Field(form, "lvwPasswords")).Items.Add(new PreferencesForm.HubPasswordItem(hub2, "tester2", "other", false));
 				((ListView) Field(form, "lvwHubListSources")).Items.Add(new PreferencesForm.HubListSourceItem(true, "Mine", "file:///none.xml"));
 				((ListView) Field(form, "lvwOpMenus")).Items.Add(new OpMenuItem("Warn", "", "stop it", "", "Main Chat"));
 				Call(form, "cmdOk_Click", form, EventArgs.Empty);
@@ -96,10 +96,12 @@ namespace HubConnect.Tests
 				Assert.True(saved.GetBool("ShowTimeStamps", false));
 				Assert.Equal(share, (string) AppSettings.LoadTransferDirs(AppSettings.TransfersFile())["Stuff"]);
 				Assert.Equal("me@example.org", f.Session().GetLocalUser().dsc());
-				bool password = false;
-				foreach (PreferencesForm.HubPasswordItem item in PreferencesForm.LoadPasswordItems())
-					password |= item.HubAddress == hub2;
-				Assert.True(password);
+				// The saved hub password's user is our nick on that hub (opened from a dchub:// address).
+				f.App.OpenHub("dchub://" + hub2);
+				HubSession other = f.WaitSession(hub2);
+				f.PumpUntil(() => other.ContainsUser("tester2"), 20);
+				Assert.Equal("tester2", other.GetLocalUser().getName());
+				CloseSession(other);
 				Assert.Contains("Mine", new ArrayList(HubListController.Shared.Names).ToArray());
 				Assert.Equal("Warn", ((OpMenuItem) PreferencesForm.ReadOpMenusXml(AssertHelper.ConfigDirectory + @"DCSettings\OpCommands.xml")[0]).Name);
 
