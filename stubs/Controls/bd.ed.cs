@@ -20,10 +20,22 @@ namespace bd.ed
 	public class ActionButton : Button
 	{
 		private bool busy;
+		private bool painting;
 
 		public ActionButton()
 		{
 			FlatStyle = FlatStyle.Flat;
+		}
+
+		/// <summary>
+		/// Reads empty while the base button paints: Mono lays a label out 4 px inside each edge and
+		/// leaves it out when that is lower than a line (the 20 px buttons of the preferences), so
+		/// OnPaint draws the label itself, centred on the whole button.
+		/// </summary>
+		public override string Text
+		{
+			get { return painting ? "" : base.Text; }
+			set { base.Text = value; }
 		}
 
 		/// <summary>
@@ -49,6 +61,14 @@ namespace bd.ed
 		public bool nh()
 		{
 			return busy;
+		}
+
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			painting = true;
+			base.OnPaint(e);
+			painting = false;
+			TextRenderer.DrawText(e.Graphics, Text, Font, ClientRectangle, Enabled ? ForeColor : SystemColors.GrayText, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine);
 		}
 	}
 

@@ -282,7 +282,7 @@ namespace wbb.Magic.Controls
 		}
 
 		/// <summary>
-		/// Works out where each tab goes, then places the pages below the strip.
+		/// Works out where each tab goes, then lays out the pages below the strip.
 		/// </summary>
 		internal void ArrangeTabs()
 		{
@@ -308,12 +308,22 @@ namespace wbb.Magic.Controls
 				x += width + gap;
 			}
 			stripHeight = (row + 1) * RowHeight + 2;
+			PerformLayout();
+			Invalidate();
+		}
+
+		/// <summary>
+		/// Places the pages below the strip; being a layout, it runs again after the form's scaling
+		/// has scaled the pages as children, so they fill the area whatever the scaling did.
+		/// </summary>
+		protected override void OnLayout(LayoutEventArgs levent)
+		{
+			base.OnLayout(levent);
 			Rectangle area = PageArea;
 			foreach (TabPage page in pages)
 			{
 				page.Bounds = area;
 			}
-			Invalidate();
 		}
 
 		protected override void OnResize(EventArgs e)

@@ -108,6 +108,13 @@ namespace HubConnect.Tests
 				again.Show();
 				f.Pump(0.3);
 				Assert.Equal("me@example.org", ((Control) Field(again, "txtEmail")).Text);
+				// The Sharing tab's buttons lie inside the dialog at its own size.
+				((wbb.Magic.Controls.TabPage) Field(again, "sharingTab")).Selected = true;
+				foreach (string name in new string[] { "cmdAdd", "cmdRemove", "cmdBrowseForDownload", "cmdBrowseForComplete" })
+				{
+					Control button = (Control) Field(again, name);
+					Assert.True(again.ClientRectangle.Contains(again.RectangleToClient(button.RectangleToScreen(button.ClientRectangle))), name);
+				}
 				again.Close();
 
 				ConnectionPreferencesForm connection = ConnectionPreferencesForm.Shared;
