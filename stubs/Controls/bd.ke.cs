@@ -217,7 +217,9 @@ namespace bd.ke
 				FlatStyle = FlatStyle.Flat;
 				TextImageRelation = TextImageRelation.ImageBeforeText;
 				FlatAppearance.BorderColor = SystemColors.ControlDark;
-				TabStop = false;
+				// As a toolbar button, it takes no focus, by click or Tab: the focus stays on the
+				// control the item acts on (the transfer menus ask for the focused list).
+				SetStyle(ControlStyles.Selectable, false);
 			}
 
 			public void ApplyItem(ImageList images, ToolBarAppearance appearance)
@@ -251,6 +253,20 @@ namespace bd.ke
 			{
 				base.OnClick(e);
 				item.PerformClick(this);
+			}
+
+			/// <summary>
+			/// Alt and the item's underlined letter click it (Mono's Button.PerformClick does
+			/// nothing for a button that is not selectable).
+			/// </summary>
+			protected override bool ProcessMnemonic(char charCode)
+			{
+				if (!Enabled || !Visible || !IsMnemonic(charCode, Text))
+				{
+					return false;
+				}
+				OnClick(EventArgs.Empty);
+				return true;
 			}
 		}
 
