@@ -27,18 +27,19 @@ namespace trb
 		}
 
 		/// <summary>
-		/// The chosen folder, without a trailing separator (a root keeps its own).
+		/// The chosen folder with '\\' separators, as the picker it replaces gives it, without a
+		/// trailing separator (a root keeps its own).
 		/// </summary>
 		public string DirectoryPath
 		{
 			get
 			{
 				string path = dialog.SelectedPath;
-				if (string.IsNullOrEmpty(path) || path == Path.GetPathRoot(path))
+				if (!string.IsNullOrEmpty(path) && path != Path.GetPathRoot(path))
 				{
-					return path;
+					path = path.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 				}
-				return path.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+				return path == null ? null : path.Replace('/', '\\');
 			}
 		}
 
