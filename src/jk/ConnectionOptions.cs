@@ -609,7 +609,7 @@ namespace jk
 			}
 			if (this.passive)
 			{
-				hub.SendCommand("$RevConnectToMe " + this.localUser.getName() + " " + nick);
+				hub.SendCommand("$RevConnectToMe " + this.LocalNick(hub) + " " + nick);
 			}
 			else
 			{
@@ -622,7 +622,7 @@ namespace jk
 		/// </summary>
 		internal void OnConnectToMe(HubClient hub, string host, int port)
 		{
-			this.StartPeer(new PeerConnection(this, host, port));
+			this.StartPeer(new PeerConnection(this, host, port, hub));
 		}
 
 		/// <summary>
@@ -716,12 +716,10 @@ namespace jk
 			}
 		}
 
-		internal string LocalNick
+		/// <summary>Our nick on the hub (the name it knows us by), the global one without a hub.</summary>
+		internal string LocalNick(HubClient hub)
 		{
-			get
-			{
-				return this.localUser.getName();
-			}
+			return hub != null ? hub.rn().getName() : this.localUser.getName();
 		}
 
 		/// <summary>
@@ -901,7 +899,7 @@ namespace jk
 				return;
 			}
 			string[] terms = parts[2].Split(new char[] { '?' }, 5);
-			if (terms.Length < 5 || parts[1] == "Hub:" + this.LocalNick)
+			if (terms.Length < 5 || parts[1] == "Hub:" + this.LocalNick(hub))
 			{
 				return;
 			}
@@ -933,7 +931,7 @@ namespace jk
 			{
 				// A folder (a share path alone) is answered without the size part.
 				ShareIndex.SharedFile file = item as ShareIndex.SharedFile;
-				string result = "$SR " + this.LocalNick + " " + (file == null ? (string) item : file.SharePath + "\x05" + file.Size) + " "
+				string result = "$SR " + this.LocalNick(hub) + " " + (file == null ? (string) item : file.SharePath + "\x05" + file.Size) + " "
 					+ (this.azc() - this.azc(1)) + "/" + this.azc() + "\x05"
 					+ (file != null && file.Hash != null ? "TTH:" + file.Hash : hub.HubName) + " (" + hub.ruc(true) + ")";
 				if (toHub)

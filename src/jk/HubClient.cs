@@ -255,11 +255,11 @@ namespace jk {
 			}
 		}
 
-		/// <summary>A logged-in client whose hub lists nick, null if none.</summary>
-		internal static HubClient FindUserHub(string nick) {
+		/// <summary>A logged-in client (of the given engine, if any) whose hub lists nick, null if none.</summary>
+		internal static HubClient FindUserHub(string nick, ConnectionOptions engine = null) {
 			lock (clients) {
 				foreach (HubClient client in clients) {
-					if (client.uuc() && client.users.ContainsKey(nick)) {
+					if (client.uuc() && (engine == null || client.options == engine) && client.users.ContainsKey(nick)) {
 						return client;
 					}
 				}

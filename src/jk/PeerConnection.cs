@@ -23,6 +23,7 @@ namespace jk
 		private readonly ConnectionOptions engine;
 		private readonly string host;
 		private readonly int port;
+		private readonly HubClient hub;
 		private TcpClient client;
 		private NetworkStream stream;
 		private readonly byte[] buffer = new byte[8192];
@@ -43,13 +44,14 @@ namespace jk
 		internal TransferFile QueueEntry;
 
 		/// <summary>
-		/// An outgoing connection (we received $ConnectToMe).
+		/// An outgoing connection (we received $ConnectToMe from hub).
 		/// </summary>
-		internal PeerConnection(ConnectionOptions engine, string host, int port)
+		internal PeerConnection(ConnectionOptions engine, string host, int port, HubClient hub)
 		{
 			this.engine = engine;
 			this.host = host;
 			this.port = port;
+			this.hub = hub;
 		}
 
 		/// <summary>
@@ -169,13 +171,15 @@ namespace jk
 			{
 				myNumber = random.Next(0x7fff);
 			}
-			string hello = "$MyNick " + this.engine.LocalNick + "|$Lock " + myLock + "|";
+			// We are known by our nick on the hub that led to the connection (for one a peer
+			// opened, the hub where the peer is).
+			string hello = "|$Lock " + myLock + "|";
 			string theirLock;
 			string theirDirection;
 			bool want;
 			if (this.host != null)
 			{
-				this.Send(hello);
+				this.Send("$MyNick " + this.engine.LocalNick(this.hub) + hello);
 				this.Nick = this.Expect("$MyNick ");
 				theirLock = this.Expect("$Lock ");
 				theirDirection = this.Expect("$Direction ");
@@ -188,7 +192,7 @@ namespace jk
 				this.Nick = this.Expect("$MyNick ");
 				theirLock = this.Expect("$Lock ");
 				want = this.engine.WantsDownload(this.Nick, this);
-				this.Send(hello);
+				this.Send("$MyNick " + this.engine.LocalNick(HubClient.FindUserHub(this.Nick, this.engine)) + hello);
 				this.SendDirection(want, myNumber, theirLock);
 				theirDirection = this.Expect("$Direction ");
 				this.CheckKey(myLock);

@@ -111,9 +111,10 @@ namespace HubConnect.Tests
 
 		/// <summary>
 		/// An engine for nick with its own preferences (prefs: extra key=value lines) and a shared
-		/// folder "Share" holding the given files (name -> bytes).
+		/// folder "Share" holding the given files (name -> bytes); with a hubUser, the saved password
+		/// entry of the hub names that user, the engine's name there.
 		/// </summary>
-		private Peer MakeEngine(string nick, bool passive, string prefs, Hashtable files)
+		private Peer MakeEngine(string nick, bool passive, string prefs, Hashtable files, string hubUser = null)
 		{
 			Peer peer = new Peer();
 			peer.Folder = Path.Combine(temp, nick);
@@ -127,6 +128,8 @@ namespace HubConnect.Tests
 			peer.Engine.SetDirectories(dirs);
 			peer.Engine.SetStatusListener(peer.Listener);
 			peer.Hub = new HubClient(peer.Events, user, peer.Engine);
+			if (hubUser != null)
+				CoreHelpers.mqb(AppSettings.fqb(), PeerSetup.Files("127.0.0.1:" + hub.Port, "false|" + hubUser + "|"));
 			peer.Hub.connect(new HubAddress("127.0.0.1:" + hub.Port, 411));
 			peers.Add(peer);
 			return peer;
@@ -152,13 +155,14 @@ namespace HubConnect.Tests
 		}
 
 		/// <summary>
-		/// Two engines logged in to the hub, seeing each other.
+		/// Two engines logged in to the hub, seeing each other; with hubUsers, the hub knows them as
+		/// alicia and bobby.
 		/// </summary>
-		private Peer[] Pair(bool downloaderPassive, Hashtable files, string uploaderPrefs)
+		private Peer[] Pair(bool downloaderPassive, Hashtable files, string uploaderPrefs, bool hubUsers = false)
 		{
-			Peer alice = MakeEngine("alice", downloaderPassive, "", new Hashtable());
-			Peer bob = MakeEngine("bob", false, uploaderPrefs, files);
-			PumpUntil(() => alice.Events.Users.ContainsKey("bob") && bob.Events.Users.ContainsKey("alice"), 20);
+			Peer alice = MakeEngine("alice", downloaderPassive, "", new Hashtable(), hubUsers ? "alicia" : null);
+			Peer bob = MakeEngine("bob", false, uploaderPrefs, files, hubUsers ? "bobby" : null);
+			PumpUntil(() => alice.Events.Users.ContainsKey(bob.Hub.rn().getName()) && bob.Events.Users.ContainsKey(alice.Hub.rn().getName()), 20);
 			return new Peer[] { alice, bob };
 		}
 
@@ -204,8 +208,9 @@ namespace HubConnect.Tests
 		public void QueuedFileDownloadsWholeIntoComplete(bool passive)
 		{
 			byte[] data = PeerSetup.Content(3000000, 3);
-			Peer[] p = Pair(passive, PeerSetup.Files("big.bin", data), "");
-			p[0].Engine.QueueDownload(@"Share\big.bin", "bob", data.Length, p[0].Downloads + "big.bin", null, null);
+			// On this hub the two are known as alicia and bobby (their saved password entries).
+			Peer[] p = Pair(passive, PeerSetup.Files("big.bin", data), "", true);
+			p[0].Engine.QueueDownload(@"Share\big.bin", "bobby", data.Length, p[0].Downloads + "big.bin", null, null);
 			PumpUntil(() => p[0].Listener.Finished.Count > 0, 30);
 
 			TransferFile done = (TransferFile) p[0].Listener.Finished[0];
@@ -243,13 +248,13 @@ namespace HubConnect.Tests
 		[Fact]
 		public void SearchFindsSharedFileWithSizeAndHash()
 		{
-			Peer[] p = Pair(true, PeerSetup.Files("holiday-photo.jpg", PeerSetup.Content(4321, 5), "other.txt", PeerSetup.Content(7, 6)), "");
+			Peer[] p = Pair(true, PeerSetup.Files("holiday-photo.jpg", PeerSetup.Content(4321, 5), "other.txt", PeerSetup.Content(7, 6)), "", true);
 			PumpUntil(() => p[1].Hub.rn().bsc() == 4328, 20);
 			p[0].Hub.fvc(new SearchQuery("holiday photo"));
 			PumpUntil(() => p[0].Events.Results.Count > 0, 20);
 
 			ChatMessage result = (ChatMessage) p[0].Events.Results[0];
-			Assert.Equal("bob", result.getField(0));
+			Assert.Equal("bobby", result.getField(0));
 			Assert.Equal(@"Share\holiday-photo.jpg", result.getField(1));
 			Assert.Equal("4321", result.getField(2));
 			string hash = CoreHelpers.TextBefore(result.getField(4), " (");
