@@ -9,6 +9,8 @@ using App.Hubs;
 using eb.gbb;
 using jk;
 using Xunit;
+using Listener = HubConnect.Tests.AppFixture.PeerListener;
+using Peer = HubConnect.Tests.AppFixture.Peer;
 
 namespace HubConnect.Tests
 {
@@ -59,54 +61,6 @@ namespace HubConnect.Tests
 			public override void HandleUserEvent(string user, string hubTitle, string address) { }
 			public override string GetStatusText() { return ""; }
 			public override void ShowBrowser(AppSettings.SearchTree tree, string user) { Tree = tree; TreeUser = user; }
-		}
-
-		private class Events : IHubEvents
-		{
-			public ArrayList Results = new ArrayList();
-			public Hashtable Users = new Hashtable();
-			public override void OnConnected() { }
-			public override void OnDisconnected() { }
-			public override void OnRedirected(string address) { }
-			public override void ShowSystemMessage(string text) { }
-			public override void OnNameChanged(string name) { }
-			public override void OnUserJoined(UserInfo user) { Users[user.getName()] = user; }
-			public override void OnUserLeft(UserInfo user) { }
-			public override void SyncUsers(Hashtable current) { foreach (DictionaryEntry e in current) Users[e.Key] = e.Value; }
-			public override void OnUserUpdated(UserInfo user) { }
-			public override void OnSearchResponse(ChatMessage response) { Results.Add(response); }
-			public override void OnChatMessage(ChatMessage message) { }
-			public override void OnPrivateMessage(ChatMessage message) { }
-			public override void OnPasswordRequired(string hubTitle, string defaultPassword) { }
-			public override void OnOperatorGranted() { }
-			public override void OnOperatorRevoked() { }
-			public override int CountUsersByFlags(int options) { return 0; }
-		}
-
-		private class Listener : IStatusListener
-		{
-			public ArrayList Queued = new ArrayList();
-			public ArrayList Finished = new ArrayList();
-			public override void RefreshUserStatus(string user) { }
-			public override void OnTransferAdded(TransferFile file, bool atFront)
-			{
-				if (file.cad())
-					Queued.Insert(atFront ? 0 : Queued.Count, file.mxc());
-				else
-					Finished.Add(file);
-			}
-			public override void OnTransferRemoved(TransferFile file) { Queued.Remove(file.mxc()); }
-		}
-
-		private class Peer
-		{
-			public string Folder;
-			public ConnectionOptions Engine;
-			public HubClient Hub;
-			public Events Events = new Events();
-			public Listener Listener = new Listener();
-			public string Downloads { get { return Path.Combine(Folder, "downloads") + Path.DirectorySeparatorChar; } }
-			public string Complete { get { return Path.Combine(Folder, "complete") + Path.DirectorySeparatorChar; } }
 		}
 
 		/// <summary>
