@@ -46,5 +46,26 @@ namespace HubConnect.Tests
 			AppSettings.SetPreferences(new PreferenceStore(AppSettings.PreferencesDirectory(), defaults, false));
 			return shared;
 		}
+
+		/// <summary>
+		/// A party named nick in folder: its settings and shared folder "Share" as Prepare writes
+		/// them (prefs: extra key=value lines), its engine and its hub client, not yet connected.
+		/// </summary>
+		public static AppFixture.Peer Build(string folder, string nick, bool passive, string prefs, Hashtable files)
+		{
+			AppFixture.Peer peer = new AppFixture.Peer();
+			peer.Folder = folder;
+			string shared = Prepare(peer.Folder, files, peer.Downloads, peer.Complete,
+				"ActiveMode=" + (passive ? "false" : "true") + "\n" + prefs);
+			UserInfo user = new UserInfo(nick);
+			user.SetPassive(passive);
+			Hashtable dirs = new Hashtable();
+			dirs["Share"] = shared;
+			peer.Engine = new ConnectionOptions(dirs, null, user);
+			peer.Engine.SetDirectories(dirs);
+			peer.Engine.SetStatusListener(peer.Listener);
+			peer.Hub = new HubClient(peer.Events, user, peer.Engine);
+			return peer;
+		}
 	}
 }

@@ -64,24 +64,12 @@ namespace HubConnect.Tests
 		}
 
 		/// <summary>
-		/// An engine for nick with its own preferences (prefs: extra key=value lines) and a shared
-		/// folder "Share" holding the given files (name -> bytes); with a hubUser, the saved password
+		/// An engine for nick (PeerSetup.Build) on the hub; with a hubUser, the saved password
 		/// entry of the hub names that user, the engine's name there.
 		/// </summary>
 		private Peer MakeEngine(string nick, bool passive, string prefs, Hashtable files, string hubUser = null)
 		{
-			Peer peer = new Peer();
-			peer.Folder = Path.Combine(temp, nick);
-			string shared = PeerSetup.Prepare(peer.Folder, files, peer.Downloads, peer.Complete,
-				"ActiveMode=" + (passive ? "false" : "true") + "\n" + prefs);
-			UserInfo user = new UserInfo(nick);
-			user.SetPassive(passive);
-			Hashtable dirs = new Hashtable();
-			dirs["Share"] = shared;
-			peer.Engine = new ConnectionOptions(dirs, null, user);
-			peer.Engine.SetDirectories(dirs);
-			peer.Engine.SetStatusListener(peer.Listener);
-			peer.Hub = new HubClient(peer.Events, user, peer.Engine);
+			Peer peer = PeerSetup.Build(Path.Combine(temp, nick), nick, passive, prefs, files);
 			if (hubUser != null)
 				CoreHelpers.mqb(AppSettings.fqb(), PeerSetup.Files("127.0.0.1:" + hub.Port, "false|" + hubUser + "|"));
 			peer.Hub.connect(new HubAddress("127.0.0.1:" + hub.Port, 411));
