@@ -67,6 +67,7 @@ namespace App.Statistics.Forms {
 					left += width + p;
 				}
 				pen.Dispose();
+				brush.Dispose();
 			}
 			public int GetBarIndex(int x) {
 				int p=3;
@@ -282,6 +283,7 @@ get {
 			// 128 MiB (134217728 bytes) is full scale for the memory graph. UpdateStatus
 			// multiplies by the same constant to turn the stored fraction back into bytes.
 			memory[memory.Length - 1] = p.WorkingSet/134217728f;
+			p.Dispose();
 			upload[upload.Length - 1] = DirectConnectApp.Shared.DownloadQueue.nyb();
 			download[download.Length - 1] = DirectConnectApp.Shared.DownloadQueue.oyb();
 
@@ -346,6 +348,7 @@ get {
 			SolidBrush aBrush = new SolidBrush(Color.Black);
 			e.Graphics.FillRectangle(aBrush, SelectedButton);
 			e.Graphics.DrawRectangle(Pens.White, SelectedButton);
+			aBrush.Dispose();
 		}
 
 		protected void PaintStatus(object sender, PaintEventArgs e) {
