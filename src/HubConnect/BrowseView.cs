@@ -756,7 +756,7 @@ namespace App.HubConnect {
         /// </summary>
         private void OnDownloadClick(Object sender, EventArgs e) {
             if(controller != null) {
-                // The folder pane opens the selected folder instead of downloading.
+                // The folder pane downloads the selected folder whole (OpenSelectedFolder).
                 if(ShowingFiles == true) {
                     // Download the selected item(s).
                     controller.DownloadSelected();

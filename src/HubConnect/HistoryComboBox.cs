@@ -31,6 +31,8 @@ namespace App.HubConnect
 		{
 			timer = new System.Timers.Timer(750);
 			timer.Elapsed += new System.Timers.ElapsedEventHandler(expired);
+			// The handler reads and sets the text, so it runs on the control's own thread.
+			timer.SynchronizingObject = this;
 			timer.Enabled = false;
 		}
 		

@@ -545,6 +545,8 @@ namespace App.HubConnect {
 
 		public override void Reload() {
 			when_last_status_sent = 0;
+			// Dropped first, so a view reloaded again still has the handler once.
+			txtMessages.Navigate -= new LinkClickHandler(txtMessages_OnNavigate);
 			txtMessages.Navigate += new LinkClickHandler(txtMessages_OnNavigate);
 			// Clear text
 			txtMessages.Text = "";

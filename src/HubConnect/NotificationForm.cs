@@ -91,6 +91,8 @@ namespace App.HubConnect
 				closeTimer.Enabled = true;
 				closeTimer.Interval = 10000;
 				closeTimer.Elapsed += new System.Timers.ElapsedEventHandler(CloseTimer_Elapsed);
+				// The notices are moved and closed on the main window's thread.
+				closeTimer.SynchronizingObject = AppContext.Shared.MainForm;
 			}
 
 			// At most four notices are open; a fifth download while four are open is dropped, not

@@ -72,6 +72,12 @@ namespace App.HubConnect {
         /// </summary>
         public static string Show(string title, string message, string key, bool isPassword, bool useHistory) {
             string history = null;
+            // A combo box cannot mask its text: a password is asked in the masked text box,
+            // starting empty, and kept in no history.
+            if(isPassword && useHistory) {
+                useHistory = false;
+                key = "";
+            }
             if(useHistory) {
                 // The empty default keeps history non-null, so the combo box read after closing
                 // always exists.
@@ -86,7 +92,9 @@ namespace App.HubConnect {
 
             dialog.captionLabel.Text = message;
 
-            SizeF size = Graphics.FromHwnd(dialog.captionLabel.Handle).MeasureString(dialog.captionLabel.Text, dialog.captionLabel.Font, dialog.captionLabel.Width);
+            SizeF size;
+            using (Graphics graphics = Graphics.FromHwnd(dialog.captionLabel.Handle))
+                size = graphics.MeasureString(dialog.captionLabel.Text, dialog.captionLabel.Font, dialog.captionLabel.Width);
             // Only caption text taller than the label's 40 px grows the dialog; for example, a
             // measured height of 70 grows it by 30.
             dialog.Height += Math.Max(0, (int) size.Height - 40);
@@ -116,6 +124,8 @@ namespace App.HubConnect {
                     ret = dialog.inputTextBox.Text;
                 }
             }
+            dialog.timeoutTimer.Dispose();
+            dialog.Dispose();
             return ret;
         }
 

@@ -748,7 +748,7 @@ public class PreferencesForm : Form {
                                                                          0,
                                                                          0,
                                                                          0});
-			this.sldrMaxUploads.Click += new System.EventHandler(this.UploadLimit_Changed);
+			this.sldrMaxUploads.ValueChanged += new System.EventHandler(this.UploadLimit_Changed);
 			// 
 			// chkMaxUploads
 			// 
@@ -2292,11 +2292,11 @@ public class PreferencesForm : Form {
 		}
 		public static PreferencesForm.HubPasswordItem Parse(string address, string rest) {
 			char[] delims={'|'};
-			string[] parts=rest.Split(delims);
+			string[] parts=rest.Split(delims, 3);
 			PreferencesForm.HubPasswordItem ans=null;
-			// The stored value must be exactly "succeeded|user|password". An empty field becomes
-			// null, and any other field count drops the entry. The hub address is the key it is
-			// stored under.
+			// The stored value must be "succeeded|user|password"; the password, last, may hold the
+			// separator. An empty field becomes null, and fewer fields drop the entry. The hub
+			// address is the key it is stored under.
 			if(parts.Length==3) {
 				ans=new PreferencesForm.HubPasswordItem(address, parts[1].Equals("")?null:parts[1], parts[2].Equals("")?null:parts[2], parts[0].Equals("true"));
 			}

@@ -227,11 +227,11 @@ namespace App.HubConnect {
 			// This call is required by the Windows.Forms Designer.
 			InitializeComponent();
 
-			ToolTip sizeTip = new ToolTip();
+			ToolTip sizeTip = new ToolTip(components);
 			sizeTip.SetToolTip(txtSize, "Enter values such as '10 MB' to constrain the size of results");
 
 			// Attach ToolTip to help user when they cannot see the Advanced Pane
-			ToolTip attribTip = new ToolTip();
+			ToolTip attribTip = new ToolTip(components);
 			attribTip.SetToolTip(AdvancedButton, "Show/Hide Advanced Search Options");
 
 			SearchBox = new HistoryComboBox(false);
@@ -710,7 +710,7 @@ namespace App.HubConnect {
 			{
 				// The earlier text is only brought back if the box still shows the placeholder.
 				// Anything the user typed since is left alone.
-				if(SearchBox.Items.Count > 0 && SearchBox.Text.Equals(msg) && m_previousEntry != null)
+				if(SearchBox.Text.Equals(msg) && m_previousEntry != null)
 				{
 					SearchBox.Text = m_previousEntry;
 				}				

@@ -493,7 +493,7 @@ public class DirectConnectApp : AppSettings.ClientBase {
 	string line = null;
 	string user = null;
 
-	CoreHelpers.FileSizeHelper.WriteFile( @"c:\dc1queue.config", text );
+	CoreHelpers.FileSizeHelper.WriteFile( AppSettings.PreferencesDirectory() + "dc1queue.config", text );
 	// UpTo and After return null once no CRLF is left, which ends the loop.
 	while ( text != null ) {	
 	    line = CoreHelpers.TextBefore( text, "\r\n" );

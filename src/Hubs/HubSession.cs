@@ -852,13 +852,13 @@ namespace App.Hubs {
 			
 			if (users.Contains(name)) {
 				UserItem item = (UserItem)users[name];
-				// SubItems[3] holds the column filled from dsc(); it counts as an email address
+				// SubItems[4] holds the column filled from dsc(); it counts as an email address
 				// when it contains "@".
-				isEmail = item.SubItems[3].Text.IndexOf("@") != -1;
+				isEmail = item.SubItems[4].Text.IndexOf("@") != -1;
 				if (isEmail) {
 					try {
 						// A failure to start the mail handler is silently ignored.
-						Process.Start("mailto:" + item.SubItems[3].Text);
+						Process.Start("mailto:" + item.SubItems[4].Text);
 					} catch {
 					}
 				}
@@ -868,7 +868,7 @@ namespace App.Hubs {
 		public bool HasUserEmail(string name) {
 			bool bRet = false;
 			if(users.Contains(name))
-				bRet = ((UserItem)users[name]).SubItems[3].Text.IndexOf("@") != -1;
+				bRet = ((UserItem)users[name]).SubItems[4].Text.IndexOf("@") != -1;
 			return bRet;
 		}
 		
@@ -897,7 +897,7 @@ namespace App.Hubs {
 			if (win != null && win is HubView) {
 				HubSession it = ((HubView)win).GetSession();
 				result = !it.Connected ;
-				if (!silent) {
+				if (!silent && result) {
 					it.RequestReconnect();
 				}
 			}
@@ -1226,6 +1226,7 @@ namespace App.Hubs {
 				total += shareSize;
 				
 				isOperator = user.esc();
+				UpdateIcon(user);
 			}
 			
 			public void Remove(ref long total) {

@@ -716,9 +716,10 @@ namespace App.Hubs
 			else
 			{
 				// The file name is appended directly with no separator, so the stored directory
-				// must end with one.
+				// must end with one. A name holding "/" keeps only its last part, so the file stays
+				// in that directory.
 				string destination = AppSettings.GetPreferences().GetString("dcDownloadDirectory",
-					AppSettings.DefaultDownloadDirectory()) + r.FileName;
+					AppSettings.DefaultDownloadDirectory()) + r.FileName.Substring(r.FileName.LastIndexOf('/') + 1);
 
 				DirectConnectApp.Shared.DownloadQueue.QueueDownload(r.SourcePath, r.RemoteUser, r.Size, destination,
 						                     r.Detail, r.RemotePath); 

@@ -146,7 +146,7 @@ namespace HubConnect.Tests
 				string text = Path.Combine(f.Temp, "list.txt");
 				string xml = Path.Combine(f.Temp, "list.xml");
 				File.WriteAllText(text, "Text hub|127.0.0.1:5|plain|4\n");
-				File.WriteAllText(xml, "<Hublist><Hubs><Columns><Column Name=\"Name\"/></Columns><Hub Name=\"Xml hub\" Address=\"127.0.0.1:6\"/></Hubs></Hublist>");
+				File.WriteAllText(xml, "<Hublist><Hubs><Columns><Column Name=\"Name\"/></Columns><Hub Name=\"Xml hub\" Address=\"127.0.0.1:6\"/><Hub Name=\"Zed hub\" Address=\"127.0.0.1:7\"></Hub></Hubs></Hublist>");
 				f.App.Preferences.SetString("UserHubListSources", "false|Plain|" + new Uri(text).AbsoluteUri + "\ntrue|Tagged|" + new Uri(xml).AbsoluteUri + "\n");
 				f.App.ApplySettings(null);
 				HubListController.Shared.SelectList("Plain", view.hubListView, view.statusLabel);
@@ -157,7 +157,7 @@ namespace HubConnect.Tests
 				Call(view, "cmdRefresh_Click", view, EventArgs.Empty);
 				f.PumpUntil(() => view.hubListView.Items.Count == 2, 10);
 				HubListController.Shared.SelectList("Tagged", view.hubListView, view.statusLabel);
-				f.PumpUntil(() => view.hubListView.Items.Count == 1, 10);
+				f.PumpUntil(() => view.hubListView.Items.Count == 2, 10);
 				Assert.Equal("127.0.0.1:6", ((HubItem) view.hubListView.Items[0]).Address);
 
 				// Add To Favorites from a list, and from a hub (as its tab menu does).
@@ -194,27 +194,47 @@ namespace HubConnect.Tests
 		}
 
 		// Job 4: a dchub:// link opens the hub; we log in with the password, see the hub name,
-		// the users and their share; /part disconnects, Reconnect logs in again, and a redirect
-		// takes the session to the other hub.
+		// the users and their share and email; /part disconnects (a search tab, its history
+		// cleared, keeps the typed text aside), Reconnect logs in again, showing the users already
+		// there with their icons, and a redirect takes the session to the other hub.
 		[Fact]
 		public void HubSessionLogsInListsUsersDisconnectsAndReconnects()
 		{
 			f.Run(() =>
 			{
 				HubSession session = f.Session();
-				f.MakePeer("bob", new Hashtable());
+				AppFixture.Peer bob = f.MakePeer("bob", new Hashtable());
 				Assert.True(session.IsPasswordAccepted);
 				f.PumpUntil(() => session.Name == "Test Hub", 10);
 				HubView view = View(session);
 				f.PumpUntil(() => view.infoPanel.DescriptionText.StartsWith("2 Users"), 10);
+				bob.Hub.rn().SetEmail("bob@example.org");
+				bob.Hub.rn().SetConnectionType("DSL");
+				bob.Hub.avc(bob.Hub.rn());
+				f.PumpUntil(() => session.HasUserEmail("bob"), 10);
 
+				ArrayList before = new ArrayList();
+				FindView<SearchView>(v => { before.Add(v); return false; });
+				f.PumpUntil(() => f.Main.GetSearchBox().Enabled, 15);
+				f.Click("OnSearchClicked");
+				SearchView search = FindView<SearchView>(v => !before.Contains(v));
+				f.Main.ShowSettingsForm();
+				PreferencesForm prefs = PreferencesForm.Shared;
+				Call(prefs, "cmdClearSearch_Click", prefs, EventArgs.Empty);
+				Call(prefs, "cmdCancel_Click", prefs, EventArgs.Empty);
+				search.SearchBox.Text = "typed words";
 				Enter(view, "/part");
 				f.PumpUntil(() => !session.Connected, 10);
 				Assert.Equal("Disconnected", view.infoPanel.SubtitleText);
+				Assert.NotEqual("typed words", search.SearchBox.Text);
 
 				AppContext.Shared.FocusWindow(view);
 				f.Click("OnReconnectClicked");
 				f.PumpUntil(() => session.Connected && session.ContainsUser("bob"), 20);
+				Assert.NotEqual(-1, ((ListViewItem) ((Hashtable) Field(session, "users"))["bob"]).ImageIndex);
+				Assert.Equal("typed words", search.SearchBox.Text);
+				AppContext.Shared.FocusWindow(search);
+				f.Click("OnCloseTabClicked");
 
 				// An operator moves us to another hub: the session follows.
 				AppFixture.Peer olga = f.MakePeer("olga", new Hashtable());

@@ -37,7 +37,12 @@ namespace HubConnect.Tests
 			{
 				string config = Path.Combine(f.Temp, "queue.config");
 				File.WriteAllText(config, "erin|x\r\n\tA\t120\t" + f.Downloads + "a.bin\tdir\\a.bin\r\n\tB\t7\t" + f.Downloads + "b.bin\tdir\\b.bin\r\n");
+				// No copy of the file is left at a drive's root (here, below the working folder).
+				string root = @"c:\dc1queue.config".Replace('\\', Path.DirectorySeparatorChar);
+				if (File.Exists(root))
+					File.Delete(root);
 				Assert.Equal(2, f.App.QueueDownloadList(config));
+				Assert.False(File.Exists(root));
 				string xml = Path.Combine(f.Temp, "queue.xml");
 				File.WriteAllText(xml, "<Downloads><Download Target=\"" + f.Downloads + "c.bin\" Size=\"9\"><Source Nick=\"frank\" Path=\"x\\c.bin\"/></Download></Downloads>");
 				Assert.Equal(1, f.App.QueueDownloadList(xml));

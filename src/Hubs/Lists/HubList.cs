@@ -423,7 +423,9 @@ namespace App.Hubs.Lists
 
 		public string Serialize()
 		{
-			return name + "|" + address + "|" + description + "|" + userCount;
+			// The separator is stripped from the free text, so the line splits into the same
+			// fields on reload.
+			return name.Replace("|", "") + "|" + address + "|" + description.Replace("|", "") + "|" + userCount;
 		}
 
 		public override long GetLongValue(int col)
@@ -694,6 +696,8 @@ namespace App.Hubs.Lists
 			// The result is a non-null object on success and on failure alike, so the handler
 			// always reloads from the file, which is empty after an error.
 			invoker.BeginInvoke(this.callback, new object[] {state, new object()});
+			// Queued after the callback, so the control is released once that has run.
+			invoker.BeginInvoke(new MethodInvoker(invoker.Dispose));
 		}
 	}
 
@@ -886,8 +890,8 @@ namespace App.Hubs.Lists
 			XmlTextWriter writer = null;
 			try
 			{
-				// The file is written as Windows-1252 text.
-				stream = new StreamWriter(path, false, System.Text.Encoding.GetEncoding(1252));
+				// The file is written as UTF-8 text, as parse reads it.
+				stream = new StreamWriter(path, false, new System.Text.UTF8Encoding(false));
 				writer = new XmlTextWriter(stream);
 				// Hub elements are nested inside Hubs, after the Columns block, which is the order
 				// the parser needs.
@@ -1008,7 +1012,7 @@ namespace App.Hubs.Lists
 			{
 				reader.MoveToContent();
 
-				if(reader.Name.Equals("Column"))
+				if(reader.NodeType == XmlNodeType.Element && reader.Name.Equals("Column"))
 				{
 					// The column set is fixed at the first Hub, so a Column element after it is an
 					// error.
@@ -1026,7 +1030,7 @@ namespace App.Hubs.Lists
 						columnList.Add(new HubColumn(name, type));
 				}
 
-				if(reader.Name.Equals("Hub"))
+				if(reader.NodeType == XmlNodeType.Element && reader.Name.Equals("Hub"))
 				{
 					if(columns == null)
 					{
