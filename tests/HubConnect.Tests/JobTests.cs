@@ -213,11 +213,7 @@ namespace HubConnect.Tests
 				bob.Hub.avc(bob.Hub.rn());
 				f.PumpUntil(() => session.HasUserEmail("bob"), 10);
 
-				ArrayList before = new ArrayList();
-				FindView<SearchView>(v => { before.Add(v); return false; });
-				f.PumpUntil(() => f.Main.GetSearchBox().Enabled, 15);
-				f.Click("OnSearchClicked");
-				SearchView search = FindView<SearchView>(v => !before.Contains(v));
+				SearchView search = OpenSearch(f);
 				f.Main.ShowSettingsForm();
 				PreferencesForm prefs = PreferencesForm.Shared;
 				Call(prefs, "cmdClearSearch_Click", prefs, EventArgs.Empty);
@@ -307,6 +303,16 @@ namespace HubConnect.Tests
 				Assert.Contains("yes, back now", File.ReadAllText(AppSettings.GetLogFolder() + "carol.txt"));
 				f.DropPeers();
 			});
+		}
+
+		/// <summary>The search tab that the Search button opens, once searching is allowed.</summary>
+		public static SearchView OpenSearch(AppFixture f)
+		{
+			ArrayList before = new ArrayList();
+			FindView<SearchView>(v => { before.Add(v); return false; });
+			f.PumpUntil(() => f.Main.GetSearchBox().Enabled, 15);
+			f.Click("OnSearchClicked");
+			return FindView<SearchView>(v => !before.Contains(v));
 		}
 
 		/// <summary>The first open view of type T that matches.</summary>

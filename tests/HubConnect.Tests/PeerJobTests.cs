@@ -63,13 +63,9 @@ namespace HubConnect.Tests
 		{
 			byte[] tune = PeerSetup.Content(3000, 1);
 			f.MakePeer("dave", PeerSetup.Files(Path.Combine("songs", "tune.mp3"), tune, "tune-notes.txt", PeerSetup.Content(10, 2)));
-			f.PumpUntil(() => f.Main.GetSearchBox().Enabled, 15);
 			f.App.Preferences.SetBool("GUISearchCHKSize.checked", false);
 			f.App.Preferences.SetBool("GUISearchCHKType.checked", false);
-			ArrayList before = new ArrayList();
-			JobTests.FindView<SearchView>(v => { before.Add(v); return false; });
-			f.Click("OnSearchClicked");
-			SearchView view = JobTests.FindView<SearchView>(v => !before.Contains(v));
+			SearchView view = JobTests.OpenSearch(f);
 			// The tab starts with the filters as saved (here none).
 			Assert.False(view.SizeCheckBox.Checked);
 			Assert.False(view.TypeCheckBox.Checked);
